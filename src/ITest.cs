@@ -1,0 +1,7 @@
+public interface ITest
+{
+    /// <summary>
+    /// Returns a single pass or fail result.
+    /// </summary>
+    bool TestBool();
+}
