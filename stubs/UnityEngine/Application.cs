@@ -1,0 +1,87 @@
+// Stand-in for UnityEngine.Application and Screen: a desktop player whose data folder the host sets.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { WindowsPlayer = 2, OSXPlayer = 1, LinuxPlayer = 13, WindowsEditor = 7, OSXEditor = 0, LinuxEditor = 16 }
+    public enum SystemLanguage { English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Chinese = 6, ChineseSimplified = 40, ChineseTraditional = 41, Spanish = 34, Portuguese = 28, Italian = 21, Russian = 30, Unknown = 42 }
+    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+
+    public static class Application
+    {
+        static string dataPath;
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        public static event Action quitting;
+        public static event Func<bool> wantsToQuit;
+        internal static void RaiseLog(string c, string s, LogType t) => logMessageReceived?.Invoke(c, s, t);
+
+        /// The folder that persistentDataPath and PlayerPrefs keep to (set by the host; tests set a temporary one).
+        public static string persistentDataPath
+        {
+            get
+            {
+                dataPath ??= Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.Combine(Path.GetTempPath(), "game-data");
+                Directory.CreateDirectory(dataPath);
+                return dataPath;
+            }
+        }
+        public static void SetPersistentDataPath(string path) { dataPath = path; PlayerPrefs.Reload(); }
+
+        public static string dataPathRoot => AppContext.BaseDirectory;
+        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        public static string version { get; set; } = "1.0.0";
+        public static string productName => "Game";
+        public static string companyName => "Studio";
+        public static string identifier => "com.studio.game";
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static bool isFocused => true;
+        public static bool isMobilePlatform => false;
+        public static bool runInBackground { get; set; }
+        public static int targetFrameRate { get; set; } = -1;
+        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static SystemLanguage systemLanguage => SystemLanguage.English;
+        public static bool isQuitting { get; private set; }
+
+        public static void Quit() => Quit(0);
+        public static void Quit(int code)
+        {
+            if (wantsToQuit != null) foreach (Func<bool> f in wantsToQuit.GetInvocationList()) if (!f()) return;
+            isQuitting = true;
+            foreach (var b in EngineLoop.behaviours.ToArray()) b.Send("OnApplicationQuit");
+            quitting?.Invoke();
+        }
+        internal static void ResetQuit() => isQuitting = false;
+
+        public static void OpenURL(string url)
+        {
+            OpenedUrls.Add(url);
+            Console.Error.WriteLine("OpenURL: " + url);
+        }
+        /// Every address the game asked the system browser to open (there is no browser here).
+        public static readonly System.Collections.Generic.List<string> OpenedUrls = new System.Collections.Generic.List<string>();
+    }
+
+    public struct Resolution
+    {
+        public int width, height;
+        public RefreshRate refreshRateRatio;
+        public override string ToString() => $"{width} x {height}";
+    }
+    public struct RefreshRate { public uint numerator, denominator; public double value => denominator == 0 ? 0 : (double)numerator / denominator; }
+
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
+        public static float dpi => 96;
+        public static bool fullScreen { get; set; } = true;
+        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRateRatio = new RefreshRate { numerator = 60, denominator = 1 } };
+        public static Resolution[] resolutions => new[] { new Resolution { width = 1280, height = 720 }, currentResolution };
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
+    }
+}

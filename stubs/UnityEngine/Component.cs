@@ -1,0 +1,138 @@
+// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: message methods found by reflection, coroutines, Invoke.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        GameObject owner;
+        public GameObject gameObject => owner;
+        public Transform transform => owner?.transform;
+        public override string name { get => owner?.name; set { if (owner != null) owner.name = value; } }
+        public string tag { get => owner.tag; set => owner.tag = value; }
+        public bool CompareTag(string t) => owner.CompareTag(t);
+
+        internal void AttachRaw(GameObject go, bool add = true)
+        {
+            owner = go;
+            if (add) go.components.Add(this);
+        }
+
+        internal virtual void DestroyComponent()
+        {
+            if (this is MonoBehaviour mb)
+            {
+                if (mb.enableCalled) { mb.enableCalled = false; mb.Send("OnDisable"); }
+                mb.StopAllCoroutines();
+                if (mb.awoken) mb.Send("OnDestroy");
+                EngineLoop.behaviours.Remove(mb);
+            }
+            destroyed = true;
+            owner.components.Remove(this);
+        }
+
+        public T GetComponent<T>() => owner.GetComponent<T>();
+        public Component GetComponent(Type type) => owner.GetComponent(type);
+        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
+        public T[] GetComponents<T>() => owner.GetComponents<T>();
+        public void GetComponents<T>(List<T> results) => owner.GetComponents(results);
+        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => owner.GetComponentsInChildren(includeInactive, results);
+        public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
+        public T GetComponentInParent<T>(bool includeInactive) => owner.GetComponentInParent<T>(includeInactive);
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => owner.SendMessage(methodName, value, options);
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool enabledField = true;
+        public bool enabled
+        {
+            get => enabledField;
+            set
+            {
+                if (enabledField == value) return;
+                enabledField = value;
+                if (!(this is MonoBehaviour mb) || gameObject == null || !gameObject.activeInHierarchy || EngineLoop.IsDeferred) return;
+                if (value) gameObject.Wake();
+                else if (mb.enableCalled) { mb.enableCalled = false; mb.Send("OnDisable"); }
+            }
+        }
+        public bool isActiveAndEnabled => !destroyed && enabledField && gameObject != null && gameObject.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool awoken, enableCalled, started;
+        public bool useGUILayout { get; set; }
+
+        internal object Send(string message) => EngineLoop.SendMessage(this, message);
+
+        internal void SendWithArg(string message, object arg)
+        {
+            for (var t = GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(x => x.Name == message && x.GetParameters().Length <= 1);
+                if (m == null) continue;
+                try { m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { arg }); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                return;
+            }
+        }
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (!isActiveAndEnabled && !(gameObject != null && gameObject.activeInHierarchy))
+            {
+                Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!");
+                return null;
+            }
+            var c = new Coroutine(this, routine);
+            Coroutine.all.Add(c);
+            c.Advance();
+            return c;
+        }
+        public Coroutine StartCoroutine(string methodName)
+        {
+            var m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return StartCoroutine((IEnumerator)m.Invoke(this, null));
+        }
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
+        public void StopCoroutine(IEnumerator routine) { foreach (var c in Coroutine.all.Where(c => c.owner == this && c.root == routine)) c.done = true; }
+        public void StopAllCoroutines() { foreach (var c in Coroutine.all.Where(c => c.owner == this)) c.done = true; }
+
+        internal static readonly List<InvokeCall> invokes = new List<InvokeCall>();
+        internal sealed class InvokeCall { public MonoBehaviour target; public string method; public float time, repeat; public bool done; }
+
+        public void Invoke(string methodName, float time) => invokes.Add(new InvokeCall { target = this, method = methodName, time = Time.time + time, repeat = -1 });
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => invokes.Add(new InvokeCall { target = this, method = methodName, time = Time.time + time, repeat = repeatRate });
+        public void CancelInvoke() { foreach (var i in invokes.Where(i => i.target == this)) i.done = true; }
+        public void CancelInvoke(string methodName) { foreach (var i in invokes.Where(i => i.target == this && i.method == methodName)) i.done = true; }
+        public bool IsInvoking(string methodName) => invokes.Any(i => i.target == this && i.method == methodName && !i.done);
+        public bool IsInvoking() => invokes.Any(i => i.target == this && !i.done);
+
+        internal static void TickInvokes()
+        {
+            foreach (var i in invokes.ToArray())
+            {
+                if (i.done || i.target == null) { i.done = true; continue; }
+                if (i.time > Time.time || !i.target.isActiveAndEnabled) continue;
+                i.target.SendWithArg(i.method, null);
+                if (i.repeat > 0) i.time += i.repeat; else i.done = true;
+            }
+            invokes.RemoveAll(i => i.done);
+        }
+
+        public static void print(object message) => Debug.Log(message);
+    }
+}

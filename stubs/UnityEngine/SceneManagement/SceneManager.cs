@@ -1,0 +1,115 @@
+// Stand-in for UnityEngine.SceneManagement: scenes are built in code by builders the host registers.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene : IEquatable<Scene>
+    {
+        internal int handleField;
+        internal string nameField;
+        public string name => nameField;
+        public string path => nameField == null ? null : "Assets/Scenes/" + nameField + ".unity";
+        public int buildIndex => SceneManager.BuildIndexOf(nameField);
+        public bool isLoaded { get { var h = handleField; return h != 0 && SceneManager.loaded.Any(s => s.handleField == h); } }
+        public int handle => handleField;
+        public bool IsValid() => handleField != 0;
+        public GameObject[] GetRootGameObjects() { var h = handleField; return EngineLoop.gameObjects.Where(g => g.transform.parent == null && g.scene.handleField == h).ToArray(); }
+        public bool Equals(Scene o) => handleField == o.handleField;
+        public override bool Equals(object o) => o is Scene s && Equals(s);
+        public override int GetHashCode() => handleField;
+        public static bool operator ==(Scene a, Scene b) => a.handleField == b.handleField;
+        public static bool operator !=(Scene a, Scene b) => a.handleField != b.handleField;
+    }
+
+    public static class SceneManager
+    {
+        static readonly List<(string name, Action build)> builders = new List<(string, Action)>();
+        internal static readonly List<Scene> loaded = new List<Scene>();
+        static Scene active;
+        static int nextHandle = 1;
+        static readonly Queue<(string name, LoadSceneMode mode, AsyncOperation op)> pending = new Queue<(string, LoadSceneMode, AsyncOperation)>();
+        internal static readonly Scene DontDestroyOnLoadScene = new Scene { handleField = -1, nameField = "DontDestroyOnLoad" };
+
+        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
+        public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
+
+        /// Registers the code that builds a scene's objects (the host's stand-in for a scene file).
+        public static void RegisterBuilder(string name, Action build)
+        {
+            builders.RemoveAll(b => b.name == name);
+            builders.Add((name, build));
+        }
+
+        internal static int BuildIndexOf(string name) => builders.FindIndex(b => b.name == name);
+        public static int sceneCount => loaded.Count;
+        public static int sceneCountInBuildSettings => builders.Count;
+        public static Scene GetActiveScene() => active;
+        public static bool SetActiveScene(Scene s) { var old = active; active = s; activeSceneChanged?.Invoke(old, s); return true; }
+        public static Scene GetSceneAt(int i) => loaded[i];
+        public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
+
+        public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
+        public static void LoadScene(int index) => LoadScene(builders[index].name);
+        public static void LoadScene(string name, LoadSceneMode mode) => Queue(name, mode);
+        public static AsyncOperation LoadSceneAsync(string name) => Queue(name, LoadSceneMode.Single);
+        public static AsyncOperation LoadSceneAsync(int index) => Queue(builders[index].name, LoadSceneMode.Single);
+        public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode) => Queue(name, mode);
+
+        static AsyncOperation Queue(string name, LoadSceneMode mode)
+        {
+            if (BuildIndexOf(name) < 0) throw new ArgumentException($"Scene '{name}' couldn't be loaded because it has not been added to the build settings");
+            var op = new AsyncOperation();
+            pending.Enqueue((name, mode, op));
+            return op;
+        }
+
+        public static AsyncOperation UnloadSceneAsync(string name) { var s = GetSceneByName(name); Unload(s); var op = new AsyncOperation(); op.Complete(); return op; }
+        public static AsyncOperation UnloadSceneAsync(Scene s) { Unload(s); var op = new AsyncOperation(); op.Complete(); return op; }
+
+        static void Unload(Scene s)
+        {
+            foreach (var go in s.GetRootGameObjects()) Object.DestroyNow(go);
+            loaded.Remove(s);
+            sceneUnloaded?.Invoke(s);
+        }
+
+        /// Performs the scene loads asked for since the last frame (Unity finishes a load at the next frame).
+        internal static void ProcessPending()
+        {
+            while (pending.Count > 0)
+            {
+                var (name, mode, op) = pending.Dequeue();
+                if (!op.allowSceneActivation) { pending.Enqueue((name, mode, op)); return; }
+                if (mode == LoadSceneMode.Single)
+                {
+                    EngineLoop.ProcessDestroys();
+                    foreach (var s in loaded.ToArray()) Unload(s);
+                }
+                var scene = new Scene { handleField = nextHandle++, nameField = name };
+                loaded.Add(scene);
+                var old = active;
+                if (mode == LoadSceneMode.Single) active = scene;
+                var prev = active;
+                active = scene;
+                using (EngineLoop.Defer()) builders[BuildIndexOf(name)].build();
+                active = mode == LoadSceneMode.Single ? scene : prev;
+                Time.levelLoadTime = Time.time;
+                if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(old, scene);
+                sceneLoaded?.Invoke(scene, mode);
+                op.Complete();
+            }
+        }
+
+        internal static void Reset()
+        {
+            pending.Clear();
+            loaded.Clear();
+            active = default;
+        }
+    }
+}
