@@ -119,6 +119,7 @@ namespace UnityEngine
             Time.Reset();
             SceneManagement.SceneManager.Reset();
             InputSystem.Keyboard.Reset();
+            Application.ResetQuit();
         }
 
         static readonly Dictionary<(Type, string), MethodInfo> messageCache = new Dictionary<(Type, string), MethodInfo>();
