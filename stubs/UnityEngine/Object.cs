@@ -82,19 +82,21 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original, null, false);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)Instantiate((Object)original, parent, instantiateInWorldSpace);
+        public static T Instantiate<T>(T original) where T : Object => (T)InstantiateCore(original, null, false);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)InstantiateCore(original, parent, false);
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)InstantiateCore(original, parent, instantiateInWorldSpace);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            var copy = (T)Instantiate((Object)original, parent, false, position, rotation);
+            var copy = (T)InstantiateCore(original, parent, false, position, rotation);
             return copy;
         }
-        public static Object Instantiate(Object original) => Instantiate(original, null, false);
-        public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false);
+        public static Object Instantiate(Object original) => InstantiateCore(original, null, false);
+        public static Object Instantiate(Object original, Transform parent) => InstantiateCore(original, parent, false);
 
-        public static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? position = null, Quaternion? rotation = null)
+        public static Object Instantiate(Object original, Transform parent, bool worldSpace) => InstantiateCore(original, parent, worldSpace);
+
+        static Object InstantiateCore(Object original, Transform parent, bool worldSpace, Vector3? position = null, Quaternion? rotation = null)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is ScriptableObject so) return Cloner.CloneScriptable(so);
