@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -45,6 +46,14 @@ namespace UnityEngine
         /// Advances one frame of simulated time.
         public static void Step()
         {
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(MainThread);
+            try { StepFrame(); }
+            finally { SynchronizationContext.SetSynchronizationContext(previous); }
+        }
+
+        static void StepFrame()
+        {
             Time.Advance(FrameLength);
             SceneManagement.SceneManager.ProcessPending();
             InputSystem.Keyboard.current.BeginFrame();
@@ -54,13 +63,14 @@ namespace UnityEngine
                 if (b.started && b.isActiveAndEnabled) b.Send("Update");
             Coroutine.TickAll(false);
             MonoBehaviour.TickInvokes();
+            MainThread.RunPending();
             OnUpdate?.Invoke();
             foreach (var b in behaviours.ToArray())
                 if (b.started && b.isActiveAndEnabled) b.Send("LateUpdate");
             OnLateUpdate?.Invoke();
             Coroutine.TickAll(true);
-            OnEndOfFrame?.Invoke();
             ProcessDestroys();
+            OnEndOfFrame?.Invoke();
         }
 
         public static void Step(int frames) { for (int i = 0; i < frames; i++) Step(); }
@@ -120,6 +130,28 @@ namespace UnityEngine
             SceneManagement.SceneManager.Reset();
             InputSystem.Keyboard.Reset();
             Application.ResetQuit();
+            MainThread.Clear();
+            Cysharp.Threading.Tasks.PlayerLoopHelper.Reset();
+            DG.Tweening.DOTween.Reset();
+        }
+
+        /// Async continuations posted on the main thread resume in the frame loop; escaping exceptions are logged, as Unity does.
+        static readonly FrameContext MainThread = new FrameContext();
+
+        sealed class FrameContext : SynchronizationContext
+        {
+            readonly Queue<(SendOrPostCallback, object)> posted = new Queue<(SendOrPostCallback, object)>();
+            public override void Post(SendOrPostCallback d, object state) { lock (posted) posted.Enqueue((d, state)); }
+            public override void Send(SendOrPostCallback d, object state) => d(state);
+            internal void Clear() { lock (posted) posted.Clear(); }
+            internal void RunPending()
+            {
+                (SendOrPostCallback, object)[] now;
+                lock (posted) { now = posted.ToArray(); posted.Clear(); }
+                foreach (var (d, state) in now)
+                    try { d(state); }
+                    catch (Exception e) { Debug.LogException(e); }
+            }
         }
 
         static readonly Dictionary<(Type, string), MethodInfo> messageCache = new Dictionary<(Type, string), MethodInfo>();
