@@ -34,7 +34,7 @@ public class ActorMove : ActionTask<Actor>
         
         try
         {
-            UniTask task =  agent.GoToWorld(location.value, isMoonwalk.value ? WalkType.Moonwalk : WalkType.Walk,cts.Token);
+            UniTask task =  agent.GoToWorld(location.value, isMoonwalk.value ? WalkType.Moonwalk : WalkType.Normal,cts.Token);
             // When not waiting, the walk keeps running after the task ends.
             if (waitActionFinish)
             {

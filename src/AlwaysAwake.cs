@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public interface IAlwaysAwake
+public partial interface IAlwaysAwake
 {
     public bool didAwake { get; }
 }

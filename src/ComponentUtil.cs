@@ -170,7 +170,7 @@ public static class ComponentUtil
     /// Returns an empty zero rect when nothing was measured, which happens when there is neither a
     /// RectTransform nor a Renderer anywhere.
     /// </summary>
-    public static Rect GetRect(Transform trans, bool checkRecursive = false)
+    public static Rect GetRect(this Transform trans, bool checkRecursive = false)
     {
         var minMax = GetRectInternal(trans, checkRecursive);
         Rect rect = new Rect();
@@ -227,7 +227,7 @@ public static class ComponentUtil
         return (min, max);
     }
 
-    public static Rect WorldRectToLocal(Rect rect, RectTransform rectTransform)
+    public static Rect WorldRectToLocal(this Rect rect, RectTransform rectTransform)
     {
         return new ()
         {

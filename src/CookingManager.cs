@@ -5,7 +5,6 @@ using System.Linq;
 using Core.Dish;
 using Core.MiniGame;
 using Cysharp.Threading.Tasks;
-using Core.MiniGame.DragNDrop;
 using HighlightPlus;
 using RS;
 using UnityEngine;

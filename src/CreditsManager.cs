@@ -1,4 +1,3 @@
-using Core.SerializedData;
 using Cysharp.Threading.Tasks;
 using Eflatun.SceneReference;
 using Newtonsoft.Json;

@@ -304,6 +304,7 @@ public class DefaultUpdater : RestaurantUpdater
     {
         _waitForEndShift = true;
         SingletonSO<AudioManager2>.I.PlaySFX(SoundEvent.SFX.Gameplay.RestaurantClosed);
+        EventBus<RestaurantClosedEvent>.Raise(new());
 
         await UniTask.WaitUntil(() =>
         {

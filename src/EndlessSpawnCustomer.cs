@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Core.LevelControl;
 using Core.LevelManagement;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
@@ -115,7 +114,7 @@ public class EndlessSpawnCustomer : IWave, IDisposable
     private async UniTask Spawn()
     {
         await UniTask.WaitUntil(() => _allEndlessCustomer < MaxCustomerGroup, PlayerLoopTiming.Update,
-            token: _cts.Token);
+            cancellationToken: _cts.Token);
 
         if (_cts.IsCancellationRequested)
         {

@@ -348,7 +348,7 @@ public class EndlessUI : MonoBehaviour
 
         isValid = customerValid && dishValid;
 
-        startEndless.receiveInputController.SetSame(isValid ? BoolController.Behaviour.True : BoolController.Behaviour.False);
+        startEndless.receiveInputController.SetSame(isValid ? BoolController.Behaviour.AlwaysTrue : BoolController.Behaviour.AlwaysFalse);
     }
 
     private bool ContentUnlocked(string guid)

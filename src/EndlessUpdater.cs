@@ -1,12 +1,9 @@
 using System;
 using Core;
-using Core.Customer;
 using Core.Dish;
-using Core.Dish.Rat;
 using Core.LevelManagement;
 using MB_Scripts;
 using ObdeVio.TCS.Events;
-using RS.PixelArtCamera;
 using RS.Util;
 using Sirenix.OdinInspector;
 using UnityAtoms.BaseAtoms;

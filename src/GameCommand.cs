@@ -37,6 +37,6 @@ public class GameCommand : ScriptableObject
         var sceneCheck = FindObjectOfType<RestaurantManager>() != null;
         if (sceneCheck == false) return false;
         
-        return false;
+        return true;
     }
 }

@@ -272,7 +272,7 @@ public class GlobalRef : SingletonSO<GlobalRef>
 
     public void GoToScene_LevelSelection()
     {
-        GlobalBlackboard.Find("global");
+        GlobalBlackboard.Find("global").SetVariableValue("menuState", UIMenuState.LevelSelect);
         
         SceneManager.LoadScene(Scene_MainMenu.Name);
     }

@@ -1,4 +1,4 @@
-public interface IAlwaysAwake
+public partial interface IAlwaysAwake
 {
     /// <summary>
     /// TryAwake sits beside Awake so setup can be requested outside Unity's own call.

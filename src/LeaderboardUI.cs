@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using TMPro;
-using UI;
 using UnityAtoms.BaseAtoms;
 using UnityEngine;
 using UnityEngine.UI;

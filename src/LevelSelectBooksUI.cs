@@ -105,27 +105,27 @@ public class LevelSelectBooksUI : MonoBehaviour
 		selectButton.SetReceiveInput(SingletonSO<GlobalRef>.I.levelProgressions.levelProgressions[_levelProgressionIndex].IsAvailable());
 		for (int i = 0; i < _books.Length; i++)
 		{
-			// Books more than one step away sit at ±630 and unhighlighted; direct neighbours at
-			// ±420 are highlighted but not fully visible.
+			// Books more than one step away hide at ±630; direct neighbours at ±420 are shown
+			// but not highlighted.
 			if (i < _levelProgressionIndex - 1)
 			{
-				_books[i].Highlight(isHighlighted: false, isFullyVisible: false, -630f);
+				_books[i].Highlight(isActive: false, isHighlighted: false, -630f);
 			}
 			else if (i > _levelProgressionIndex + 1)
 			{
-				_books[i].Highlight(isHighlighted: false, isFullyVisible: false, 630f);
+				_books[i].Highlight(isActive: false, isHighlighted: false, 630f);
 			}
 			else if (i == _levelProgressionIndex - 1)
 			{
-				_books[i].Highlight(isHighlighted: true, isFullyVisible: false, -420f);
+				_books[i].Highlight(isActive: true, isHighlighted: false, -420f);
 			}
 			else if (i == _levelProgressionIndex + 1)
 			{
-				_books[i].Highlight(isHighlighted: true, isFullyVisible: false, 420f);
+				_books[i].Highlight(isActive: true, isHighlighted: false, 420f);
 			}
 			else if (i == _levelProgressionIndex)
 			{
-				_books[i].Highlight(isHighlighted: true, isFullyVisible: true, 0f);
+				_books[i].Highlight(isActive: true, isHighlighted: true, 0f);
 			}
 		}
 	}

@@ -55,7 +55,7 @@ public class LevelSelectionUI : MonoBehaviour
 
 	private void OnEnable()
 	{
-		backButton.SetReceiveInput(receiveInput: true);
+		backButton.SetReceiveInput(value: true);
 		prevButton.OnKeyPressed.AddListener(ClickPrevButton);
 		nextButton.OnKeyPressed.AddListener(ClickNextButton);
 		SingletonSO<GameBalance>.I.difficulty.Changed.Register(UpdateDisplay);
@@ -64,7 +64,7 @@ public class LevelSelectionUI : MonoBehaviour
 
 	private void OnDisable()
 	{
-		backButton.SetReceiveInput(receiveInput: false);
+		backButton.SetReceiveInput(value: false);
 		prevButton.OnKeyPressed.RemoveListener(ClickPrevButton);
 		nextButton.OnKeyPressed.RemoveListener(ClickNextButton);
 		SingletonSO<GameBalance>.I.difficulty.Changed.Unregister(UpdateDisplay);

@@ -12,7 +12,7 @@ public static class MiscUtil
 	/// Checks only direct children, despite its name, and matches a substring of the name. It
 	/// returns the first match or null.
 	/// </summary>
-	public static Transform RecursiveFindChild(Transform parent, string childName)
+	public static Transform RecursiveFindChild(this Transform parent, string childName)
 	{
 		foreach (Transform child in parent)
 		{
@@ -24,7 +24,7 @@ public static class MiscUtil
 		return null;
 	}
 
-	public static Vector3 GetImagePivotWorld(Image image)
+	public static Vector3 GetImagePivotWorld(this Image image)
 	{
 		return GetImagePivotWorld(image, image.sprite);
 	}
@@ -33,7 +33,7 @@ public static class MiscUtil
 	/// Offsets the transform position by the sprite pivot relative to the sprite centre, scaled to
 	/// the world-space rect. A null sprite gives the transform position.
 	/// </summary>
-	public static Vector3 GetImagePivotWorld(Image image, Sprite sprite)
+	public static Vector3 GetImagePivotWorld(this Image image, Sprite sprite)
 	{
 		var tempCorners = new Vector3[4];
 		image.GetComponent<RectTransform>().GetWorldCorners(tempCorners);

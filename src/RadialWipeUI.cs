@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Display = Systems.GraphicsOptions.Display;
 
 [RequireComponent(typeof(Image))]
 [ExecuteAlways]

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using Core;
 using Core.Dish;
-using Core.Entity;
 using Core.Words;
 using Cysharp.Threading.Tasks;
 using RS;
@@ -141,7 +140,7 @@ public class Rat : MonoBehaviour
                 {
                     SingletonMB<ItemJumpManager>.I.DoJumpItem(_item, foodSR.transform.position,
                         SingletonMB<Tray>.I.GetReceivePosition(_item));
-                    SingletonMB<Tray>.I.TryProcessItem(_item, skipEffect: false);
+                    SingletonMB<Tray>.I.TryProcessItem(_item);
                 }
 
                 if (_money > 0)

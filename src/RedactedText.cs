@@ -1,8 +1,6 @@
 using System.Linq;
 using System.Text;
 using RS;
-using RS.Data;
-using RS.Display;
 using TMPro;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using ChefDino.Steamworks;
 using Core.LevelManagement;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;

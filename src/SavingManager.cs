@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using UnityAtoms.BaseAtoms;
+using UnityAtoms;
 using UnityEngine.Events;
 
 [CreateAssetMenu()]
@@ -35,6 +36,7 @@ public class SavingManager : SingletonSO<SavingManager>
 
     public void InitializeLocal()
     {
+        GenerateUsername();
         Load();
     }
 

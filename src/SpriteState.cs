@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Display = Systems.GraphicsOptions.Display;
 
 public class SpriteState : UIState
 {

@@ -2,7 +2,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Display = Systems.GraphicsOptions.Display;
 
 public class SpriteStateTransition : SpriteState
 {

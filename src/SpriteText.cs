@@ -1,7 +1,5 @@
 using Core;
 using RS;
-using RS.Data;
-using RS.Display;
 using UnityEngine;
 
 [RequireComponent(typeof(SpriteRenderer)), ExecuteAlways]

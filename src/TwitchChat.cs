@@ -33,6 +33,7 @@ public class TwitchChat : MonoBehaviour
     // Start is called before the first frame update
     async void Start()
     {
+        oauth.OnSuccessLogin += OauthOnOnSuccessLogin;
         loginButton.SetActive(true);
         
         // The saved value must be an ApiCodeTokenResponse, or the cast throws

@@ -175,7 +175,7 @@ public class TwitchIntegrationManager : SingletonMB<TwitchIntegrationManager>
             var levelName = SingletonMB<RestaurantManager>.I.currentLevel;
             var levelDifficulty = SingletonSO<GameBalance>.I.difficulty.Value;
             
-            _client.SendMessage(_client.JoinedChannels[0], $"@{twitchAccountName} currently playing on level {levelName.name} on {levelDifficulty} difficulty");
+            _client.SendMessage(_client.JoinedChannels[0], $"@{twitchAccountName.Value} currently playing on level {levelName.name} on {levelDifficulty} difficulty");
         }
     }
 

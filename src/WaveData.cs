@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.LevelManagement.SavingSystem;
 using UnityEngine;
 
 /// <summary>
@@ -90,7 +89,7 @@ public class WaveData
             amount: customerCount,
             minDifficultyNormalized: customerWaveDifficultyMin,
             maxDifficultyNormalized: customerWaveDifficultyMax,
-            null
+            rng
         );
 
         // Max score is the sum of dish prices plus the bonus tips without modifier, rounded.

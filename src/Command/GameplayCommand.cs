@@ -119,7 +119,7 @@ namespace Command {
         destinationPosition = destinationActor.handPosition.position;
       }
 
-      await SingletonMB<ItemJumpManager>.I.DoJumpItemAsync(sprite, sourcePosition, destinationPosition);
+      await SingletonMB<ItemJumpManager>.I.DoJumpItemAsync(sprite, sourcePosition, destinationPosition, false);
     }
 
     [ConsoleMethod(nameof(SpawnItem), "Spawn item"), Preserve]

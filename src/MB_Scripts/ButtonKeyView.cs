@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using TMPro;
-using UnityEngine.CampfireTogether;
 using UnityEngine.InputSystem;
 
 namespace MB_Scripts

@@ -62,7 +62,7 @@ namespace WordMatch {
                     // Extra pieces are merged into the first pair, so "ab/x,y,z" pairs "a" with
                     // "xy" and "b" with "z".
                     int diff = secondPart.Count - firstPart.Count;
-                    var seq = firstPart.Select((first, index) => {
+                    var seq = firstPart.Select<string, WordMatchBase>((first, index) => {
                         var second = secondPart[index + diff];
                         if (index == 0) {
                             second = string.Join("", secondPart.GetRange(0, diff + 1));
@@ -80,7 +80,7 @@ namespace WordMatch {
                     // Extra chars are merged into the last pair, so "abc/x,y" pairs "a" with "x"
                     // and "bc" with "y".
                     int diff = firstPart.Count - secondPart.Count;
-                    var seq = secondPart.Select((second, index) => {
+                    var seq = secondPart.Select<string, WordMatchBase>((second, index) => {
                         var first = firstPart[index];
                         if (index == secondPart.Count - 1) {
                             first = string.Join("", firstPart.GetRange(index, diff + 1));

@@ -47,6 +47,8 @@ namespace NodeCanvas.Framework
         [SerializeField] Dictionary<string, object> _variables = new Dictionary<string, object>();
         public Dictionary<string, object> variables => _variables;
         IBlackboard IBlackboard.parent => null;
+        public T GetVariableValue<T>(string name) => IBlackboardExtensions.GetVariableValue<T>(this, name);
+        public void SetVariableValue(string name, object value) => IBlackboardExtensions.SetVariableValue(this, name, value);
     }
 
     public class GlobalBlackboard : Blackboard
@@ -117,7 +119,7 @@ namespace NodeCanvas.Framework
     }
 
     [Serializable]
-    public abstract class Task
+    public abstract class GraphTask
     {
         [NonSerialized] internal ITaskSystem ownerSystem;
         [NonSerialized] bool initialized;
@@ -150,7 +152,7 @@ namespace NodeCanvas.Framework
     }
 
     [Serializable]
-    public abstract class ActionTask : Task
+    public abstract class ActionTask : GraphTask
     {
         [NonSerialized] Status status = Status.Resting;
         public float elapsedTime { get; private set; }
@@ -207,7 +209,7 @@ namespace NodeCanvas.Framework
     }
 
     [Serializable]
-    public abstract class ConditionTask : Task
+    public abstract class ConditionTask : GraphTask
     {
         protected abstract bool OnCheck();
         internal bool Check() => Initialize() && OnCheck();
@@ -246,7 +248,7 @@ namespace NodeCanvas.Framework
             isPaused = false;
             receivedEvents.Clear();
             foreach (var e in Elements)
-                if (e is Task t) t.Bind(this);
+                if (e is GraphTask t) t.Bind(this);
                 else BBParameter.BindFields(e, this);
             OnGraphStarted();
         }

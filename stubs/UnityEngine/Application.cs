@@ -15,6 +15,7 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static event Action quitting;
         public static event Func<bool> wantsToQuit;
+        public static event Action<bool> focusChanged;
         internal static void RaiseLog(string c, string s, LogType t) => logMessageReceived?.Invoke(c, s, t);
 
         /// The folder that persistentDataPath and PlayerPrefs keep to (set by the host; tests set a temporary one).

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core;
 using Core.Dish;
-using Core.Events;
 using Core.LevelManagement;
 using Core.Words;
 using Cysharp.Threading.Tasks;

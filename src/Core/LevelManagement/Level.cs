@@ -91,7 +91,7 @@ namespace Core.LevelManagement
         {
             // In edit mode, waves are built here so that auto waves exist before their data is
             // collected.
-            if (!Application.isPlaying)
+            if (!Application.isPlaying && !levelData.IsWaveSet)
             {
                 SetupWave();
             }
@@ -587,6 +587,7 @@ namespace Core.LevelManagement
             // This runs after the wave Setup calls, because each wave's maxScore is read from the
             // waves after they are set up.
             SetGoalAuto();
+            PopulateWaveData();
         }
 
         public void TickWave(float currentTime)
@@ -706,7 +707,7 @@ namespace Core.LevelManagement
             return result;
         }
 
-        public List<FinalNode> GenerateDishesNormalized(int count, float minDifficulty, float maxDifficulty,
+        public List<FinalNode> GenerateDishesNormalized(int amount, float minDifficultyNormalized, float maxDifficultyNormalized,
             System.Random random = null)
         {
             var result = new List<FinalNode>();
@@ -717,10 +718,10 @@ namespace Core.LevelManagement
 
             // The requested 0-to-1 difficulty range is mapped onto the actual difficulty span of
             // the enabled dishes.
-            float minMapDifficulty = MathUtil.LerpExp(minChefDifficulty, maxChefDifficulty, minDifficulty);
-            float maxMapDifficulty = MathUtil.LerpExp(minChefDifficulty, maxChefDifficulty, maxDifficulty);
+            float minMapDifficulty = MathUtil.LerpExp(minChefDifficulty, maxChefDifficulty, minDifficultyNormalized);
+            float maxMapDifficulty = MathUtil.LerpExp(minChefDifficulty, maxChefDifficulty, maxDifficultyNormalized);
 
-            for (int i = 0; i < count; i++)
+            for (int i = 0; i < amount; i++)
             {
                 result.Add(dishWeights.GetWeightedRandom((dishWeight) =>
                 {

@@ -92,8 +92,8 @@ namespace Core.LevelManagement
                     result = result.Concat(GetAllDeps(finalNode.GetInputP().Connection));
                     break;
                 case ItemNode itemNode:
-                    // Fixed items are leaves, so their inputs are not walked.
-                    if (itemNode.itemType == ItemType.Fixed)
+                    // Permanent items are leaves, so their inputs are not walked.
+                    if (itemNode.itemType == ItemNode.ItemType.Permanent)
                     {
                         break;
                     }
@@ -141,7 +141,7 @@ namespace Core.LevelManagement
                         return false;
                     }
 
-                    if (itemNode.itemType == ItemType.Fixed)
+                    if (itemNode.itemType == ItemNode.ItemType.Permanent)
                     {
                         return true; 
                     }

@@ -1,5 +1,4 @@
 using MB_Scripts;
-using RS.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using I2.Loc;
 using MB_Scripts;
-using RS.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

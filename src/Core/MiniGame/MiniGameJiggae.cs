@@ -3,7 +3,6 @@ using DG.Tweening;
 using MB_Scripts;
 using System.Collections.Generic;
 using System.Linq;
-using RS.Utils;
 using UnityEngine;
 
 namespace Core.MiniGame

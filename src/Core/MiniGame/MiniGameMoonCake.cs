@@ -1,4 +1,3 @@
-using RS.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

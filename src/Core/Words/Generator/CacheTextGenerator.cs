@@ -1,7 +1,7 @@
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
-using static WordMatch;
+using WordMatch;
 
 namespace Core.Words.Generator
 {

@@ -2,7 +2,7 @@ using Fare;
 
 using UnityEngine;
 
-using static WordMatch;
+using WordMatch;
 
 namespace Core.Words.Generator
 {

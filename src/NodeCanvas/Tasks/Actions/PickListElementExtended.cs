@@ -4,16 +4,6 @@ using ParadoxNotion.Design;
 
 namespace NodeCanvas.Tasks.Actions
 {
-    /// <summary>
-    /// Sets what PickListElementExtended does when the index is outside the list.
-    /// </summary>
-    public enum IndexHandling
-    {
-        Failure,
-        Clamp,
-        Wrap,
-    }
-    
 	[Category("✫ Blackboard/Lists")]
 	public class PickListElementExtended<T> : ActionTask {
 
