@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Core.Dish;
 using Core.Words;
 using Cysharp.Threading.Tasks;
 using RS.Util;
@@ -47,7 +46,6 @@ public class CustomerGroup : MonoBehaviour
     private float _maxPatience;
     private bool _waitingForDishes;
     private bool _countdownPaused;
-    private bool _paid;
     private int _bill;
     private int _heartCount;
 
@@ -55,7 +53,6 @@ public class CustomerGroup : MonoBehaviour
     public WordObject wordObject => _customerUI.wordObject;
     public bool CountdownEnabled => _waitingForDishes && !_countdownPaused;
     public bool WantToPay { get; private set; }
-    private int HeartCount => Mathf.CeilToInt(_patience / HeartDuration);
 
     /// <summary>
     /// The group orders count dishes drawn from the current level.
@@ -109,10 +106,9 @@ public class CustomerGroup : MonoBehaviour
     public void Pay()
     {
         WantToPay = false;
-        _paid = true;
         SingletonSO<GlobalRef>.I.totalSales.Value += _bill;
         PopupUI.SpawnScore("+" + _bill, _heartCount, firstCustomer.headPosition.position);
-        SingletonSO<AudioManager2>.I.PlaySFX(SoundEvent.SFX.Gameplay.CustomerHappy);
+        SingletonSO<AudioManager2>.I.PlaySFX(SoundEvent.SFX.Gameplay.Cashier);
         EventBus<CustomerPayEvent>.Raise(new CustomerPayEvent { CustomerGroup = this });
         if (!FindObjectsOfType<CustomerGroup>().Any(cg => cg.WantToPay))
             FindObjectOfType<CashRegister>().OnCannotTrigger.Invoke();
@@ -178,7 +174,7 @@ public class CustomerGroup : MonoBehaviour
         WantToPay = true;
         FindObjectOfType<CashRegister>().OnCanTrigger.Invoke();
         SingletonMB<RestaurantEvents>.I.CustomerWantToPay(this);
-        await UniTask.WaitUntil(() => _paid, PlayerLoopTiming.Update, ct);
+        await UniTask.WaitUntil(() => !WantToPay, PlayerLoopTiming.Update, ct);
         await Leave(ct);
     }
 
@@ -219,10 +215,11 @@ public class CustomerGroup : MonoBehaviour
         }
 
         _waitingForDishes = false;
-        _heartCount = HeartCount;
+        _heartCount = Mathf.CeilToInt(_patience / HeartDuration);
         int tips = Mathf.RoundToInt(customerType.BonusTips * _patience / _maxPatience);
         _bill = _servedDishes.Sum(dish => dish.price) + tips;
         SingletonSO<GlobalRef>.I.totalCustomerServed.Value++;
+        SingletonSO<AudioManager2>.I.PlaySFX(SoundEvent.SFX.Gameplay.CustomerHappy);
         PopupUI.SpawnHeart(_heartCount.ToString(), firstCustomer.headPosition.position);
         EventBus<CustomerServedEvent>.Raise(new CustomerServedEvent { Customer = this, Dish = _servedDishes.ToArray(), HeartCount = _heartCount });
         SingletonMB<RestaurantEvents>.I.CustomerServed(this);

@@ -10,13 +10,14 @@ public class SingletonMB<T> : MonoBehaviour where T : MonoBehaviour
     static T _instance;
 
     /// <summary>
-    /// Null while the game is tearing down, so late callers don't create a new object.
+    /// A scene singleton (SingletonSceneMB) is only found, so I is null outside its scene; none is
+    /// created while the game quits either.
     /// </summary>
     public static T I
     {
         get
         {
-            if (EI == null && !QuitUtil.isDestroying)
+            if (EI == null && !QuitUtil.isDestroying && !typeof(SingletonSceneMB<T>).IsAssignableFrom(typeof(T)))
             {
                 _instance = new GameObject(typeof(T).Name).AddComponent<T>();
             }

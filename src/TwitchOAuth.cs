@@ -140,7 +140,6 @@ public class TwitchOAuth : MonoBehaviour
             {
                 GetTokenFromCode(code, () =>
                 {
-                    _listenerThread.Abort();
                     _listener.Stop();
                 });
             }

@@ -40,7 +40,7 @@ namespace Core.Dish
             UpdateCanCompletes();
         }
 
-        public void UpdateCanCompletes()
+        void UpdateCanCompletes()
         {
             var trayDishes = SingletonMB<Tray>.I.slots.Where(slot => !slot.isPreview).Select(slot => slot.item).ToList();
             canCompletes = new List<bool>();
