@@ -107,6 +107,10 @@ namespace UnityEngine.InputSystem
             return c switch { '0' => Key.Digit0, ' ' => Key.Space, '\n' => Key.Enter, '\r' => Key.Enter, '\t' => Key.Tab, '\b' => Key.Backspace, '.' => Key.Period, ',' => Key.Comma, '-' => Key.Minus, '\'' => Key.Quote, '/' => Key.Slash, _ => Key.None };
         }
 
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        static extern void StandInSetKeyToggled(int key, int on);
+        bool capsLockOn;
+
         internal void BeginFrame()
         {
             foreach (var k in keys.Values) { k.pressedThisFrame = k.releasedThisFrame = false; }
@@ -124,6 +128,7 @@ namespace UnityEngine.InputSystem
                 {
                     var kc = keys[key];
                     kc.pressed = kc.pressedThisFrame = true;
+                    if (key == Key.CapsLock) StandInSetKeyToggled(0x14, (capsLockOn = !capsLockOn) ? 1 : 0);
                     toRelease.Add(key);
                     anyKey.pressed = anyKey.pressedThisFrame = true;
                     anyKey.releasedThisFrame = false;
@@ -134,6 +139,7 @@ namespace UnityEngine.InputSystem
 
         internal static void Reset()
         {
+            if (current.capsLockOn) StandInSetKeyToggled(0x14, 0);
             current = new Keyboard();
         }
     }
