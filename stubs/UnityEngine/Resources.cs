@@ -126,7 +126,7 @@ namespace UnityEngine
                 {
                     var rel = Path.GetRelativePath(Root, f).Replace('\\', '/');
                     var assetPath = rel.Substring(0, rel.IndexOf('.', rel.LastIndexOf('/') + 1) is int i && i > 0 ? i : rel.Length);
-                    if (type != typeof(TextAsset) && f.EndsWith(".json") && ReadType(f) is Type t && !type.IsAssignableFrom(t)) continue;
+                    if (type != typeof(TextAsset) && f.EndsWith(".json") && !(ReadType(f) is Type t && type.IsAssignableFrom(t))) continue;
                     if (type != typeof(TextAsset) && !f.EndsWith(".json")) continue;
                     var o = Load(assetPath, type);
                     if (o != null && !result.Contains(o)) result.Add(o);
@@ -219,7 +219,8 @@ namespace UnityEngine
 
         sealed class UnityObjectConverter : JsonConverter
         {
-            public override bool CanConvert(Type t) => typeof(Object).IsAssignableFrom(t);
+            // Also interface fields (Odin/[SerializeReference]): a path string is an asset, an object is built from its "$type".
+            public override bool CanConvert(Type t) => typeof(Object).IsAssignableFrom(t) || t.IsInterface && !typeof(System.Collections.IEnumerable).IsAssignableFrom(t);
             public override bool CanWrite => false;
             public override void WriteJson(JsonWriter w, object v, JsonSerializer s) => throw new NotSupportedException();
             public override object ReadJson(JsonReader reader, Type t, object existing, JsonSerializer s)
@@ -228,12 +229,13 @@ namespace UnityEngine
                 if (reader.TokenType == JsonToken.String)
                 {
                     var path = (string)reader.Value;
-                    var o = Load(path, t == typeof(Object) ? typeof(Object) : t);
-                    if (o == null) Debug.LogWarning($"Resources: missing asset '{path}' for {t.Name}");
-                    return o;
+                    var o = Load(path, t.IsInterface ? typeof(Object) : t);
+                    if (o == null || !t.IsInstanceOfType(o)) Debug.LogWarning($"Resources: missing asset '{path}' for {t.Name}");
+                    return t.IsInstanceOfType(o) ? o : null;
                 }
                 var json = JObject.Load(reader);
                 var concrete = ResolveType((string)json["$type"]) ?? t;
+                if (!typeof(Object).IsAssignableFrom(concrete)) { json.Remove("$type"); return json.ToObject(concrete, s); }
                 var so = ScriptableObject.CreateRaw(concrete);
                 so.name = (string)json["name"] ?? concrete.Name;
                 Populate(so, json);
