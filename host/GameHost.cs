@@ -20,6 +20,8 @@ namespace Host
             Resources.ClearCache();
             Application.SetPersistentDataPath(dataDir);
             Prefabs.Build();
+            // The debug console is off in a release build; GAME_DEBUG_CONSOLE=1 turns it on.
+            if (Environment.GetEnvironmentVariable("GAME_DEBUG_CONSOLE") == "1") SingletonSO<GlobalRef>.I.HasDebugConsole.Value = true;
             Scenes.Register();
             RunHooks(RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
                 RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad);
@@ -49,7 +51,11 @@ namespace Host
         }
 
         /// Sends a line to the debug console's command line, as the console window would.
-        public static void RunConsoleCommand(string line) => Debug.LogWarning("No debug console in this build: " + line);
+        public static void RunConsoleCommand(string line)
+        {
+            if (IngameDebugConsole.DebugLogManager.Instance) IngameDebugConsole.DebugLogConsole.ExecuteCommand(line);
+            else Debug.LogWarning("No debug console in this build: " + line);
+        }
 
         /// Splits a line of typed input into characters and `<key>` tokens.
         public static IEnumerable<string> Tokens(string line)

@@ -1,36 +1,49 @@
-// The plain stand-in for the renderer: prints the visible texts that changed (or came into view) during the frame.
+// The plain stand-in for the renderer: prints the visible texts (and the names of shown sprites) that changed or came into view during the frame; a word that takes no input shows in parentheses.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
     public static class TextPrinter
     {
-        static readonly Dictionary<TMP_Text, string> shown = new Dictionary<TMP_Text, string>();
+        static readonly Dictionary<Component, string> shown = new Dictionary<Component, string>();
         public static Action<string> Output = Console.WriteLine;
 
-        public static bool IsVisible(TMP_Text t)
+        static bool Visible(Component b, float alpha)
         {
-            if (t == null || !t.isActiveAndEnabled || string.IsNullOrWhiteSpace(t.text)) return false;
-            float alpha = t.color.a;
-            foreach (var g in t.GetComponentsInParent<CanvasGroup>()) alpha *= g.alpha;
+            if (b == null || !b.gameObject.activeInHierarchy || b is Behaviour { enabled: false } || b is Renderer { enabled: false }) return false;
+            foreach (var g in b.GetComponentsInParent<CanvasGroup>()) alpha *= g.alpha;
             return alpha > 0.01f;
         }
 
-        /// Prints each visible text whose content differs from what was last printed for it.
+        public static bool IsVisible(TMP_Text t) => Visible(t, t ? t.color.a : 0) && !string.IsNullOrWhiteSpace(t.text);
+
+        /// What a component shows: a text's parsed text, or "[sprite]" for an image or sprite renderer with a sprite.
+        static string Shown(Component c) => c switch
+        {
+            TMP_Text t => !IsVisible(t) ? null : t.GetComponentInParent<Core.Words.WordObject>() is { State: Core.Words.WordObject.WordObjectState.Disabled } ? $"({t.GetParsedText().Trim()})" : t.GetParsedText().Trim(),
+            Image i => i.sprite != null && Visible(i, i.color.a) ? $"[{i.sprite.name}]" : null,
+            SpriteRenderer r => r.sprite != null && Visible(r, r.color.a) ? $"[{r.sprite.name}]" : null,
+            _ => null,
+        };
+
+        /// Prints each visible text or sprite whose content differs from what was last printed for it.
         public static void PrintChanged()
         {
-            foreach (var t in TMP_Text.Live.ToArray())
+            var live = TMP_Text.Live.Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<Image>()).Concat(UnityEngine.Object.FindObjectsOfType<SpriteRenderer>());
+            foreach (var c in live.Concat(shown.Keys).Distinct().ToArray())
             {
-                var now = IsVisible(t) ? t.GetParsedText().Trim() : null;
-                shown.TryGetValue(t, out var before);
+                var now = Shown(c);
+                shown.TryGetValue(c, out var before);
                 if (now == before) continue;
-                shown[t] = now;
-                if (now != null) Output($"{t.name}: {now}");
+                shown[c] = now;
+                if (now != null) Output($"{c.name}: {now}");
             }
-            foreach (var t in new List<TMP_Text>(shown.Keys)) if (t == null) shown.Remove(t);
+            foreach (var c in shown.Where(p => p.Key == null || p.Value == null).Select(p => p.Key).ToList()) shown.Remove(c);
         }
     }
 }

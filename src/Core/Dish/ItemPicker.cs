@@ -114,6 +114,7 @@ namespace Core.Dish
             {
                 wordObject.TextGenerator = itemNode.textGenerator;
             }
+            wordObject.SetCompleteCheck(QueueChef);
         }
 
         void Start()

@@ -10,13 +10,40 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
+    /// A listener set in the editor: kept with the event's object and copied by Instantiate.
+    [Serializable]
+    public sealed class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+        public object argument;
+    }
+
     [Serializable]
     public abstract class UnityEventBase
     {
         [NonSerialized] internal List<Delegate> listeners = new List<Delegate>();
+        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         protected List<Delegate> Listeners => listeners ??= new List<Delegate>();
         public void RemoveAllListeners() => Listeners.Clear();
-        public int GetPersistentEventCount() => 0;
+        public int GetPersistentEventCount() => m_PersistentCalls.Count;
+
+        /// What the editor does when a listener is wired in the inspector (the host's builders act as the editor).
+        public void AddPersistentListener(Object target, string methodName, object argument = null) =>
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
+
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (var call in m_PersistentCalls.ToArray())
+            {
+                if (call.target == null) continue;
+                var methods = call.target.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public);
+                var m = Array.Find(methods, x => x.Name == call.methodName && x.GetParameters().Length == (call.argument != null ? 1 : args.Length))
+                    ?? Array.Find(methods, x => x.Name == call.methodName && x.GetParameters().Length == 0);
+                try { m.Invoke(call.target, m.GetParameters().Length == 0 ? null : call.argument != null ? new[] { call.argument } : args); }
+                catch (Exception e) { Debug.LogException(e.InnerException ?? e); }
+            }
+        }
         public int ListenerCount => Listeners.Count;
         protected void Add(Delegate d) => Listeners.Add(d);
         protected void Remove(Delegate d) { var i = Listeners.LastIndexOf(d); if (i >= 0) Listeners.RemoveAt(i); }
@@ -33,7 +60,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) => Add(call);
         public void RemoveListener(UnityAction call) => Remove(call);
-        public void Invoke() => InvokeAll(d => ((UnityAction)d)());
+        public void Invoke() { InvokePersistent(); InvokeAll(d => ((UnityAction)d)()); }
     }
 
     [Serializable]
@@ -41,7 +68,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
         public void RemoveListener(UnityAction<T0> call) => Remove(call);
-        public void Invoke(T0 a) => InvokeAll(d => ((UnityAction<T0>)d)(a));
+        public void Invoke(T0 a) { InvokePersistent(a); InvokeAll(d => ((UnityAction<T0>)d)(a)); }
     }
 
     [Serializable]
@@ -49,7 +76,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
         public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-        public void Invoke(T0 a, T1 b) => InvokeAll(d => ((UnityAction<T0, T1>)d)(a, b));
+        public void Invoke(T0 a, T1 b) { InvokePersistent(a, b); InvokeAll(d => ((UnityAction<T0, T1>)d)(a, b)); }
     }
 
     [Serializable]
@@ -57,6 +84,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
         public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
-        public void Invoke(T0 a, T1 b, T2 c) => InvokeAll(d => ((UnityAction<T0, T1, T2>)d)(a, b, c));
+        public void Invoke(T0 a, T1 b, T2 c) { InvokePersistent(a, b, c); InvokeAll(d => ((UnityAction<T0, T1, T2>)d)(a, b, c)); }
     }
 }

@@ -73,7 +73,9 @@ namespace UnityEngine.SceneManagement
 
         static void Unload(Scene s)
         {
-            foreach (var go in s.GetRootGameObjects()) Object.DestroyNow(go);
+            var roots = s.GetRootGameObjects();
+            foreach (var go in roots) if (go.activeInHierarchy) go.Sleep();
+            foreach (var go in roots) Object.DestroyNow(go);
             loaded.Remove(s);
             sceneUnloaded?.Invoke(s);
         }
