@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Host;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -15,14 +19,47 @@ namespace Tests
         protected EngineTest()
         {
             EngineLoop.Reset();
+            Resources.ClearCache();
             Directory.CreateDirectory(DataDir);
             Application.SetPersistentDataPath(DataDir);
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             EngineLoop.Reset();
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }
+
+        protected static void Step(int frames = 1) => EngineLoop.Step(frames);
+        protected static void Wait(float seconds) => EngineLoop.StepSeconds(seconds);
+
+        /// Steps frames until the condition holds or the game time runs out; returns the condition.
+        protected static bool WaitUntil(Func<bool> condition, float maxSeconds = 30f)
+        {
+            float end = Time.unscaledTime + maxSeconds;
+            while (!condition() && Time.unscaledTime < end) EngineLoop.Step();
+            return condition();
+        }
+
+        /// Types text as the host feeds it (characters and `<key>` tokens), one token a frame.
+        protected static void Type(string text)
+        {
+            foreach (var token in GameHost.Tokens(text)) { GameHost.Feed(token); EngineLoop.Step(); }
+        }
+    }
+
+    /// A test that starts the game the way the host does: hooks, prefabs, scenes, main menu.
+    public abstract class GameTest : EngineTest
+    {
+        protected GameTest()
+        {
+            GameHost.Boot(DataDir);
+            Step(2);
+        }
+
+        /// The texts the host would show now.
+        protected static List<string> VisibleTexts() => TMP_Text.Live.Where(TextPrinter.IsVisible).Select(t => t.GetParsedText().Trim()).ToList();
+
+        protected static bool Shows(string text) => VisibleTexts().Any(t => string.Equals(t, text, StringComparison.OrdinalIgnoreCase));
     }
 }

@@ -117,7 +117,9 @@ namespace UnityEngine
         /// Destroys every object and clears all state (tests start from a clean engine).
         public static void Reset()
         {
-            foreach (var go in gameObjects.ToArray()) if (go.transform.parent == null) Object.DestroyNow(go);
+            var roots = gameObjects.Where(g => g.transform.parent == null).ToArray();
+            foreach (var go in roots) if (go.activeInHierarchy) go.Sleep();
+            foreach (var go in roots) Object.DestroyNow(go);
             gameObjects.Clear();
             behaviours.Clear();
             pendingDestroy.Clear();
