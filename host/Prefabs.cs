@@ -203,7 +203,11 @@ namespace Host
             for (int i = 0; i < 3; i++) stars[i] = Go("star", high.transform).Add<SpriteState>();
             go.gameObject.Add<LevelUI2>("headerUI", Words(go, "level", ""), "descUI", Text(go, "description"),
                 "levelHighScoreUI", high.Add<LevelHighscoreUI>("highscoreUI", Text(high.transform, "best"), "starsIcon", stars, "sidequestStarIcon", Go("quest star", high.transform).Add<SpriteState>()),
-                "image", Go("image", go).Add<Image>(), "image2", Go("image2", go).Add<Image>());
+                "image", Go("image", go).Add<Image>(), "image2", Go("image2", go).Add<Image>(), "_isUnlocked", true);
+            // As wired in the editor: a locked level's title takes no input.
+            var level = go.GetComponent<LevelUI2>();
+            level.OnLocked.AddPersistentListener(level.headerUI, nameof(TextWithWordObject.SetReceiveInput), false);
+            level.OnUnlocked.AddPersistentListener(level.headerUI, nameof(TextWithWordObject.SetReceiveInput), true);
             return go.gameObject;
         }
 
