@@ -1,19 +1,193 @@
+using System;
+using System.IO;
+using System.Linq;
+using Core.LevelManagement;
+using Core.Words.Generator;
+using Host;
+using I2.Loc;
+using MB_Scripts.UI;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
     public class MenuTests : GameTest
     {
+        // J2
         [Fact]
-        public void TypingTheMenuWordsSwitchesTheMenuScreens()
+        public void TypingTheMenuWordsAndEscapeSwitchTheMenuScreens()
         {
-            Assert.True(WaitUntil(() => Shows("start")));
-            Assert.False(Shows("play"));
-            Type("start");
-            Assert.True(WaitUntil(() => Shows("play") && !Shows("start")));
+            Assert.True(WaitUntil(() => ActiveView() == "Start" && Shows("start")));
+            Open("start", "MainMenu");
+            foreach (var (word, view) in new[] { ("play", "LevelSelect"), ("endless", "Endless"), ("settings", "Settings"),
+                         ("language", "Language"), ("help", "Help"), ("about", "About") })
+            {
+                Open(word, view);
+                Open("<escape>", "MainMenu");
+            }
+            Open("<escape>", "Start");
+        }
+
+        // J3
+        [Fact]
+        public void AnOpenBooksOpenLevelShowsItsDetailAndTheArrowsSetTheDifficulty()
+        {
+            ToBooks();
+            Type("<rightArrow>");
+            Wait(0.5f);
+            Type("<enter>");
             Wait(1);
-            Type("settings");
-            Assert.True(WaitUntil(() => !Shows("play")));
+            Assert.Equal("LevelSelect", ActiveView());
+            Type("<leftArrow>");
+            Wait(0.5f);
+            Open("<enter>", "LevelSelectDetail");
+            var levels = UnityEngine.Object.FindObjectsOfType<LevelUI2>().OrderBy(l => l.number).ToArray();
+            Assert.Equal(new[] { true, false, false }, levels.Select(l => l.isUnlocked));
+            Type(levels[1].level.title.ToString().ToLower());
+            Wait(1);
+            Assert.Equal("LevelSelectDetail", ActiveView());
+            Open(levels[0].level.title.ToString().ToLower(), "LevelDetail");
+            Assert.Same(levels[0].level, SingletonSO<GlobalRef>.I.CurrentLevel);
+            Type("<upArrow>");
+            Assert.True(WaitUntil(() => Shows("Hard")));
+            Assert.Equal(LevelDifficulty.Hard, SingletonSO<GameBalance>.I.difficulty.Value);
+        }
+
+        [Theory]
+        [InlineData(LevelDifficulty.Normal, true)]
+        [InlineData(LevelDifficulty.VeryHard, false)]
+        public void ALevelWonOnHardOpensTheNextOnThatAndEasierDifficultiesOnly(LevelDifficulty shown, bool open)
+        {
+            var balance = SingletonSO<GameBalance>.I;
+            var first = SingletonSO<GlobalRef>.I.levelProgressions.levelProgressions[0].progressions[0];
+            balance.SetDifficulty((int)LevelDifficulty.Hard);
+            first.SetTempResult(first.MaxGoal, false, 1);
+            balance.SetDifficulty((int)shown);
+            ToBooks();
+            Open("<enter>", "LevelSelectDetail");
+            Assert.Equal(open, UnityEngine.Object.FindObjectsOfType<LevelUI2>().Single(l => l.number == 2).isUnlocked);
+        }
+
+        // J4
+        [Fact]
+        public void SettingsChangedByTypingAreBackAfterARestart()
+        {
+            var tutorial = SingletonSO<SettingManager>.I.enableTutorial.Value;
+            var music = SingletonSO<AudioManager2>.I.bgmVolume.Value;
+            ToSettings();
+            Type("tutorial");
+            Type("music");
+            Wait(0.2f);
+            Type("<leftArrow>");
+            Assert.Equal(!tutorial, SingletonSO<SettingManager>.I.enableTutorial.Value);
+            Assert.Equal(music - 0.1f, SingletonSO<AudioManager2>.I.bgmVolume.Value, 3);
+
+            GameHost.Boot(DataDir);
+            Step(2);
+            Assert.Equal(!tutorial, SingletonSO<SettingManager>.I.enableTutorial.Value);
+            Assert.Equal(music - 0.1f, SingletonSO<AudioManager2>.I.bgmVolume.Value, 3);
+            ToSettings();
+            Assert.True(Shows($"{(music - 0.1f) * 100:0.00} %"));
+        }
+
+        [Fact]
+        public void TheResetWordsWipeTheTutorialsDoneAndTheProgress()
+        {
+            var saving = SingletonSO<SavingManager>.I;
+            var first = SingletonSO<GlobalRef>.I.levelProgressions.levelProgressions[0].progressions[0];
+            first.SetTempResult(first.MaxGoal, true, 1);
+            saving.saveData.TutorialIsDones["FirstShift"] = true;
+            saving.Save();
+            ToSettings();
+            Type("replay tutorials");
+            Assert.Empty(saving.saveData.TutorialIsDones);
+            Assert.True(first.IsCurrentBestWinning());
+            Type("reset");
+            Assert.False(first.IsCurrentBestWinning());
+            Assert.False(File.Exists(Path.Combine(DataDir, "tcsSave.sav")));
+        }
+
+        // J5
+        [Fact]
+        public void ChoosingFrenchMakesTheNextScreensAndTheFoodWordsFrench()
+        {
+            Open("start", "MainMenu");
+            Open("language", "Language");
+            Type("<rightArrow>");
+            Assert.True(WaitUntil(() => Shows("Français")));
+            Open("<escape>", "MainMenu");
+            Assert.True(Shows("Jouer"));
+            Open("jouer", "LevelSelect");
+            Open("<enter>", "LevelSelectDetail");
+            Assert.True(Shows("1. Jour d'ouverture"));
+            var food = Resources.Load<WordBankLocSO>("Words/FoodWords").cachedWords.Select(w => w.primaryText).ToList();
+            Assert.Contains("poivre", food);
+            Assert.DoesNotContain("pepper", food);
+        }
+
+        // J8
+        [Fact]
+        public void WinningTheLastLevelRollsTheCreditsThenReturnsToTheBooks()
+        {
+            FinishTheLastLevel();
+            Assert.True(WaitUntil(() => VisibleTexts().Any(t => t.StartsWith("Thanks for playing"))));
+            Assert.True(WaitUntil(() => ActiveView() == "LevelSelect", 60));
+        }
+
+        [Fact]
+        public void OutsideProductionTheLastLevelEndsOnTheWishlistWithTheBestSales()
+        {
+            SingletonSO<GlobalRef>.I.IsProduction.Value = false;
+            var total = FinishTheLastLevel().progressions.Sum(l => l.CurrentBestSaleReached);
+            Assert.True(WaitUntil(() => Shows("wishlist") && Shows(total.ToString())));
+            Type("wishlist");
+            Assert.Equal("https://store.steampowered.com/", Application.OpenedUrls.LastOrDefault());
+            Type("menu");
+            Assert.True(WaitUntil(() => ActiveView() == "LevelSelect"));
+        }
+
+        public override void Dispose()
+        {
+            LocalizationManager.CurrentLanguage = "English";
+            base.Dispose();
+        }
+
+        /// Wins every level and asks the game what follows the last one.
+        static LevelProgression FinishTheLastLevel()
+        {
+            var global = SingletonSO<GlobalRef>.I;
+            foreach (var level in global.levelProgressions.levelProgressions.SelectMany(p => p.progressions)) level.SetTempResult(level.MaxGoal, true, 1);
+            global.CurrentProgression = global.levelProgressions.levelProgressions[^1];
+            global.CurrentLevel = global.CurrentProgression.progressions[^1];
+            global.GoToScene_Gameplay_Next();
+            return global.CurrentProgression;
+        }
+
+        /// The menu screen shown alone (a closing one stays until its tween ends).
+        static string ActiveView()
+        {
+            var menu = GameObject.Find("Menu");
+            var views = menu == null ? Array.Empty<string>() : menu.transform.Cast<Transform>()
+                .Where(t => t.gameObject.activeSelf && Enum.IsDefined(typeof(UIMenuState), t.name)).Select(t => t.name).ToArray();
+            return views.Length == 1 ? views[0] : null;
+        }
+
+        static void Open(string input, string view)
+        {
+            Type(input);
+            Assert.True(WaitUntil(() => ActiveView() == view), $"{input} -> {view}, shown: {ActiveView()}");
+        }
+
+        static void ToBooks()
+        {
+            Open("start", "MainMenu");
+            Open("play", "LevelSelect");
+        }
+
+        static void ToSettings()
+        {
+            Open("start", "MainMenu");
+            Open("settings", "Settings");
         }
     }
 }
