@@ -113,6 +113,9 @@ namespace I2.Loc
             targets.Sort((a, b) => a.Priority.CompareTo(b.Priority));
         }
 
+        /// A new start reads the language from PlayerPrefs again.
+        internal static void Reset() => currentLanguage = null;
+
         internal static ILocalizeTarget FindTarget(Localize cmp) =>
             targets.FirstOrDefault(d => d.CanLocalize(cmp))?.CreateTarget(cmp) ?? TextPropertyTarget.Create(cmp);
     }

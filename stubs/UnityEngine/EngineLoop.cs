@@ -135,6 +135,7 @@ namespace UnityEngine
             MainThread.Clear();
             Cysharp.Threading.Tasks.PlayerLoopHelper.Reset();
             DG.Tweening.DOTween.Reset();
+            I2.Loc.LocalizationManager.Reset();
         }
 
         /// Async continuations posted on the main thread resume in the frame loop; escaping exceptions are logged, as Unity does.

@@ -49,7 +49,8 @@ namespace UnityEngine
         static void RemoveTree(GameObject go) { EngineLoop.gameObjects.Remove(go); foreach (var t in go.transform.children) RemoveTree(t.gameObject); }
 
         /// Forgets every loaded asset, so the next load reads the files again (tests start from fresh data).
-        public static void ClearCache() { cache.Clear(); ScriptableObject.live.Clear(); }
+        /// The forgotten assets count as destroyed, so holders such as SingletonSO load them again.
+        public static void ClearCache() { foreach (var asset in cache.Values) asset.destroyed = true; cache.Clear(); ScriptableObject.live.Clear(); }
 
         static string Norm(string path) => path.Replace('\\', '/').Trim('/');
 
