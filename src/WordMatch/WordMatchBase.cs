@@ -142,6 +142,10 @@ namespace WordMatch
 
 
         public static readonly WordMatchSimple Space = " ".ToWordMatchSimple();
+
+        // Same text, same word: CharGroupSO's Union and Except compare words by value.
+        public override bool Equals(object obj) => obj is WordMatchSimple other && other.value == value;
+        public override int GetHashCode() => value.GetHashCode();
     }
 
     public class WordMatchNever : WordMatchBase

@@ -63,6 +63,12 @@ namespace WordMatch
                 best.matchedPrimaryText = typedThrough ? primaryText : "";
                 best.unmatchedPrimaryText = typedThrough ? best.unmatchedPrimaryText : primaryText;
             }
+            else if (string.IsNullOrEmpty(text) && best.status == MatchResultStatus.Partial)
+            {
+                // Nothing typed: every choice ties and the display wins, but the reading still
+                // shows this choice's reading.
+                best.unmatchedSecondaryText = secondaryText;
+            }
             return best;
         }
 
