@@ -300,6 +300,7 @@ namespace Host
             camera.Add<CinemachineBrain>();
             camera.Add<CinemachineBrainEvent>();
             var vcam = Go("Virtual Camera").Add<CinemachineVirtualCamera>();
+            Go("DebugShortcut").Add<DebugShortcut>();
             Go("DebugCamera", null, false).Add<DebugCamera>("virtualCamera", Go("Debug Virtual Camera").Add<CinemachineVirtualCamera>(), "minPos", new Vector2(-10, -6), "maxPos", new Vector2(10, 6));
 
             var door = Go("Door").Add<Door>();
