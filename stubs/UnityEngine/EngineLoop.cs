@@ -117,9 +117,13 @@ namespace UnityEngine
         /// Destroys every object and clears all state (tests start from a clean engine).
         public static void Reset()
         {
-            var roots = gameObjects.Where(g => g.transform.parent == null).ToArray();
-            foreach (var go in roots) if (go.activeInHierarchy) go.Sleep();
-            foreach (var go in roots) Object.DestroyNow(go);
+            // Objects made while others are destroyed (a singleton asked for in OnDestroy) go too, so none outlives the reset.
+            for (int pass = 0; pass < 5; pass++)
+            {
+                var roots = gameObjects.Where(g => g.transform.parent == null && !g.destroyed).ToArray();
+                foreach (var go in roots) if (go.activeInHierarchy) go.Sleep();
+                foreach (var go in roots) Object.DestroyNow(go);
+            }
             gameObjects.Clear();
             behaviours.Clear();
             pendingDestroy.Clear();
