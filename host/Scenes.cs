@@ -325,6 +325,7 @@ namespace Host
             sales.Add<ShowIntTMP>("value", Reference<IntReference>(global.totalSales));
             Go("clock", hud.transform).Add<GameTimer>("timeLeftVariable", global.timeElapsed, "timerText", Text(hud.transform, "clock"));
             hud.Add<HUD>("canvasGroup", hud.Add<CanvasGroup>(), "scorebarUI", Scorebar(hud.transform).Set("score", global.totalSales));
+            if (global.CurrentLevel.isEndless) EndlessScorebar(hud.transform);
             var cutscene = Go("CutsceneHUD", ui.transform, false);
             cutscene.Add<CutsceneHUD>("continueButton", Key(cutscene.transform, "continue", K.Enter), "skipWordObject", Words(cutscene.transform, "skip", "`skip`", "Cutscene/Skip"));
             UpgradeScreen(ui.transform);
@@ -425,6 +426,16 @@ namespace Host
             var trash = Key(go.transform, "trash", K.Delete);
             go.Add<Tray>("trashButton", trash);
             go.Add<TrayUI>("slots", slots, "trashButton", trash);
+        }
+
+        /// Endless mode's bar: the time played and the sales, pushed in whenever they change (until the bar is gone).
+        static void EndlessScorebar(Transform parent)
+        {
+            var sales = SingletonSO<GlobalRef>.I.totalSales;
+            var bar = Go("endless", parent).Add<EndlessScorebarUI>("timerText", Text(parent, "endless time"), "scoreText", Text(parent, "endless score", sales.Value.ToString()));
+            System.Action<int> show = null;
+            show = value => { if (bar) bar.SetValueText(value); else sales.Changed.Unregister(show); };
+            sales.Changed.Register(show);
         }
 
         static void UpgradeScreen(Transform parent)
