@@ -43,10 +43,14 @@ namespace Host
                 }
         }
 
-        /// Feeds one piece of typed input: a character, or `<keyName>` for an Input System key.
+        /// Feeds one piece of typed input: a character, `<keyName>` for a press of an Input System key,
+        /// `<keyName down>` and `<keyName up>` to hold a key down and let it go.
         public static void Feed(string token)
         {
-            if (token.Length > 2 && token[0] == '<' && token[^1] == '>' && Enum.TryParse<Key>(token[1..^1], true, out var key)) Keyboard.current.Press(key);
+            var name = token.Length > 2 && token[0] == '<' && token[^1] == '>' ? token[1..^1] : null;
+            if (name != null && name.EndsWith(" down") && Enum.TryParse<Key>(name[..^5], true, out var held)) Keyboard.current.Hold(held);
+            else if (name != null && name.EndsWith(" up") && Enum.TryParse<Key>(name[..^3], true, out var lifted)) Keyboard.current.Release(lifted);
+            else if (name != null && Enum.TryParse<Key>(name, true, out var key)) Keyboard.current.Press(key);
             else foreach (var ch in token) Keyboard.current.Type(ch);
         }
 
@@ -57,13 +61,13 @@ namespace Host
             else Debug.LogWarning("No debug console in this build: " + line);
         }
 
-        /// Splits a line of typed input into characters and `<key>` tokens.
+        /// Splits a line of typed input into characters and `<key>` (`<key down>`, `<key up>`) tokens.
         public static IEnumerable<string> Tokens(string line)
         {
             for (int i = 0; i < line.Length; i++)
             {
                 int end = line[i] == '<' ? line.IndexOf('>', i) : -1;
-                if (end > i + 1 && !line.Substring(i + 1, end - i - 1).Contains(' ')) { yield return line.Substring(i, end - i + 1); i = end; }
+                if (end > i + 1 && !System.Text.RegularExpressions.Regex.Replace(line.Substring(i + 1, end - i - 1), " (down|up)$", "").Contains(' ')) { yield return line.Substring(i, end - i + 1); i = end; }
                 else yield return line[i].ToString();
             }
         }

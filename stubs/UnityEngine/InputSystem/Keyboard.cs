@@ -50,6 +50,7 @@ namespace UnityEngine.InputSystem
         readonly Dictionary<Key, KeyControl> keys = new Dictionary<Key, KeyControl>();
         readonly Queue<(Key key, char? ch, string ime)> queue = new Queue<(Key, char?, string)>();
         readonly List<Key> toRelease = new List<Key>();
+        readonly List<Key> toHold = new List<Key>(), toLift = new List<Key>();
 
         public event Action<char> onTextInput;
         public event Action<IMECompositionString> onIMECompositionChange;
@@ -96,6 +97,9 @@ namespace UnityEngine.InputSystem
         public void Type(string text) { foreach (var ch in text) Type(ch); }
         /// Queues a press of one key for one frame, with the text it types if any.
         public void Press(Key key) => queue.Enqueue((key, key == Key.Backspace ? '\b' : key == Key.Tab ? '\t' : key == Key.Space ? ' ' : (char?)null, null));
+        /// Queues a key going down and staying down (isPressed) until Release.
+        public void Hold(Key key) => toHold.Add(key);
+        public void Release(Key key) => toLift.Add(key);
         public void Compose(string ime) => queue.Enqueue((Key.None, null, ime));
         public bool HasQueuedInput => queue.Count > 0;
 
@@ -116,13 +120,20 @@ namespace UnityEngine.InputSystem
             foreach (var k in keys.Values) { k.pressedThisFrame = k.releasedThisFrame = false; }
             foreach (var k in toRelease) { keys[k].pressed = false; keys[k].releasedThisFrame = true; }
             toRelease.Clear();
+            foreach (var k in toLift) { keys[k].pressed = false; keys[k].releasedThisFrame = true; }
+            foreach (var k in toHold) { keys[k].pressed = keys[k].pressedThisFrame = true; }
+            toLift.Clear();
+            toHold.Clear();
             anyKey.pressedThisFrame = false;
             anyKey.releasedThisFrame = anyKey.pressed;
             anyKey.pressed = false;
             var events = queue.ToArray();
             queue.Clear();
+            bool later = false;
             foreach (var (key, ch, ime) in events)
             {
+                // A key let go (or pressed) this frame goes down again only in the next one, as a real key comes up first; what follows waits with it.
+                if (later |= key != Key.None && (keys[key].releasedThisFrame || toRelease.Contains(key))) { queue.Enqueue((key, ch, ime)); continue; }
                 if (ime != null) { onIMECompositionChange?.Invoke(new IMECompositionString(ime)); continue; }
                 if (key != Key.None && !toRelease.Contains(key))
                 {
