@@ -48,8 +48,9 @@ namespace UnityEngine
         }
         static void RemoveTree(GameObject go) { EngineLoop.gameObjects.Remove(go); foreach (var t in go.transform.children) RemoveTree(t.gameObject); }
 
-        /// Forgets every loaded asset, so the next load reads the files again (tests start from fresh data).
-        public static void ClearCache() { cache.Clear(); ScriptableObject.live.Clear(); }
+        /// Forgets every loaded asset, so the next load reads the files again (tests start from fresh data); the forgotten
+        /// assets count as destroyed (== null), so whoever kept one (a singleton) loads it again.
+        public static void ClearCache() { foreach (var o in cache.Values) o.destroyed = true; cache.Clear(); ScriptableObject.live.Clear(); }
 
         static string Norm(string path) => path.Replace('\\', '/').Trim('/');
 
@@ -61,8 +62,11 @@ namespace UnityEngine
             if (registered.TryGetValue(path, out var reg) || cache.TryGetValue(path, out reg)) return Fit(reg, type);
             if (IsPlaceholder(type))
             {
+                // One placeholder a path and type, as Unity gives the same asset on every load.
+                if (cache.TryGetValue(path + "|" + type.Name, out var made)) return made;
                 var p = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type, true);
                 p.name = Path.GetFileName(path);
+                cache[path + "|" + type.Name] = p;
                 return p;
             }
             var file = FindFile(path, type);
