@@ -41,6 +41,8 @@ namespace Host
             var go = Go(name, parent);
             return go.Add<SpriteState>("image", go.Add<Image>(), "sprites", sprites.Select(S).ToArray());
         }
+        /// Shown only once the minigame picks it.
+        static SpriteState Hidden(SpriteState state) { state.gameObject.SetActive(false); return state; }
         static Image Img(Transform parent, string name) => Go(name, parent).Add<Image>();
         static RectTransform Rect(Transform parent, string name) => Go(name, parent).GetComponent<RectTransform>();
 
@@ -53,8 +55,8 @@ namespace Host
             var spoon = Img(stir.transform, "spoon");
             go.Add<MiniGameAtole>("steps", new[] { choose, stir }, "prompts", new[] { L("MiniGame/ChooseFlavor"), L("MiniGame/Stir") }, "flavorChoices", flavors,
                 "atoleSprites", new[] { S("AtoleChocolate"), S("AtoleVanilla") }, "atoleImage", Img(go.transform, "atole"),
-                "atoles", new[] { State(stir.transform, "chocolate atole", "Chocolate", "ChocolateStirLeft", "ChocolateStirRight"), State(stir.transform, "vanilla atole", "Vanilla", "VanillaStirLeft", "VanillaStirRight") },
-                "cupImage", State(stir.transform, "cup", "ChocolateCup", "VanillaCup"), "bashFill", Rect(stir.transform, "stirred"),
+                "atoles", new[] { Hidden(State(stir.transform, "chocolate atole", "Chocolate", "ChocolateStirLeft", "ChocolateStirRight")), Hidden(State(stir.transform, "vanilla atole", "Vanilla", "VanillaStirLeft", "VanillaStirRight")) },
+                "cupImage", Hidden(State(stir.transform, "cup", "ChocolateCup", "VanillaCup")), "bashFill", Rect(stir.transform, "stirred"),
                 "bashButtons", new[] { Key(stir.transform, "stir left", K.LeftArrow), Key(stir.transform, "stir right", K.RightArrow) }, "spoonImage", spoon,
                 "spoonTargetA", Go("left", stir.transform).transform, "spoonTargetB", Go("right", stir.transform).transform, "jumpPower", 20f, "promptText", Prompt(go.transform));
             return go;
@@ -92,7 +94,7 @@ namespace Host
             var toppings = new[] { "Egg", "Carrot", "Spinach", "Sprout", "Beef" };
             var words = toppings.Select((t, i) => Words(go.transform, t, $"`{t.ToLower()}`", $"MiniGame/Topping{i + 1}")).ToArray();
             var done = Words(go.transform, "done", "`done`", "MiniGame/Done");
-            var game = go.Add<MiniGameBibimbap>("targetToppings", Enumerable.Range(1, 5).Select(i => State(go.transform, "wanted " + i, toppings)).ToArray(),
+            var game = go.Add<MiniGameBibimbap>("targetToppings", Enumerable.Range(1, 4).Select(i => State(go.transform, "wanted " + i, toppings)).ToArray(),
                 "orderToppings", Enumerable.Range(1, 5).Select(i => State(go.transform, "bowl " + i, new[] { "Empty", "Next" }.Concat(toppings).ToArray())).ToArray());
             for (int i = 0; i < words.Length; i++) words[i].OnTriggered.AddPersistentListener(game, nameof(MiniGameBibimbap.AddTopping), i);
             done.OnTriggered.AddPersistentListener(game, nameof(MiniGameBibimbap.FinishTopping));
@@ -105,7 +107,7 @@ namespace Host
             var go = MiniGameRoot("MiniGameCSD");
             var buttons = Go("buttons", go.transform);
             var template = Go("button", buttons.transform);
-            template.Add<CSDButton>("image", template.Add<Image>(), "button", Words(template.transform, "ingredient", "`bread`"));
+            template.Add<CSDButton>("image", template.Add<Image>(), "button", Words(template.transform, "ingredient", "`bread`", "Ingredient/Bread"));
             var stack = Go("sandwich", go.transform);
             Img(Go("layer", stack.transform).transform, "layer image");
             MiniGameCSD.Ingredients Set(params string[] names) => new MiniGameCSD.Ingredients { list = names.Select((n, i) => new MiniGameCSD.CSDIng
@@ -215,12 +217,13 @@ namespace Host
                 "speed", 500f, "extraRange", 40f, "yLimit", 180f, "choppingDuration", 0.2f, "OnChoppingComplete", new UnityEngine.Events.UnityEvent<bool>());
         }
 
-        /// Pick the mold of the shown moon cake (each word calls SelectMold, wired as in the inspector).
+        /// Pick the place of the mold that makes the shown moon cake; the molds are shuffled over the places
+        /// (each place's word calls SelectMold, wired as in the inspector).
         static GameObject MoonCake()
         {
             var go = MiniGameRoot("MiniGameMoonCake");
             var molds = new[] { "Flower", "Rabbit", "Moon" };
-            var words = molds.Select((m, i) => Words(go.transform, "mold " + (i + 1), $"`{m.ToLower()}`", $"MiniGame/Mold{i + 1}")).ToArray();
+            var words = new[] { "left", "middle", "right" }.Select((m, i) => Words(go.transform, "mold " + (i + 1), $"`{m}`", $"MiniGame/Mold{i + 1}")).ToArray();
             var game = go.Add<MiniGameMoonCake>("molds", molds.Select(m => new MiniGameMoonCake.TargetMold { target = S("MoonCake" + m), mold = S("Mold" + m) }).ToArray(),
                 "mainImage", Img(go.transform, "moon cake"), "moldsImage", molds.Select((m, i) => Img(go.transform, "mold image " + (i + 1))).ToArray());
             for (int i = 0; i < words.Length; i++) words[i].OnTriggered.AddPersistentListener(game, nameof(MiniGameMoonCake.SelectMold), i);
@@ -232,11 +235,11 @@ namespace Host
         {
             var go = MiniGameRoot("MiniGameTakoyaki");
             var balls = Go("balls", go.transform);
-            var ball = Go("ball", balls.transform);
+            var ball = Go("ball", go.transform);
             State(ball.transform, "takoyaki", "Batter", "HalfCooked", "Cooked", "Done");
             Key(ball.transform, "turn", K.None);
             go.Add<MiniGameTakoyaki>("takoyakiTemplate", ball, "takoyakiParent", balls.transform, "stepSprites", new[] { S("Batter"), S("HalfCooked"), S("Cooked"), S("Done") }.ToList(),
-                "keys", new[] { K.None, K.F1, K.F2, K.F3, K.F4 }, "takoyakiCount", 4, "columnCount", 4);
+                "keys", new[] { K.F1, K.F2, K.F3, K.F4 }, "takoyakiCount", 4, "columnCount", 4);
             return go;
         }
 
@@ -257,7 +260,7 @@ namespace Host
             Transform Bowl(string name)
             {
                 var bowl = Go(name + " bowl", panel.transform);
-                for (int i = 0; i < 5; i++) Img(bowl.transform, "outline " + (i + 1));
+                for (int i = 0; i < 5; i++) Img(bowl.transform, "outline " + (i + 1)).sprite = S("TangYuanOutline");
                 return bowl.transform;
             }
             GameObject Ball(string name) { var b = Go(name + " ball", go.transform, false); b.Add<Image>(); return b; }
