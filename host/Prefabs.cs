@@ -62,6 +62,9 @@ namespace Host
             var global = SingletonSO<GlobalRef>.I;
             Resources.Load<Rat>("Prefabs/Rat").ratKilled = global.ratKilled;
             Resources.Load<Rat>("Prefabs/RatTwitch").ratKilled = global.ratKilled;
+            foreach (var prefab in new[] { "Prefabs/ItemPicker", "Prefabs/CustomerUI" })
+                foreach (var noMiniGame in Resources.Load<GameObject>(prefab).GetComponentsInChildren<AtomsBoolController>(true))
+                    noMiniGame.Set("_links", new[] { new AtomsBoolController.AtomsBoolControllerLink { reference = global.isMiniGameActive, invert = true } });
             Resources.Load<TwitchIntegrationManager>("Prefabs/TwitchIntegrationManager").Set("commands", Resources.LoadAll<GameCommand>("Commands"));
             Resources.Load<GlobalLeaderboard>("Prefabs/GlobalLeaderboard").newLeaderboardApi = Resources.Load<GraphQlClient.Core.GraphApi>("Leaderboard/LeaderboardApi");
         }
@@ -87,6 +90,10 @@ namespace Host
                 "sfxWordTyping", Sfx(SoundEvent.SFX.UI.WordTyping), "sfxWordError", Sfx(SoundEvent.SFX.UI.WordError), "sfxWordComplete", Sfx(SoundEvent.SFX.UI.WordComplete));
             return go;
         }
+
+        /// A link that is off while a minigame plays: the kitchen's words wait, and only the minigame's words take input.
+        /// (Its variable is set in Link.)
+        static BoolController.BoolControllerLink NoMiniGame(GameObject go) => new BoolController.BoolControllerLink { reference = go.Add<AtomsBoolController>() };
 
         static GameObject Actor()
         {
@@ -125,6 +132,7 @@ namespace Host
             }
             var word = WordObject("customer", go.transform);
             word.GetComponent<WordObjectHighlighter>().textObject.name = "customer";
+            word.Add<BoolController>("_links", new[] { NoMiniGame(word) });
             go.Add<CustomerUI>("dishRequester", requester, "patienceIndicator", patience.Add<PatienceIndicatorUI>("spriteStates", hearts), "wordObject", word);
             return go;
         }
@@ -181,7 +189,8 @@ namespace Host
             go.Add<Animator>();
             var word = WordObject("word", go.transform);
             word.GetComponent<WordObjectHighlighter>().textObject.name = "rat";
-            word.Add<WordObjectSetter>("wordMatchBase", new WordMatchSimple { value = "rat" });
+            // A chat command's rat (RatTwitch) takes the viewer's word instead.
+            if (name == "Rat") word.Add<WordObjectSetter>("wordMatchBase", new WordMatchSimple { value = "rat" });
             var shot = Go("shot", go.transform, false);
             go.Add<Rat>("wordObject", word, "foodSR", Go("food", go.transform).Add<SpriteRenderer>(), "moneySprite", Resources.Load<Sprite>("Sprites/Money"),
                 "ratShotAnimator", shot.Add<Animator>(), "sfxMouseAppear", Sfx(SoundEvent.SFX.Gameplay.MouseSpawn),
@@ -227,7 +236,7 @@ namespace Host
             var stack = Go("stack", go.transform);
             var bar = Go("bar", stack.transform);
             Go("line", bar.transform).Add<geniikw.DataRenderer2D.UILine>();
-            go.Add<ItemPicker>("chefPosition", spot.transform, "wordStack", go.Add<WordStack>("wordObject", WordObject("word", go.transform), "receiveInputController", go.Add<BoolController>()),
+            go.Add<ItemPicker>("chefPosition", spot.transform, "wordStack", go.Add<WordStack>("wordObject", WordObject("word", go.transform), "receiveInputController", go.Add<BoolController>("_links", new[] { NoMiniGame(go) })),
                 "sfxFoodPicked", Sfx(SoundEvent.SFX.Gameplay.FoodPicked), "sfxFoodWarning", Sfx(SoundEvent.SFX.Gameplay.FoodWarning),
                 "sfxFoodDone", Sfx(SoundEvent.SFX.Gameplay.FoodDone), "sfxFoodBurnt", Sfx(SoundEvent.SFX.Gameplay.FoodBurnt));
             go.Add<TrayItemUI2>("image", Go("item", go.transform).Add<SpriteRenderer>(),

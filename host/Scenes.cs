@@ -414,6 +414,8 @@ namespace Host
         static void Tray(Transform parent)
         {
             var go = Go("Tray", parent);
+            // The digit keys trash dishes only while no minigame plays (a minigame's own keys may be digits).
+            var noMiniGame = go.Add<AtomsBoolController>("_links", new[] { new AtomsBoolController.AtomsBoolControllerLink { reference = SingletonSO<GlobalRef>.I.isMiniGameActive, invert = true } });
             var slots = new TraySlotUI[8];
             for (int i = 0; i < slots.Length; i++)
             {
@@ -421,6 +423,7 @@ namespace Host
                 Image Part(string name) => Go(name, slot.transform).Add<Image>();
                 slots[i] = slot.Add<TraySlotUI>("index", i, "leftTray", Part("left"), "midTray", Part("mid"), "rightTray", Part("right"), "slot", slot.Add<Image>(),
                     "delButton", Key(slot.transform, "trash " + (i + 1), K.Digit1 + i));
+                slots[i].delButton.receiveInputController.AddLink(noMiniGame);
             }
             var trash = Key(go.transform, "trash", K.Delete);
             go.Add<Tray>("trashButton", trash);
