@@ -48,9 +48,9 @@ namespace UnityEngine
         }
         static void RemoveTree(GameObject go) { EngineLoop.gameObjects.Remove(go); foreach (var t in go.transform.children) RemoveTree(t.gameObject); }
 
-        /// Forgets every loaded asset, so the next load reads the files again (tests start from fresh data); the forgotten
-        /// assets count as destroyed (== null), so whoever kept one (a singleton) loads it again.
-        public static void ClearCache() { foreach (var o in cache.Values) o.destroyed = true; cache.Clear(); ScriptableObject.live.Clear(); }
+        /// Forgets every loaded asset, so the next load reads the files again (tests start from fresh data).
+        /// The forgotten assets count as destroyed, so holders such as SingletonSO load them again.
+        public static void ClearCache() { foreach (var asset in cache.Values) asset.destroyed = true; cache.Clear(); ScriptableObject.live.Clear(); }
 
         static string Norm(string path) => path.Replace('\\', '/').Trim('/');
 
