@@ -30,7 +30,7 @@ namespace Host
             Register("HeartPopupUI", Popup("HeartPopupUI", "hearts"));
             Register("MouseClickPopupUI", Popup("MouseClickPopupUI", null));
             Register("EatingVFX", EatingVFX());
-            Register("AngryVFX", Template("AngryVFX"));
+            Register("AngryVFX", AngryVFX());
             Register("CapsLockHat", Template("CapsLockHat"));
             Register("RecipeVisualizer", RecipeVisualizer());
             Register("Emoticon", Emoticon());
@@ -127,8 +127,8 @@ namespace Host
             var hearts = new SpriteState[3];
             for (int i = 0; i < hearts.Length; i++)
             {
-                var heart = Go("heart", patience.transform);
-                hearts[i] = heart.Add<SpriteState>("image", heart.Add<Image>());
+                var heart = Go("heart " + (i + 1), patience.transform);
+                hearts[i] = heart.Add<SpriteState>("image", heart.Add<Image>(), "sprites", new[] { "HeartEmpty", "HeartHalf", "HeartFull" }.Select(n => Resources.Load<Sprite>("Sprites/" + n)).ToList());
             }
             var word = WordObject("customer", go.transform);
             word.GetComponent<WordObjectHighlighter>().textObject.name = "customer";
@@ -157,6 +157,14 @@ namespace Host
         {
             var go = Template("RecipeVisualizer");
             go.Add<RecipeVisualizer>("leftImage", Go("combine left", go.transform).Add<Image>(), "rightImage", Go("combine right", go.transform).Add<Image>());
+            return go;
+        }
+
+        /// Over a customer who leaves angry.
+        static GameObject AngryVFX()
+        {
+            var go = Template("AngryVFX");
+            go.Add<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprites/Angry");
             return go;
         }
 
