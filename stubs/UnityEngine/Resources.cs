@@ -62,8 +62,11 @@ namespace UnityEngine
             if (registered.TryGetValue(path, out var reg) || cache.TryGetValue(path, out reg)) return Fit(reg, type);
             if (IsPlaceholder(type))
             {
+                // One placeholder a path and type, as Unity gives the same asset on every load.
+                if (cache.TryGetValue(path + "|" + type.Name, out var made)) return made;
                 var p = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type, true);
                 p.name = Path.GetFileName(path);
+                cache[path + "|" + type.Name] = p;
                 return p;
             }
             var file = FindFile(path, type);
