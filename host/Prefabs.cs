@@ -40,7 +40,8 @@ namespace Host
             Register("RatTwitch", Rat("RatTwitch"));
             Register("SimpleTrayItemUI", SimpleTrayItemUI());
             Register("LevelUI2", LevelUI2(Template("LevelUI2").transform));
-            Register("BaseLevelSelectionGroup", LevelPage());
+            Register("BaseLevelSelectionGroup", LevelPage("BaseLevelSelectionGroup", 3));
+            Register("BaseLevelSelectionGroupSingle", LevelPage("BaseLevelSelectionGroupSingle", 1));
             Register("SettingOptionUI", SettingOption());
             Register("ItemPicker", Station());
             Register("UpgradeItemUI", UpgradeItem());
@@ -228,11 +229,11 @@ namespace Host
             return go.gameObject;
         }
 
-        /// One book page: three level slots.
-        static GameObject LevelPage()
+        /// One book page with its level slots.
+        static GameObject LevelPage(string name, int slots)
         {
-            var go = Template("BaseLevelSelectionGroup");
-            var levels = new LevelUI2[3];
+            var go = Template(name);
+            var levels = new LevelUI2[slots];
             for (int i = 0; i < levels.Length; i++) levels[i] = LevelUI2(Go("slot " + (i + 1), go.transform).transform).GetComponent<LevelUI2>();
             go.Add<BaseLevelSelectionGroup>("levelUIs", levels);
             return go;
