@@ -41,8 +41,14 @@ namespace Tests
             Type("<leftArrow>");
             Wait(0.5f);
             Open("<enter>", "LevelSelectDetail");
-            var levels = UnityEngine.Object.FindObjectsOfType<LevelUI2>().OrderBy(l => l.number).ToArray();
-            Assert.Equal(new[] { true, false, false }, levels.Select(l => l.isUnlocked));
+            LevelUI2[] Shown() => UnityEngine.Object.FindObjectsOfType<LevelUI2>().OrderBy(l => l.number).ToArray();
+            Assert.Equal(new[] { true, false }, Shown().Select(l => l.isUnlocked));
+            Type("<rightArrow>");
+            Assert.True(WaitUntil(() => Shown().Select(l => l.number).SequenceEqual(new[] { 3 })));
+            Assert.False(Shown()[0].isUnlocked);
+            Type("<leftArrow>");
+            Assert.True(WaitUntil(() => Shown().Length == 2));
+            var levels = Shown();
             Type(levels[1].level.title.ToString().ToLower());
             Wait(1);
             Assert.Equal("LevelSelectDetail", ActiveView());
