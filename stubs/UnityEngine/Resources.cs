@@ -48,8 +48,9 @@ namespace UnityEngine
         }
         static void RemoveTree(GameObject go) { EngineLoop.gameObjects.Remove(go); foreach (var t in go.transform.children) RemoveTree(t.gameObject); }
 
-        /// Forgets every loaded asset, so the next load reads the files again (tests start from fresh data).
-        public static void ClearCache() { cache.Clear(); ScriptableObject.live.Clear(); }
+        /// Forgets every loaded asset, so the next load reads the files again (tests start from fresh data); a forgotten
+        /// asset compares null, as an unloaded one does, so singletons that hold one load it again.
+        public static void ClearCache() { foreach (var so in ScriptableObject.live) so.destroyed = true; cache.Clear(); ScriptableObject.live.Clear(); }
 
         static string Norm(string path) => path.Replace('\\', '/').Trim('/');
 
