@@ -440,10 +440,13 @@ namespace Host
             {
                 var item = Object.Instantiate(Resources.Load<UpgradeItemUI>("Prefabs/UpgradeItemUI"), go.transform).Set("upgradeEffect", upgrade, "soRef", upgrade);
                 item.name = upgrade.name;
+                item.tag = upgrade.name; // the upgrade tutorial finds the tray upgrade by its tag
                 item.Get<TMPro.TextMeshProUGUI>("priceText").name = upgrade.name + " price";
             }
             var ui = go.Add<UpgradeUI>("starCountText", Text(go.transform, "stars"), "popup", popup);
-            Words(go.transform, "done", "`continue`", "Result/Continue").OnTriggered.AddListener(_ => ui.FinishUpgrade());
+            var done = Words(go.transform, "done", "`continue`", "Result/Continue");
+            done.tag = "DoneUpgrade";
+            done.OnTriggered.AddListener(_ => ui.FinishUpgrade());
         }
 
         static void SideQuest(Transform parent)
@@ -453,7 +456,7 @@ namespace Host
             progress.Add<CircularProgressBarUI>("segmentTemplate", Go("segment", progress.transform).Add<RadialWipeUI>());
             var icon = Go("quest status", go.transform);
             go.Add<SideQuestUI>("iconImage", Go("quest icon", go.transform).Add<Image>(), "progressBar", progress, "descLabel", Text(go.transform, "side quest"),
-                "statusImage", Go("quest status background", go.transform).Add<Image>(), "statusIcon", icon.Add<SpriteState>("image", icon.Add<Image>()));
+                "statusImage", Go("quest status background", go.transform).Add<Image>(), "statusIcon", icon.Add<SpriteState>("image", icon.Add<Image>(), "sprites", new[] { Resources.Load<Sprite>("Sprites/QuestFailed"), Resources.Load<Sprite>("Sprites/QuestDone") }));
         }
 
         /// The pause menu: opened with escape while pausing is allowed; it pauses the restaurant while open.
@@ -467,7 +470,7 @@ namespace Host
 
             var go = Go("PauseMenuUI", ui.transform, false);
             var menu = go.Add<PauseMenuUI>();
-            var open = ui.Add<AtomsBoolController>("_links", new[] { new AtomsBoolController.AtomsBoolControllerLink { reference = global.isPauseMenuActive } });
+            var open = Go("pause menu open", ui.transform).Add<AtomsBoolController>("_links", new[] { new AtomsBoolController.AtomsBoolControllerLink { reference = global.isPauseMenuActive } });
             open.onValueChanged.AddListener(go.SetActive);
             Text(go.transform, "paused", "Paused", "Pause/Title");
             var close = Key(go.transform, "resume key", K.Escape);
@@ -514,9 +517,10 @@ namespace Host
         {
             var go = Go("ResultUI", parent);
             var panel = Go("result", go.transform);
+            var questStar = Go("quest star", panel.transform);
             go.Add<ResultUI>("canvasGroup", panel.Add<CanvasGroup>(), "headerText", Text(panel.transform, "result"), "statsText", Text(panel.transform, "stats"),
                 "notepadTransform", Go("notepad", panel.transform).GetComponent<RectTransform>(), "leaderboardGameObject", Leaderboard(panel.transform),
-                "challengesGameObject", Go("challenges", panel.transform), "challengesStarsIcon", new[] { Go("quest star", panel.transform).Add<SpriteState>() },
+                "challengesGameObject", Go("challenges", panel.transform), "challengesStarsIcon", new[] { questStar.Add<SpriteState>("image", questStar.Add<Image>(), "sprites", new[] { Resources.Load<Sprite>("Sprites/NoQuestStar"), Resources.Load<Sprite>("Sprites/QuestStar") }) },
                 "scorebar", Scorebar(panel.transform), "continueButton", Words(panel.transform, "continue", "`continue`", "Result/Continue"),
                 "retryButton", Words(panel.transform, "retry", "`retry`", "Result/Retry"), "mainMenuButton", Words(panel.transform, "menu", "`menu`", "Result/MainMenu"),
                 "logo", Go("logo", panel.transform).Add<SpriteState>(), "successTitle", Term("Result/Success"), "failureTitle", Term("Result/Failure"),
