@@ -1,0 +1,195 @@
+using System.IO;
+using System.Linq;
+using Core.Dish;
+using Core.LevelManagement;
+using Host;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// Upgrades, side quests, guided tutorials and the save, played from the main menu.
+    public class ProgressTests : GameTest
+    {
+        static GlobalRef G => SingletonSO<GlobalRef>.I;
+        static SavingManager Saving => SingletonSO<SavingManager>.I;
+        // The assets as the game reaches them, through GlobalRef.
+        static Level Level(int index) => G.levelProgressions.levelProgressions[0].GetLevel(index);
+        static AbstractUpgradeEffect Upgrade(string name) => Level(0).levelType.upgradeData.upgrades.First(u => u.name == name);
+
+        /// Wins the first level on paper (its stars buy upgrades), then opens "Lunch Rush" from the first book, in English.
+        static void OpenLunchRush(bool tutorials)
+        {
+            G.currentLanguage = G.englishLanguage;
+            SingletonSO<SettingManager>.I.enableTutorial.Value = tutorials;
+            var first = Level(0);
+            first.SetTempResult(first.MaxGoal, true, 1);
+            Saving.Save();
+            foreach (var input in new[] { "start", "play", "<enter>", "lunch rush", "<enter>" }) { Type(input); Wait(1); }
+            Assert.True(WaitUntil(() => SingletonMB<UpgradeUI>.EI?.gameObject.activeInHierarchy == true, 10));
+        }
+
+        [Fact]
+        public void AnUpgradeBoughtWithStarsBeforeTheShiftSpeedsTheGrillAndIsSaved()
+        {
+            OpenLunchRush(false);
+            var grill = ((ItemNodeModifierEffect)Upgrade("GrillUpgrade")).itemNode;
+            float process = grill.processTime, burn = grill.burnTime;
+            var stars = SingletonMB<UpgradeUI>.I.starCountText;
+            Assert.True(WaitUntil(() => Shows("grill")));
+            Assert.Equal("4", stars.text);
+            Type("grill");
+            Assert.True(WaitUntil(() => Shows("buy")));
+            Type("buy");
+            Assert.True(WaitUntil(() => stars.text == "1"));
+            Assert.Equal(process * 0.7f, grill.processTime, 3);
+            Assert.Equal(burn * 1.5f, grill.burnTime, 3);
+            Saving.Load();
+            Assert.Equal(1, Saving.saveData.UpgradeDatas["GrillUpgrade"].CurrentStage);
+            Assert.Equal(1, Saving.saveData.AvailableStars);
+        }
+
+        [Fact]
+        public void TheSideQuestRunsDuringTheShiftAndItsCompletionGivesTheQuestStar()
+        {
+            OpenLunchRush(false);
+            Type("continue");
+            Assert.True(WaitUntil(() => Shows("skip"), 10));
+            Type("skip");
+            Assert.True(WaitUntil(() => Shows("Fill the tray three times") && G.timeElapsed.Value > 0, 10));
+            var quest = G.CurrentLevel.sideQuest;
+            var pickers = Object.FindObjectsOfType<ItemPicker>();
+            string Word(string station) => pickers.First(p => p.name == station).wordObject.Word.primaryText;
+            for (int i = 0; i < 3 && quest.status == SideQuest.Status.ACTIVE; i++)
+            {
+                Type(Word("Potato"));
+                Wait(4);
+                Type(Word("Fryer"));
+                WaitUntil(() => SingletonMB<Tray>.I.slots.Count > i, 10);
+            }
+            Assert.Equal(SideQuest.Status.SUCCESS, quest.status);
+            Assert.Equal("QuestDone", SingletonMB<SideQuestUI>.I.statusIcon.image.sprite.name);
+            DebugConsoleCommands.win();
+            Assert.True(WaitUntil(() => Shows("skip"), 20));
+            Type("skip");
+            Assert.True(WaitUntil(() => Shows("retry"), 20));
+            Assert.Contains(Object.FindObjectsOfType<Image>(), i => i.name == "quest star" && i.sprite?.name == "QuestStar");
+            Saving.Load();
+            Assert.True(Level(1).BestSideQuestCompleted);
+        }
+
+        [Fact]
+        public void TheUpgradeTutorialGuidesThePurchaseWaitsForThePlayerAndIsRecordedAsDone()
+        {
+            OpenLunchRush(true);
+            Assert.True(WaitUntil(() => Shows("Stars from your shifts buy upgrades.")));
+            Assert.True(G.isTutorial.Value && G.isPaused.Value);
+            Wait(2);
+            Assert.True(Shows("Stars from your shifts buy upgrades."));
+            Type("<enter>");
+            Assert.True(WaitUntil(() => Shows("Type the word of an upgrade.")));
+            Wait(1);
+            Assert.False(Shows("Type the word to buy it."));
+            Type("tray");
+            Assert.True(WaitUntil(() => Shows("Type the word to buy it.")));
+            Wait(1);
+            Type("buy");
+            Assert.True(WaitUntil(() => Shows("Type continue to start the shift.")));
+            Assert.Equal(5, SingletonMB<Tray>.I.traySize);
+            Type("<enter>");
+            Assert.True(WaitUntil(() => !G.isTutorial.Value, 5));
+            Saving.Load();
+            Assert.True(Saving.saveData.TutorialIsDones.ContainsKey("UpgradeScene"));
+        }
+
+        [Fact]
+        public void ProgressIsReadBackOnTheNextStartAndTheBackupStandsInForADamagedSave()
+        {
+            var first = Level(0);
+            first.SetTempResult(first.MaxGoal, true, 1);
+            Saving.Save();
+            Saving.saveData.TutorialIsDones["Basics"] = true;
+            Saving.Save();
+            GameHost.Boot(DataDir);
+            Step(2);
+            Assert.Equal(4, Saving.saveData.TotalStars);
+            Assert.True(Saving.saveData.TutorialIsDones.ContainsKey("Basics"));
+
+            var main = Path.Combine(DataDir, "tcsSave.sav");
+            File.WriteAllText(main, "damaged");
+            GameHost.Boot(DataDir);
+            Step(2);
+            Assert.Equal(4, Saving.saveData.TotalStars);
+            Assert.False(Saving.saveData.TutorialIsDones.ContainsKey("Basics"));
+
+            File.WriteAllText(Path.Combine(DataDir, "tcsSaveBackup.sav"), "damaged");
+            GameHost.Boot(DataDir);
+            Step(2);
+            Assert.Equal(0, Saving.saveData.TotalStars);
+        }
+
+        [Fact]
+        public void AnExpoBuildWipesTheSaveWhenTheMainMenuStarts()
+        {
+            var first = Level(0);
+            first.SetTempResult(first.MaxGoal, true, 1);
+            Saving.Save();
+            var name = Saving.UserName;
+            G.IsExpo.Value = true;
+            try
+            {
+                G.GoToScene_MainMenu();
+                Step(2);
+            }
+            finally { G.IsExpo.Value = false; }
+            Assert.False(Saving.SaveProfileExists());
+            Assert.Equal(0, Saving.saveData.TotalStars);
+            Assert.NotEqual(name, Saving.UserName);
+        }
+
+        [Theory]
+        [InlineData(0, 4)]
+        [InlineData(1, 5)]
+        [InlineData(2, 6)]
+        public void TrayUpgradeStagesWidenTheTrayOnceHoweverOftenTheyAreApplied(int stage, int traySize)
+        {
+            var tray = Upgrade("TrayUpgrade");
+            for (int i = 0; i < stage; i++) tray.UpgradeEffect();
+            for (int i = 0; i < 2; i++) { tray.ResetEffect(); tray.ApplyEffect(); }
+            Assert.Equal(traySize, SingletonSO<GameBalance>.I.GetTraySize());
+            Assert.Equal(stage == 2, tray.IsMaxUpgrade());
+            Assert.Equal(new[] { 0, 2, 6 }[stage], Saving.saveData.SpentStars);
+        }
+
+        [Fact]
+        public void AnUpgradeListenerTurnsTrueOnceItsUpgradeReachesTheThreshold()
+        {
+            var seats = Upgrade("SeatUpgrade");
+            var listener = new GameObject("extra table").AddComponent<UpgradeListener>();
+            listener.upgrade = seats;
+            listener.stageTrueThreshold = 2;
+            seats.UpgradeEffect();
+            Assert.False(listener.value);
+            seats.UpgradeEffect();
+            Assert.True(listener.value);
+        }
+
+        [Theory]
+        [InlineData("SetFailure", SideQuest.Status.FAILURE)]
+        [InlineData("SetSuccess", SideQuest.Status.SUCCESS)]
+        public void AQuestStatusIsFinalOnceSetAndOnlySuccessCountsForTheStar(string end, SideQuest.Status status)
+        {
+            var level = Level(1);
+            var quest = level.sideQuest;
+            new GameObject("quests").AddComponent<SideQuestManager>();
+            quest.AddCount(2);
+            typeof(SideQuest.Runtime).GetMethod(end).Invoke(quest.runtime, null);
+            quest.AddCount(5);
+            Assert.Equal(status, quest.status);
+            Assert.Equal(2, quest.count);
+            level.UpdateTempResult();
+            Assert.Equal(status == SideQuest.Status.SUCCESS, level.TempSideQuestCompleted);
+        }
+    }
+}
