@@ -137,6 +137,7 @@ namespace Tests
         {
             // Endless offers the dishes and customers unlocked in the save.
             foreach (var guid in new[] { "dish.burger", "dish.fries", "customer.regular" }) SingletonSO<SavingManager>.I.saveData.UnlockContent(guid);
+            SingletonSO<SettingManager>.I.enableTutorial.Value = false;
             foreach (var input in new[] { "start", "endless", "rats", "open" }) { Type(input); Wait(1); }
             Assert.True(G.CurrentLevel.isEndless && G.isEndless.Value);
             // The rats switched off in the options leave the endless level without its rat wave.
