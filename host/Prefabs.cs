@@ -181,7 +181,8 @@ namespace Host
             go.Add<Animator>();
             var word = WordObject("word", go.transform);
             word.GetComponent<WordObjectHighlighter>().textObject.name = "rat";
-            word.Add<WordObjectSetter>("wordMatchBase", new WordMatchSimple { value = "rat" });
+            // A Twitch rat carries the viewer's word, which its chat command gives it.
+            if (name == "Rat") word.Add<WordObjectSetter>("wordMatchBase", new WordMatchSimple { value = "rat" });
             var shot = Go("shot", go.transform, false);
             go.Add<Rat>("wordObject", word, "foodSR", Go("food", go.transform).Add<SpriteRenderer>(), "moneySprite", Resources.Load<Sprite>("Sprites/Money"),
                 "ratShotAnimator", shot.Add<Animator>(), "sfxMouseAppear", Sfx(SoundEvent.SFX.Gameplay.MouseSpawn),

@@ -339,6 +339,9 @@ namespace Host
             Go("GlobalRestaurantManager").Add<GlobalRestaurantManager>();
             foreach (var type in new[] { typeof(CookingManager), typeof(RestaurantEvents), typeof(ScorePopupManager), typeof(SideQuestManager), typeof(KeepInCameraBound), typeof(Pathfinding), typeof(PauseListener) })
                 Go(type.Name).AddComponent(type);
+            // The scene's level start raises the Twitch bot's level-changed event, as its event wiring would.
+            var levelChanged = SingletonMB<TwitchIntegrationManager>.I.onLevelChanged;
+            Object.FindObjectOfType<RestaurantEvents>().OnLevelStarted.AddListener(_ => levelChanged.Raise());
             Go("ObjectPoolManager").Add<ObjectPoolManager>();
             Go("WPMTracker").Add<WPMTracker>("wpmVariable", global.wpm);
             SteamAchievements();

@@ -1,4 +1,4 @@
-// Stand-in for FMOD Studio and FMOD for Unity (FMOD, FMOD.Studio, FMODUnity): silent events and buses whose state advances with the engine's frames.
+// Stand-in for FMOD Studio and FMOD for Unity (FMOD, FMOD.Studio, FMODUnity): silent events and buses whose state advances with the engine's frames; plays, stops and volumes are printed to stderr.
 using System;
 using System.Collections.Generic;
 using FMOD.Studio;
@@ -66,6 +66,7 @@ namespace FMOD.Studio
 
         public FMOD.RESULT start() => Do(s =>
         {
+            Console.Error.WriteLine("[FMOD] play " + s.path);
             if (s.played) s.position = 0;
             s.played = false;
             s.state = PLAYBACK_STATE.PLAYING;
@@ -73,6 +74,7 @@ namespace FMOD.Studio
 
         public FMOD.RESULT stop(STOP_MODE mode) => Do(s =>
         {
+            if (s.state != PLAYBACK_STATE.STOPPED) Console.Error.WriteLine("[FMOD] stop " + s.path);
             if (s.state != PLAYBACK_STATE.STOPPED)
                 s.state = mode == STOP_MODE.ALLOWFADEOUT ? PLAYBACK_STATE.STOPPING : PLAYBACK_STATE.STOPPED;
         });
@@ -104,7 +106,12 @@ namespace FMOD.Studio
     {
         internal string path;
 
-        public FMOD.RESULT setVolume(float volume) { FMODUnity.RuntimeManager.busVolumes[path] = volume; return FMOD.RESULT.OK; }
+        public FMOD.RESULT setVolume(float volume)
+        {
+            Console.Error.WriteLine($"[FMOD] {path} volume {volume:0.00}");
+            FMODUnity.RuntimeManager.busVolumes[path] = volume;
+            return FMOD.RESULT.OK;
+        }
 
         public FMOD.RESULT getVolume(out float volume)
         {

@@ -60,8 +60,21 @@ namespace UnityEngine
         {
             OpenedUrls.Add(url);
             Console.Error.WriteLine("OpenURL: " + url);
+            // A stand-in server's page (on this machine, or a host STANDIN_HTTP_HOSTS maps) is visited as the player's browser
+            // would, agreeing to what it asks (e.g. Twitch's sign-in, which redirects back to the game with a code).
+            if (Uri.TryCreate(url, UriKind.Absolute, out _) && Uri.TryCreate(Networking.UnityWebRequest.MapHost(url), UriKind.Absolute, out var page) && page.IsLoopback)
+                _ = Browse(page);
         }
-        /// Every address the game asked the system browser to open (there is no browser here).
+
+        static readonly System.Net.Http.HttpClient browser = new System.Net.Http.HttpClient();
+
+        static async System.Threading.Tasks.Task Browse(Uri page)
+        {
+            try { (await browser.GetAsync(page)).Dispose(); }
+            catch (Exception e) { Console.Error.WriteLine("OpenURL: " + page + " failed: " + e.Message); }
+        }
+
+        /// Every address the game asked the system browser to open (there is no other browser here).
         public static readonly System.Collections.Generic.List<string> OpenedUrls = new System.Collections.Generic.List<string>();
     }
 

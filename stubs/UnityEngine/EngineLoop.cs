@@ -59,6 +59,10 @@ namespace UnityEngine
             InputSystem.Keyboard.current.BeginFrame();
             OnBeginFrame?.Invoke();
             RunStarts();
+            // One physics step a frame while game time runs (none while paused), before Update as in Unity.
+            if (Time.deltaTime > 0)
+                foreach (var b in behaviours.ToArray())
+                    if (b.started && b.isActiveAndEnabled) b.Send("FixedUpdate");
             foreach (var b in behaviours.ToArray())
                 if (b.started && b.isActiveAndEnabled) b.Send("Update");
             Coroutine.TickAll(false);
@@ -117,9 +121,13 @@ namespace UnityEngine
         /// Destroys every object and clears all state (tests start from a clean engine).
         public static void Reset()
         {
-            var roots = gameObjects.Where(g => g.transform.parent == null).ToArray();
-            foreach (var go in roots) if (go.activeInHierarchy) go.Sleep();
-            foreach (var go in roots) Object.DestroyNow(go);
+            // Objects made while the others are torn down (a singleton asked for in an OnDestroy) go too.
+            for (int pass = 0; pass < 10 && gameObjects.Count > 0; pass++)
+            {
+                var roots = gameObjects.Where(g => g.transform.parent == null).ToArray();
+                foreach (var go in roots) if (go.activeInHierarchy) go.Sleep();
+                foreach (var go in roots) Object.DestroyNow(go);
+            }
             gameObjects.Clear();
             behaviours.Clear();
             pendingDestroy.Clear();

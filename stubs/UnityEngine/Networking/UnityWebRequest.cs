@@ -74,7 +74,7 @@ namespace UnityEngine.Networking
         }
 
         // STANDIN_HTTP_HOSTS ("id.twitch.tv=http://127.0.0.1:8090;api.twitch.tv=...") points named hosts at stand-in servers.
-        static string MapHost(string address)
+        internal static string MapHost(string address)
         {
             var uri = new Uri(address);
             var map = (Environment.GetEnvironmentVariable("STANDIN_HTTP_HOSTS") ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries)
