@@ -164,6 +164,10 @@ namespace Host
                 ("stream", settings.enableStreamIntegrations, "StreamIntegrations"), ("rats", settings.enableTwitchMouse, "TwitchMouse") })
                 Toggle(Row(name).transform, name, variable, "Settings/" + term);
             TextWithWordObject Action(string name, string term) => Words(Row(name).transform, name, $"`{name}`", "Settings/" + term);
+            // The Twitch account signed in with, next to the connect and logout words.
+            var account = Go("twitch account", go.transform);
+            account.Add<TextMeshProUGUI>();
+            account.Add<ShowStringTMP>("value", Reference<StringReference>(SingletonMB<TwitchIntegrationManager>.I.Get<StringVariable>("twitchAccountName")));
             return go.Add<SettingsUI>("resetButton", Action("reset", "Reset"), "resetTutorialButton", Action("tutorials", "ResetTutorial"), "connectTwitch", Action("twitch", "ConnectTwitch"),
                 "logoutTwitch", Action("logout", "LogoutTwitch"), "options", rows.ToArray());
         }

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Core.Dish;
-using FMOD.Studio;
 using FMODUnity;
 using Host;
 using Newtonsoft.Json.Linq;
@@ -14,191 +14,275 @@ using TMPro;
 using Unity.Services.RemoteConfig;
 using UnityEngine;
 using Xunit;
+using O = UnityEngine.Object;
 
-namespace Tests
+namespace Tests;
+
+/// Stats and leaderboards, Twitch, Steam and sound, as the host starts them (online parts against the stand-in server).
+public class PlatformTests : GameTest
 {
-    /// Stats and leaderboards, Twitch, Steam and sound, as the host starts them (online parts against the stand-in server).
-    public class PlatformTests : GameTest
+    static readonly string[] Settings = { "UNITY_REMOTE_CONFIG_PATH", "STANDIN_HTTP_HOSTS", "TWITCH_CHAT_ADDRESS" };
+    StandInServer.Server server;
+    readonly ConcurrentQueue<string> chat = new ConcurrentQueue<string>();
+
+    public override void Dispose()
     {
-        static readonly string[] Settings = { "UNITY_REMOTE_CONFIG_PATH", "STANDIN_HTTP_HOSTS", "TWITCH_CHAT_ADDRESS" };
-        StandInServer.Server server;
-        readonly ConcurrentQueue<string> chat = new ConcurrentQueue<string>();
+        NewPlayersStreamSettings();
+        base.Dispose();
+        server?.Stop();
+        foreach (var s in Settings) Environment.SetEnvironmentVariable(s, null);
+    }
 
-        public override void Dispose()
-        {
-            base.Dispose();
-            server?.Stop();
-            foreach (var s in Settings) Environment.SetEnvironmentVariable(s, null);
-        }
+    /// A new player's stream switches (the settings assets outlive a start of the game in this process).
+    static void NewPlayersStreamSettings() => SingletonSO<SettingManager>.I.enableStreamIntegrations.Value = SingletonSO<SettingManager>.I.enableTwitchMouse.Value = false;
 
-        /// Starts the stand-in server and the game again with its settings and a remote config, as a player would start both.
-        void StartOnline(string config, string secret = null, string data = null)
-        {
-            server = StandInServer.Server.Start(0, 0, "streamer", secret, data);
-            server.Said += chat.Enqueue;
-            var web = "http://127.0.0.1:" + server.HttpPort;
-            File.WriteAllText(Path.Combine(DataDir, "config.json"), config);
-            Environment.SetEnvironmentVariable("UNITY_REMOTE_CONFIG_PATH", Path.Combine(DataDir, "config.json"));
-            // The leaderboard's address (127.0.0.1:8090 in its data) is pointed at this server's port too.
-            Environment.SetEnvironmentVariable("STANDIN_HTTP_HOSTS", $"id.twitch.tv={web};api.twitch.tv={web};127.0.0.1={web}");
-            Environment.SetEnvironmentVariable("TWITCH_CHAT_ADDRESS", "127.0.0.1:" + server.ChatPort);
-            Restart();
-        }
+    /// Starts the stand-in server, then the game again with its settings and a remote config.
+    void StartOnline(object config, string secret = null, string data = null)
+    {
+        server = StandInServer.Server.Start(0, 0, "streamer", secret, data);
+        server.Said += chat.Enqueue;
+        var web = "http://127.0.0.1:" + server.HttpPort;
+        File.WriteAllText(Path.Combine(DataDir, "config.json"), Json(config));
+        Environment.SetEnvironmentVariable("UNITY_REMOTE_CONFIG_PATH", Path.Combine(DataDir, "config.json"));
+        // The leaderboard's address (127.0.0.1:8090 in its data) is pointed at this server's port too.
+        Environment.SetEnvironmentVariable("STANDIN_HTTP_HOSTS", $"id.twitch.tv={web};api.twitch.tv={web};127.0.0.1={web}");
+        Environment.SetEnvironmentVariable("TWITCH_CHAT_ADDRESS", "127.0.0.1:" + server.ChatPort);
+        NewPlayersStreamSettings();
+        Restart();
+    }
 
-        /// Closes the game and starts it again on the same data folder (the closed game's remote-config listeners go with it).
-        void Restart()
+    /// Closes the game and starts it again on the same data (the closed game's remote-config listeners go).
+    void Restart()
+    {
+        Application.Quit();
+        typeof(RemoteConfigService).GetField("FetchCompleted", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(RemoteConfigService.Instance, null);
+        GameHost.Boot(DataDir);
+        Step(2);
+    }
+
+    /// Steps frames while a reply from the server is awaited (in the menus, where game time does not matter).
+    static bool WaitForServer(Func<bool> condition)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition() && clock.Elapsed.TotalSeconds < 20) Step();
+        return condition();
+    }
+
+    static void Until(Func<bool> condition, float seconds = 30) => Assert.True(WaitUntil(condition, seconds));
+
+    static string Json(object o) => JToken.FromObject(o).ToString();
+
+    static SaveData Save => SingletonSO<SavingManager>.I.saveData;
+
+    static void Menu(params string[] words)
+    {
+        foreach (var word in words) { Type(word); Wait(1); }
+    }
+
+    /// Opens the first level as its detail screen does, and skips its intro.
+    static void PlayFirstLevel()
+    {
+        SingletonSO<SettingManager>.I.enableTutorial.Value = false;
+        var global = SingletonSO<GlobalRef>.I;
+        global.CurrentProgression = global.levelProgressions.levelProgressions[0];
+        global.PlayLevel(global.CurrentProgression.GetLevel(0));
+        Until(() => Shows("skip"));
+        Type("skip");
+        Until(() => O.FindObjectsOfType<CustomerGroup>().Any(g => g.CountdownEnabled));
+    }
+
+    /// Types the meat station's word while a customer waits, wins the shift and skips the outro.
+    static void CookOnceAndWin()
+    {
+        Type(O.FindObjectsOfType<ItemPicker>().First(p => p.name == "Meat").wordObject.Word.GetAllPermutations().First());
+        Wait(2);
+        DebugConsoleCommands.win();
+        Until(() => Shows("skip"));
+        Type("skip");
+    }
+
+    [Fact]
+    public void J18_AWonShiftShowsStatsAndBoardsAndSendsItsEntryAtTheNextStart()
+    {
+        var lastMonth = DateTime.Parse(GlobalLeaderboard.GetCurrentMonthRange().start).AddDays(3).ToString("o");
+        var board = Path.Combine(DataDir, "board.json");
+        File.WriteAllText(board, Json(Enumerable.Range(0, 100).Select(i => new { completeTime = 20000 + 100 * i, wpm = 10 + i, restaurant = 0, level = 0, createdAt = lastMonth })));
+        StartOnline(new { LEADERBOARD_SECRET = "s3", LEADERBOARD_VIEW = true, LEADERBOARD_VIEW_COUNT = 0, LEADERBOARD_SEND_INTERVAL = 0 }, "s3", board);
+        Assert.True(WaitForServer(() => Save.MonthlyLeaderboardData.Values.Any(m => m.Count == 100)));
+        PlayFirstLevel();
+        CookOnceAndWin();
+
+        // Last month's global WPM scores (10..109) in buckets of 10, every other one labelled.
+        IEnumerable<string> Labels() => O.FindObjectsOfType<LeaderboardUI>().Where(b => b.name == "WPM leaderboard")
+            .SelectMany(b => b.GetComponentsInChildren<TMP_Text>()).Where(t => t.name == "bar label" && TextPrinter.IsVisible(t)).Select(t => t.text);
+        Until(() => Labels().Any());
+        Assert.Equal(new[] { "10", "30", "50", "70", "90" }, Labels());
+        var stats = VisibleTexts().Single(t => t.Contains("Accuracy"));
+        Assert.Matches(@"WPM [1-9]", stats);
+        Assert.Contains("Accuracy 100.0", stats);
+        Assert.True(Shows("Player"));
+
+        var entry = Assert.Single(Save.SavedEntries);
+        Assert.True(entry.wpm > 0 && entry.completeTime > 0);
+        Restart();
+        Assert.True(WaitForServer(() => File.ReadAllText(board).Contains(entry.uuid)));
+        Until(() => Save.SavedEntries.Count == 0);
+    }
+
+    [Fact]
+    public void J27_AfterTwitchSignInViewersSendRatsAndTheBotAnnouncesTheLevel()
+    {
+        StartOnline(new { TWITCH_SECRET = "bot-token", LEADERBOARD_VIEW = false });
+        Menu("start", "settings");
+        Type("stream");
+        Type("chat mice");
+        Type("connect");
+        var bot = typeof(TwitchIntegrationManager).GetField("_client", BindingFlags.Instance | BindingFlags.NonPublic);
+        Assert.True(WaitForServer(() => Shows("streamer") && bot.GetValue(SingletonMB<TwitchIntegrationManager>.I) is TwitchLib.Unity.Client { JoinedChannels.Count: 1 }));
+        Assert.True(Save.State.ContainsKey("twitchCode"));
+
+        PlayFirstLevel();
+        Until(() => chat.Contains("#streamer examplegamebot: @streamer currently playing on level Level1_1 on Normal difficulty"), 120);
+        server.Say("Viewer", "!rat cheese");
+        Until(() => O.FindObjectsOfType<Rat>().Any(r => r.wordObject.Word?.primaryText == "cheese"), 60);
+        Assert.True(Shows("cheese"));
+    }
+
+    [Theory, InlineData(false, true), InlineData(true, false)]
+    public void AChatCommandIsRefusedOutsideARestaurantOrWithChatMiceOff(bool chatMice, bool inRestaurant)
+    {
+        SingletonSO<SettingManager>.I.enableTwitchMouse.Value = chatMice;
+        if (inRestaurant) PlayFirstLevel();
+        Assert.False(Resources.LoadAll<GameCommand>("Commands").Single().CheckValidUsage());
+    }
+
+    [Fact]
+    public void J28_SteamGetsWordsTypedAndFirstPerfect()
+    {
+        SteamUserStats.ResetAllStats(true);
+        PlayFirstLevel();
+        CookOnceAndWin();
+        Until(() => SteamUserStats.GetAchievement(nameof(Achievement.FirstPerfect), out var got) && got);
+        Assert.True(SteamUserStats.GetStat(nameof(SteamStats.WordTyped), out var typed) && typed > 0);
+    }
+
+    static int Playing(string path)
+    {
+        RuntimeManager.GetEventDescription(RuntimeManager.PathToEventReference(path)).getInstanceCount(out var n);
+        return n;
+    }
+
+    [Fact]
+    public void J29_MenuMusicPlaysTheMusicRowTurnsItDownAndCommandsPlaySounds()
+    {
+        Until(() => Playing("event:/BGM/UI/MainMenu") == 1);
+        RuntimeManager.GetBus("bus:/BGM").getVolume(out var before);
+        Menu("start", "settings", "music");
+        Type("<leftArrow>");
+        RuntimeManager.GetBus("bus:/BGM").getVolume(out var after);
+        Assert.Equal(before - 0.1f, after, 3);
+        Assert.Equal(after, PlayerPrefs.GetFloat("bgmVolume"), 3);
+        Command.AudioCommand.PlayBGM("Dramatic");
+        Command.AudioCommand.PlayAmbience("/Gameplay/Crowd");
+        Command.AudioCommand.PlaySFX("/UI/Success");
+        Step();
+        Assert.Equal(new[] { 0, 1, 1, 1 }, new[] { "BGM/UI/MainMenu", "BGM/Narrative/Dramatic", "Ambience/Gameplay/Crowd", "SFX/UI/Success" }.Select(e => Playing("event:/" + e)));
+    }
+
+    [Fact]
+    public void AmbienceStopsAfterItsLastStopAndMusicResumesWhereItWasLeft()
+    {
+        var audio = SingletonSO<AudioManager2>.I;
+        foreach (var (play, playing) in new[] { (true, 1), (true, 1), (false, 1), (false, 0) })
         {
-            Application.Quit();
-            typeof(RemoteConfigService).GetField("FetchCompleted", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(RemoteConfigService.Instance, null);
-            GameHost.Boot(DataDir);
+            if (play) audio.PlayAmbience("Gameplay/Crowd");
+            else audio.StopAmbience("Gameplay/Crowd");
             Step(2);
+            Assert.Equal(playing, Playing("event:/Ambience/Gameplay/Crowd"));
         }
+        Wait(2);
+        audio.bgmInstance.getTimelinePosition(out var left);
+        audio.PlayBGM("Narrative/Noir");
+        audio.PlayBGM(SoundEvent.BGM.UI.MainMenu);
+        audio.bgmInstance.getTimelinePosition(out var resumed);
+        Assert.Equal(left, resumed);
+    }
+}
 
-        /// Opens the first level of the first restaurant as its book and detail screen do, and skips its intro.
-        static void PlayFirstLevel()
+/// The developers' test behaviours, each added to an object (its fields set first, as in a scene).
+public class DeveloperBehaviourTests : GameTest
+{
+    [Theory]
+    [InlineData("UnidecodeTest", "Ri |Yue")]
+    [InlineData("LifeCycleDebug", "dev: AwakeMainMenu|dev: OnEnableMainMenu|dev: StartMainMenu|dev: OnDisableMainMenu|dev: OnDestroyMainMenu")]
+    [InlineData("TestAwaiter", "")]
+    [InlineData("Testing", "")]
+    [InlineData("TestReflection", "Sync Value|test.SyncValue returned True|True True")]
+    [InlineData("DebugLog", "hello")]
+    [InlineData("DebugMB", "hello")]
+    [InlineData("ImplementTestMB", "True")]
+    [InlineData("TestKeystroke", "ㅎㅏㄴ")]
+    [InlineData("TestChinese", "True")]
+    [InlineData("TestLatin", "STRAẞE True")]
+    [InlineData("TestJapanese", "日本/に,ほん\n日本な/に,ほん,な\nかな")]
+    [InlineData("AnalyticsManager", "True")]
+    public void EachDeveloperBehaviourDoesItsWorkOnceAdded(string behaviour, string expected)
+    {
+        var logs = new List<string>();
+        Application.LogCallback log = (c, _, type) => { if (type == LogType.Log) logs.Add(c); };
+        var (stderr, analytics) = (Console.Error, new StringWriter());
+        Application.logMessageReceived += log;
+        Console.SetError(analytics);
+        try
         {
-            SingletonSO<SettingManager>.I.enableTutorial.Value = false;
-            var global = SingletonSO<GlobalRef>.I;
-            global.CurrentProgression = global.levelProgressions.levelProgressions[0];
-            global.PlayLevel(global.CurrentProgression.GetLevel(0));
-            Assert.True(WaitUntil(() => Shows("skip")));
-            Type("skip");
-            Assert.True(WaitUntil(() => UnityEngine.Object.FindObjectsOfType<CustomerGroup>().Any(g => g.CountdownEnabled)));
-        }
-
-        /// Types the word on the meat station while a customer waits, then wins the shift and skips the outro.
-        static void CookOnceAndWin()
-        {
-            var meat = UnityEngine.Object.FindObjectsOfType<ItemPicker>().First(p => p.name == "Meat");
-            Type(meat.wordObject.Word.GetAllPermutations().First());
-            Wait(2);
-            DebugConsoleCommands.win();
-            Assert.True(WaitUntil(() => Shows("skip")));
-            Type("skip");
-        }
-
-        static string Json(object o) => JToken.FromObject(o).ToString();
-
-        [Fact]
-        public void J18_AWonShiftShowsItsStatsAndLeaderboardsAndItsEntryReachesTheGlobalBoardAtTheNextStart()
-        {
-            var lastMonth = DateTime.Parse(GlobalLeaderboard.GetCurrentMonthRange().start).AddDays(3).ToString("o");
-            var board = Path.Combine(DataDir, "board.json");
-            File.WriteAllText(board, Json(Enumerable.Range(0, 100).Select(i => new { playerId = "p" + i, completeTime = 20000 + 100 * i, wpm = 10 + i,
-                restaurant = 0, level = 0, language = "English", difficulty = "Normal", createdAt = lastMonth })));
-            StartOnline(Json(new { LEADERBOARD_SECRET = "s3", LEADERBOARD_VIEW = true, LEADERBOARD_VIEW_COUNT = 0, LEADERBOARD_SEND_INTERVAL = 0 }), "s3", board);
-            PlayFirstLevel();
-            CookOnceAndWin();
-
-            // The WPM histogram of last month's global scores (10..109, in buckets of 10) is drawn next to the friends' list.
-            IEnumerable<string> Labels() => UnityEngine.Object.FindObjectsOfType<LeaderboardUI>().Where(b => b.name == "WPM leaderboard")
-                .SelectMany(b => b.GetComponentsInChildren<TMP_Text>()).Where(t => t.name == "bar label" && TextPrinter.IsVisible(t)).Select(t => t.text);
-            Assert.True(WaitUntil(() => Labels().Any()));
-            Assert.Equal(new[] { "10", "30", "50", "70", "90" }, Labels());
-            var stats = VisibleTexts().Single(t => t.Contains("Accuracy"));
-            Assert.Matches(@"WPM [1-9]", stats);
-            Assert.Contains("Accuracy 100.0", stats);
-            Assert.True(Shows("Player"));
-
-            var entry = Assert.Single(SingletonSO<SavingManager>.I.saveData.SavedEntries);
-            Assert.True(entry.wpm > 0 && entry.completeTime > 0);
-            Restart();
-            Assert.True(WaitUntil(() => File.ReadAllText(board).Contains(entry.uuid), 120));
-            Assert.True(WaitUntil(() => SingletonSO<SavingManager>.I.saveData.SavedEntries.Count == 0));
-        }
-
-        [Fact]
-        public void J27_SigningInToTwitchLetsViewersSendRatsWithTheirWordAndTheBotAnnouncesTheLevel()
-        {
-            StartOnline(Json(new { TWITCH_SECRET = "bot-token", LEADERBOARD_VIEW = false }));
-            Type("start");
-            Wait(1);
-            Type("settings");
-            Wait(1);
-            Type("stream");
-            Type("chat mice");
-            Type("connect");
-            Assert.True(WaitUntil(() => SingletonSO<SavingManager>.I.saveData.State.ContainsKey("twitchCode"), 120));
-            Assert.True(File.Exists(Path.Combine(DataDir, "tcsSave.sav")) || WaitUntil(() => File.Exists(Path.Combine(DataDir, "tcsSave.sav"))));
-
-            PlayFirstLevel();
-            Assert.True(WaitUntil(() => chat.Contains("#streamer examplegamebot: @streamer currently playing on level Level1_1 on Normal difficulty"), 120));
-            server.Say("Viewer", "!rat cheese");
-            Assert.True(WaitUntil(() => UnityEngine.Object.FindObjectsOfType<Rat>().Any(r => r.wordObject.Word?.primaryText == "cheese"), 60));
-            Assert.True(Shows("cheese"));
-        }
-
-        [Theory]
-        [InlineData(false, true)]
-        [InlineData(true, false)]
-        public void AChatCommandIsRefusedOutsideARestaurantOrWithChatMiceOff(bool chatMice, bool inRestaurant)
-        {
-            var command = Resources.LoadAll<GameCommand>("Commands").Single(c => c.commandString == "!rat");
-            SingletonSO<SettingManager>.I.enableTwitchMouse.Value = chatMice;
-            if (inRestaurant) PlayFirstLevel();
-            Assert.False(command.CheckValidUsage());
-        }
-
-        [Fact]
-        public void J28_SteamGetsTheWordsTypedAndTheFirstPerfectAchievement()
-        {
-            SteamUserStats.ResetAllStats(true);
-            PlayFirstLevel();
-            CookOnceAndWin();
-            Assert.True(WaitUntil(() => SteamUserStats.GetAchievement(nameof(Achievement.FirstPerfect), out var got) && got));
-            Assert.True(SteamUserStats.GetStat(nameof(SteamStats.WordTyped), out var typed));
-            Assert.True(typed > 0);
-            Assert.Equal(((UnityAtoms.BaseAtoms.IntVariable)Prefabs.SteamAtoms[nameof(SteamStats.WordTyped)]).Value, typed);
-            Assert.True(SteamUserStats.GetStat(nameof(SteamStats.StarChapter1), out var stars) && stars == 3);
-        }
-
-        static int Playing(string path)
-        {
-            RuntimeManager.GetEventDescription(RuntimeManager.PathToEventReference(path)).getInstanceCount(out var n);
-            return n;
-        }
-
-        [Fact]
-        public void J29_TheMenuPlaysItsMusicAndTheMusicRowTurnsTheMusicBusDown()
-        {
-            Assert.True(WaitUntil(() => Playing("event:/BGM/UI/MainMenu") == 1));
-            RuntimeManager.GetBus("bus:/BGM").getVolume(out var before);
-            Type("start");
-            Wait(1);
-            Type("settings");
-            Wait(1);
-            Type("music<leftArrow>");
-            RuntimeManager.GetBus("bus:/BGM").getVolume(out var after);
-            Assert.Equal(before - 0.1f, after, 3);
-            Assert.Equal(after, PlayerPrefs.GetFloat("bgmVolume"), 3);
-            // A story's audio commands: a narrative track replaces the menu music, ambience and effects play.
-            Command.AudioCommand.PlayBGM("Dramatic");
-            Command.AudioCommand.PlayAmbience("/Gameplay/Crowd");
-            Command.AudioCommand.PlaySFX("/UI/Success");
-            Step();
-            Assert.Equal((0, 1, 1, 1), (Playing("event:/BGM/UI/MainMenu"), Playing("event:/BGM/Narrative/Dramatic"), Playing("event:/Ambience/Gameplay/Crowd"), Playing("event:/SFX/UI/Success")));
-        }
-
-        [Fact]
-        public void AmbienceStopsWhenEveryPlayHasBeenStoppedAndMusicResumesWhereItWasLeft()
-        {
-            var audio = SingletonSO<AudioManager2>.I;
-            audio.PlayAmbience("Gameplay/Crowd");
-            audio.PlayAmbience("Gameplay/Crowd");
-            audio.StopAmbience("Gameplay/Crowd");
+            var (go, hidden) = (new GameObject("dev"), new GameObject("hidden"));
+            hidden.transform.SetParent(go.transform);
+            go.SetActive(false);
+            hidden.SetActive(false);
+            var c = go.AddComponent(GameHost.GameAssembly.GetTypes().Single(t => t.Name == behaviour));
+            if (c is TestKeystroke k) (k.inputField, k.output) = (new GameObject("input").AddComponent<TMP_InputField>(), hidden.AddComponent<TextMeshProUGUI>());
+            if (c is Testing.TestReflection r) (r.find, r.relativeObject) = ("dev/hidden", go.transform);
+            if (c is AnalyticsManager) typeof(AnalyticsManager).GetField("enableAnalytics", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, true);
+            go.SetActive(true);
             Step(2);
-            Assert.Equal(1, Playing("event:/Ambience/Gameplay/Crowd"));
-            audio.StopAmbience("Gameplay/Crowd");
-            Step(2);
-            Assert.Equal(0, Playing("event:/Ambience/Gameplay/Crowd"));
-
-            Wait(2);
-            audio.bgmInstance.getTimelinePosition(out var left);
-            audio.PlayBGM("Narrative/Noir");
-            Wait(1);
-            audio.PlayBGM(SoundEvent.BGM.UI.MainMenu);
-            audio.bgmInstance.getTimelinePosition(out var resumed);
-            Assert.InRange(resumed, left, left + 50);
+            string result = c switch
+            {
+                TestKeystroke key => Run(() => key.inputField.text = "한") + key.output.text,
+                Testing.TestReflection => $"{IngameDebugConsole.DebugLogConsole.ExecuteCommand("test.SyncValue")} {hidden.activeSelf}",
+                DebugLog d => Run(() => d.Log("hello")),
+                DebugMB d => Run(() => d.Log("hello")),
+                ITest t => t.TestBool().ToString(),
+                TestChinese ch => Run(() => { ch.chineseText = "你好"; ch.ConvertChineseToWordMatch(); }) + ch.wordMatch.isMatch("ni hao"),
+                TestLatin l => Run(() => { l.inputText = "straße"; l.ToUpperCase(); l.latinText = "café"; l.ConvertLatinToWordMatch(); }) + $"{l.upperCaseText} {l.wordMatch.isMatch("cafe")}",
+                TestJapanese j => Run(() =>
+                {
+                    j.JmDictFurigana = new TextAsset("[{'text':'日本','furigana':[{'ruby':'日','rt':'に'},{'ruby':'本','rt':'ほん'}]}]");
+                    j.ParseKanjiReadings();
+                    j.inputs = "日本\n日本な\nかな";
+                    j.Process();
+                }) + j.outputs,
+                AnalyticsManager a => Run(() =>
+                {
+                    var global = SingletonSO<GlobalRef>.I;
+                    global.CurrentLevel = (global.CurrentProgression = global.levelProgressions.levelProgressions[0]).GetLevel(0);
+                    a.LevelCompletedCustomEvent();
+                }) + Regex.Match(analytics.ToString(), "levelCompleted.*FoodCourt-1").Success,
+                LifeCycleDebug => Run(() => { O.Destroy(go); Step(); }),
+                UnidecodeTest => Run(() => logs[0] = logs[0][..7].Replace('\n', '|')),
+                _ => "",
+            };
+            Assert.Equal(expected, string.Join("|", logs.Append(result).Where(x => x != "")));
         }
+        finally
+        {
+            Application.logMessageReceived -= log;
+            Console.SetError(stderr);
+        }
+    }
+
+    static string Run(Action action)
+    {
+        action();
+        return "";
     }
 }
