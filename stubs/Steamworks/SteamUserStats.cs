@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET's SteamUserStats (Steamworks): achievements, stats and leaderboards kept in memory.
+// Stand-in for Steamworks.NET's SteamUserStats (Steamworks): achievements, stats and leaderboards kept in memory; what changes is printed to stderr.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -42,7 +42,11 @@ namespace Steamworks
             return received;
         }
 
-        public static bool SetAchievement(string pchName) => received && (achievements[pchName] = true);
+        public static bool SetAchievement(string pchName)
+        {
+            if (received && !achievements.GetValueOrDefault(pchName)) System.Console.Error.WriteLine("[Steam] achievement " + pchName);
+            return received && (achievements[pchName] = true);
+        }
 
         public static bool ClearAchievement(string pchName) => received && !(achievements[pchName] = false);
 
@@ -54,6 +58,7 @@ namespace Steamworks
 
         public static bool SetStat(string pchName, int nData)
         {
+            if (received && stats.GetValueOrDefault(pchName) != nData) System.Console.Error.WriteLine($"[Steam] stat {pchName} = {nData}");
             if (received) stats[pchName] = nData;
             return received;
         }
@@ -90,6 +95,7 @@ namespace Steamworks
             bool changed = eLeaderboardUploadScoreMethod == ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodForceUpdate
                 || !board.scores.TryGetValue(SteamUser.Local, out var old) || board.Better(nScore, old);
             if (changed) board.scores[SteamUser.Local] = nScore;
+            if (changed) System.Console.Error.WriteLine($"[Steam] leaderboard {board.name}: {nScore}");
             return SteamAPI.Queue(new LeaderboardScoreUploaded_t
             {
                 m_bSuccess = 1, m_hSteamLeaderboard = hSteamLeaderboard, m_nScore = nScore, m_bScoreChanged = (byte)(changed ? 1 : 0),
