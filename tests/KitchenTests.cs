@@ -136,6 +136,7 @@ public class KitchenTests : GameTest
     public void AChatRatCommandSendsARatCarryingTheViewersWord()
     {
         OpenKitchen("Level1_1");
+        SingletonSO<SettingManager>.I.enableTwitchMouse.Value = true;
         var command = Resources.Load<GameCommand>("Commands/Rat");
         Assert.True(command.CheckValidUsage());
         command.arguments = new[] { "viewer" };

@@ -134,6 +134,7 @@ namespace FMODUnity
     {
         internal static readonly List<EventState> live = new();
         internal static readonly Dictionary<string, float> busVolumes = new();
+        internal static void Reset() { live.Clear(); busVolumes.Clear(); }
 
         static RuntimeManager()
         {

@@ -144,6 +144,7 @@ namespace UnityEngine
             Cysharp.Threading.Tasks.PlayerLoopHelper.Reset();
             DG.Tweening.DOTween.Reset();
             I2.Loc.LocalizationManager.Reset();
+            FMODUnity.RuntimeManager.Reset();
         }
 
         /// Async continuations posted on the main thread resume in the frame loop; escaping exceptions are logged, as Unity does.
