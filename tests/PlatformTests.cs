@@ -64,7 +64,7 @@ public class PlatformTests : GameTest
     static bool WaitForServer(Func<bool> condition)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!condition() && clock.Elapsed.TotalSeconds < 20) Step();
+        while (!condition() && clock.Elapsed.TotalSeconds < 20) { Step(); System.Threading.Thread.Sleep(1); }
         return condition();
     }
 
@@ -142,9 +142,9 @@ public class PlatformTests : GameTest
         Assert.True(Save.State.ContainsKey("twitchCode"));
 
         PlayFirstLevel();
-        Until(() => chat.Contains("#streamer examplegamebot: @streamer currently playing on level Level1_1 on Normal difficulty"), 120);
+        Assert.True(WaitForServer(() => chat.Contains("#streamer examplegamebot: @streamer currently playing on level Level1_1 on Normal difficulty")));
         server.Say("Viewer", "!rat cheese");
-        Until(() => O.FindObjectsOfType<Rat>().Any(r => r.wordObject.Word?.primaryText == "cheese"), 60);
+        Assert.True(WaitForServer(() => O.FindObjectsOfType<Rat>().Any(r => r.wordObject.Word?.primaryText == "cheese")));
         Assert.True(Shows("cheese"));
     }
 
