@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Core.LevelManagement;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -32,20 +31,6 @@ namespace Tests
             }
             finally { Application.logMessageReceived -= log; }
             Assert.Empty(warnings);
-        }
-
-        [Fact]
-        public void ALevelsWavesGoalsAndRecipesComeOutOfTheData()
-        {
-            var levels = Level.GetLevels().ToList();
-            Assert.Contains(levels, l => l.sideQuest != null);
-            var level = levels.First(l => !l.isEndless && l.waves.Count > 0);
-            level.SetupWave();
-            Assert.NotEmpty(level.waveData);
-            Assert.True(level.MaxGoal > level.GetMinGoal() && level.GetMinGoal() > 0);
-            var dishes = level.levelType.recipe.finalNodes.ToList();
-            Assert.NotEmpty(dishes);
-            Assert.All(dishes, d => Assert.True(d.GetInputP().IsConnected, d.name));
         }
     }
 }

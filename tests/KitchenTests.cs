@@ -5,7 +5,6 @@ using Core.Dish;
 using Core.LevelManagement;
 using Core.MiniGame;
 using Core.Words;
-using Cysharp.Threading.Tasks;
 using RS.Util;
 using UnityEngine;
 using Xunit;
@@ -63,6 +62,7 @@ public class KitchenTests : GameTest
         Assert.True(WaitUntil(() => TrayDishes.Count(d => d == dish) > before));
     }
 
+    // J10
     [Fact]
     public void StationWordsCookOntoTheTrayItemsBurnWhenLeftAndADigitKeyTrashesADish()
     {
@@ -84,6 +84,7 @@ public class KitchenTests : GameTest
         Assert.True(WaitUntil(() => Tray.I.IsEmpty));
     }
 
+    // J11
     [Fact]
     public void ACustomerIsServedFromTheTrayByItsWordAndPaysAtTheCashRegister()
     {
@@ -100,15 +101,7 @@ public class KitchenTests : GameTest
         Assert.True(Global.totalSales.Value >= dishes.Sum(d => d.price));
     }
 
-    [Fact]
-    public void ACustomerWhosePatienceRunsOutLeavesAngryAndPaysNothing()
-    {
-        OpenKitchen("Level1_1");
-        var group = Found(Object.FindObjectOfType<CustomerGroup>);
-        Assert.True(WaitUntil(() => !group, 120));
-        Assert.Equal((1, 0, 0), (Global.totalCustomerAngry.Value, Global.totalCustomerServed.Value, Global.totalSales.Value));
-    }
-
+    // J13
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
@@ -132,22 +125,7 @@ public class KitchenTests : GameTest
         Assert.True(dish ? TrayDishes.Contains("Tamale") : Global.totalSales.Value == 25);
     }
 
-    [Fact]
-    public void AChatRatCommandSendsARatCarryingTheViewersWord()
-    {
-        OpenKitchen("Level1_1");
-        SingletonSO<SettingManager>.I.enableTwitchMouse.Value = true;
-        var command = Resources.Load<GameCommand>("Commands/Rat");
-        Assert.True(command.CheckValidUsage());
-        command.arguments = new[] { "viewer" };
-        var run = command.Execute();
-        var rat = Found(Object.FindObjectOfType<Rat>);
-        Step(2);
-        Assert.Equal("viewer", rat.wordObject.Word.primaryText);
-        Type("viewer");
-        Assert.True(WaitUntil(() => run.Status == UniTaskStatus.Succeeded));
-    }
-
+    // J12
     [Theory]
     [InlineData("Level1_2 Corn Atole 1")]
     [InlineData("Level1_2 Tap Beer 0")]

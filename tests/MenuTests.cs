@@ -32,7 +32,7 @@ namespace Tests
         [Fact]
         public void AnOpenBooksOpenLevelShowsItsDetailAndTheArrowsSetTheDifficulty()
         {
-            ToBooks();
+            FromStart("play", "LevelSelect");
             Type("<rightArrow>");
             Wait(0.5f);
             Type("<enter>");
@@ -69,7 +69,7 @@ namespace Tests
             balance.SetDifficulty((int)LevelDifficulty.Hard);
             first.SetTempResult(first.MaxGoal, false, 1);
             balance.SetDifficulty((int)shown);
-            ToBooks();
+            FromStart("play", "LevelSelect");
             Open("<enter>", "LevelSelectDetail");
             Assert.Equal(open, UnityEngine.Object.FindObjectsOfType<LevelUI2>().Single(l => l.number == 2).isUnlocked);
         }
@@ -80,7 +80,7 @@ namespace Tests
         {
             var tutorial = SingletonSO<SettingManager>.I.enableTutorial.Value;
             var music = SingletonSO<AudioManager2>.I.bgmVolume.Value;
-            ToSettings();
+            FromStart("settings", "Settings");
             Type("tutorial");
             Type("music");
             Wait(0.2f);
@@ -92,7 +92,7 @@ namespace Tests
             Step(2);
             Assert.Equal(!tutorial, SingletonSO<SettingManager>.I.enableTutorial.Value);
             Assert.Equal(music - 0.1f, SingletonSO<AudioManager2>.I.bgmVolume.Value, 3);
-            ToSettings();
+            FromStart("settings", "Settings");
             Assert.True(Shows($"{(music - 0.1f) * 100:0.00} %"));
         }
 
@@ -104,7 +104,7 @@ namespace Tests
             first.SetTempResult(first.MaxGoal, true, 1);
             saving.saveData.TutorialIsDones["FirstShift"] = true;
             saving.Save();
-            ToSettings();
+            FromStart("settings", "Settings");
             Type("replay tutorials");
             Assert.Empty(saving.saveData.TutorialIsDones);
             Assert.True(first.IsCurrentBestWinning());
@@ -117,8 +117,7 @@ namespace Tests
         [Fact]
         public void ChoosingFrenchMakesTheNextScreensAndTheFoodWordsFrench()
         {
-            Open("start", "MainMenu");
-            Open("language", "Language");
+            FromStart("language", "Language");
             Type("<rightArrow>");
             Assert.True(WaitUntil(() => Shows("Français")));
             Open("<escape>", "MainMenu");
@@ -184,16 +183,11 @@ namespace Tests
             Assert.True(WaitUntil(() => ActiveView() == view), $"{input} -> {view}, shown: {ActiveView()}");
         }
 
-        static void ToBooks()
+        /// Opens a screen of the main menu from the start screen.
+        static void FromStart(string word, string view)
         {
             Open("start", "MainMenu");
-            Open("play", "LevelSelect");
-        }
-
-        static void ToSettings()
-        {
-            Open("start", "MainMenu");
-            Open("settings", "Settings");
+            Open(word, view);
         }
     }
 }

@@ -212,6 +212,7 @@ public class PlatformTests : GameTest
 /// The developers' test behaviours, each added to an object (its fields set first, as in a scene).
 public class DeveloperBehaviourTests : GameTest
 {
+    // J30
     [Theory]
     [InlineData("UnidecodeTest", "Ri |Yue")]
     [InlineData("LifeCycleDebug", "dev: AwakeMainMenu|dev: OnEnableMainMenu|dev: StartMainMenu|dev: OnDisableMainMenu|dev: OnDestroyMainMenu")]

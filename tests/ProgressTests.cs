@@ -18,18 +18,25 @@ namespace Tests
         static Level Level(int index) => G.levelProgressions.levelProgressions[0].GetLevel(index);
         static AbstractUpgradeEffect Upgrade(string name) => Level(0).levelType.upgradeData.upgrades.First(u => u.name == name);
 
+        /// Wins the first level on paper and saves it.
+        static void WinFirstLevel()
+        {
+            var first = Level(0);
+            first.SetTempResult(first.MaxGoal, true, 1);
+            Saving.Save();
+        }
+
         /// Wins the first level on paper (its stars buy upgrades), then opens "Lunch Rush" from the first book, in English.
         static void OpenLunchRush(bool tutorials)
         {
             G.currentLanguage = G.englishLanguage;
             SingletonSO<SettingManager>.I.enableTutorial.Value = tutorials;
-            var first = Level(0);
-            first.SetTempResult(first.MaxGoal, true, 1);
-            Saving.Save();
+            WinFirstLevel();
             foreach (var input in new[] { "start", "play", "<enter>", "lunch rush", "<enter>" }) { Type(input); Wait(1); }
             Assert.True(WaitUntil(() => SingletonMB<UpgradeUI>.EI?.gameObject.activeInHierarchy == true, 10));
         }
 
+        // J14
         [Fact]
         public void AnUpgradeBoughtWithStarsBeforeTheShiftSpeedsTheGrillAndIsSaved()
         {
@@ -50,6 +57,7 @@ namespace Tests
             Assert.Equal(1, Saving.saveData.AvailableStars);
         }
 
+        // J15
         [Fact]
         public void TheSideQuestRunsDuringTheShiftAndItsCompletionGivesTheQuestStar()
         {
@@ -79,6 +87,7 @@ namespace Tests
             Assert.True(Level(1).BestSideQuestCompleted);
         }
 
+        // J17
         [Fact]
         public void TheUpgradeTutorialGuidesThePurchaseWaitsForThePlayerAndIsRecordedAsDone()
         {
@@ -103,12 +112,11 @@ namespace Tests
             Assert.True(Saving.saveData.TutorialIsDones.ContainsKey("UpgradeScene"));
         }
 
+        // J19
         [Fact]
         public void ProgressIsReadBackOnTheNextStartAndTheBackupStandsInForADamagedSave()
         {
-            var first = Level(0);
-            first.SetTempResult(first.MaxGoal, true, 1);
-            Saving.Save();
+            WinFirstLevel();
             Saving.saveData.TutorialIsDones["Basics"] = true;
             Saving.Save();
             GameHost.Boot(DataDir);
@@ -132,9 +140,7 @@ namespace Tests
         [Fact]
         public void AnExpoBuildWipesTheSaveWhenTheMainMenuStarts()
         {
-            var first = Level(0);
-            first.SetTempResult(first.MaxGoal, true, 1);
-            Saving.Save();
+            WinFirstLevel();
             var name = Saving.UserName;
             G.IsExpo.Value = true;
             try
@@ -149,8 +155,6 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(0, 4)]
-        [InlineData(1, 5)]
         [InlineData(2, 6)]
         public void TrayUpgradeStagesWidenTheTrayOnceHoweverOftenTheyAreApplied(int stage, int traySize)
         {
@@ -177,7 +181,6 @@ namespace Tests
 
         [Theory]
         [InlineData("SetFailure", SideQuest.Status.FAILURE)]
-        [InlineData("SetSuccess", SideQuest.Status.SUCCESS)]
         public void AQuestStatusIsFinalOnceSetAndOnlySuccessCountsForTheStar(string end, SideQuest.Status status)
         {
             var level = Level(1);

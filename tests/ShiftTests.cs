@@ -18,11 +18,26 @@ namespace Tests
 
         static void TypeWord(WordObject w) => Type(w.Word.primaryText);
 
+        /// Types each menu word, a second apart.
+        static void TypeEach(params string[] inputs)
+        {
+            foreach (var input in inputs) { Type(input); Wait(1); }
+        }
+
+        /// Quits the shift through the pause menu.
+        static void QuitToMenu()
+        {
+            Type("<escape>");
+            Wait(1);
+            Type("main menu");
+            Assert.True(WaitUntil(InMenu, 5));
+        }
+
         /// Opens the first book from the main menu and starts the level with that title (tutorials switched off).
         static void StartLevel(string title)
         {
             SingletonSO<SettingManager>.I.enableTutorial.Value = false;
-            foreach (var input in new[] { "start", "play", "<enter>", title, "<enter>" }) { Type(input); Wait(1); }
+            TypeEach("start", "play", "<enter>", title, "<enter>");
             Assert.True(WaitUntil(() => Shows("skip") || SingletonMB<UpgradeUI>.EI?.gameObject.activeInHierarchy == true, 10), string.Join(" | ", VisibleTexts()));
         }
 
@@ -51,6 +66,7 @@ namespace Tests
             }
         }
 
+        // J9
         [Fact]
         public void AStoryLevelPlaysFromIntroThroughShiftAndResultToTheNextLevel()
         {
@@ -80,6 +96,7 @@ namespace Tests
             Assert.True(WaitUntil(() => Shows("skip"), 10));
         }
 
+        // J6
         [Fact]
         public void ThePauseMenuStopsTheShiftClockOpensSettingsAndWikiAndQuitsToTheMenu()
         {
@@ -103,12 +120,10 @@ namespace Tests
             Assert.Equal(clock, G.timeElapsed.Value);
             Type("resume");
             Assert.True(WaitUntil(() => !Shows("paused") && G.timeElapsed.Value > clock, 3));
-            Type("<escape>");
-            Wait(1);
-            Type("main menu");
-            Assert.True(WaitUntil(InMenu, 5));
+            QuitToMenu();
         }
 
+        // J7
         [Fact]
         public void TheWikiListsOnlyTheEntriesUnlockedInTheSave()
         {
@@ -132,13 +147,14 @@ namespace Tests
             Assert.False(Shows("Hungry") || Shows("???"));
         }
 
+        // J16
         [Fact]
         public void EndlessModePlaysWithTheChosenOptionsAndResumesItsSavedState()
         {
             // Endless offers the dishes and customers unlocked in the save.
             foreach (var guid in new[] { "dish.burger", "dish.fries", "customer.regular" }) SingletonSO<SavingManager>.I.saveData.UnlockContent(guid);
             SingletonSO<SettingManager>.I.enableTutorial.Value = false;
-            foreach (var input in new[] { "start", "endless", "rats", "open" }) { Type(input); Wait(1); }
+            TypeEach("start", "endless", "rats", "open");
             Assert.True(G.CurrentLevel.isEndless && G.isEndless.Value);
             // The rats switched off in the options leave the endless level without its rat wave.
             Assert.False(G.CurrentLevel.enableMouse);
@@ -146,14 +162,11 @@ namespace Tests
             Assert.True(WaitUntil(() => G.totalCustomerAngry.Value > 0, 200));
             Assert.Contains(TimeSpan.FromSeconds((int)G.timeElapsedNormal.Value).ToString(@"mm\:ss"), VisibleTexts());
             int angry = G.totalCustomerAngry.Value;
-            Type("<escape>");
-            Wait(1);
-            Type("main menu");
-            Assert.True(WaitUntil(InMenu, 5));
+            QuitToMenu();
             SingletonSO<SavingManager>.I.Load();
             Assert.Equal(Tuple.Create(0, 0, angry), SingletonSO<SavingManager>.I.saveData.LoadState("endlessState"));
             G.totalCustomerAngry.Value = 0;
-            foreach (var input in new[] { "<escape>", "endless", "open" }) { Type(input); Wait(1); }
+            TypeEach("<escape>", "endless", "open");
             Assert.Equal(angry, G.totalCustomerAngry.Value);
         }
 
@@ -177,7 +190,7 @@ namespace Tests
         {
             foreach (var guid in new[] { "dish.burger", "customer.regular" }) SingletonSO<SavingManager>.I.saveData.UnlockContent(guid);
             SingletonSO<SavingManager>.I.saveData.SaveState("endlessState", Tuple.Create(40, 3));
-            foreach (var input in new[] { "start", "endless", "open" }) { Type(input); Wait(1); }
+            TypeEach("start", "endless", "open");
             Assert.Equal((40, 3), (G.totalSales.Value, G.totalCustomerServed.Value));
             Assert.True(Shows("40"));
         }

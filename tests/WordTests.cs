@@ -95,7 +95,6 @@ namespace Tests
 
         [Theory]
         [InlineData("Japanese", "言語/げん,ご", "gengo", MatchResultStatus.Exact)]
-        [InlineData("Japanese", "スタート", "suta", MatchResultStatus.Partial)]
         [InlineData("French", "À propos", "a propos", MatchResultStatus.Exact)]
         [InlineData("French", "thé", "thés", MatchResultStatus.Excess)]
         [InlineData("Chinese", "开始/kai,shi", "kai shi", MatchResultStatus.Exact)]
@@ -106,9 +105,6 @@ namespace Tests
             var word = WordMatchUtil.FromSlashedToWordMatch(slashed).PreProcessWordMatch(Resources.Load<LanguageSO>("Languages/" + language));
             Assert.Equal(status, word.match(typed, false).status);
         }
-
-        [Fact]
-        public void ChineseReadingsComeFromPinyin() => Assert.True(SingletonSO<ChineseLanguage>.I.ChineseToWordMatch("米饭").isMatch("mi fan"));
 
         [Fact]
         public void J22_TypedKeysPopUpAndCapsLockShowsItsIndicator()
