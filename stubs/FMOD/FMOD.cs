@@ -88,18 +88,6 @@ namespace FMOD.Studio
             position = isValid() ? (int)s.position : 0;
             return isValid() ? FMOD.RESULT.OK : FMOD.RESULT.ERR_INVALID_HANDLE;
         }
-
-        public FMOD.RESULT getParameterByName(string name, out float value)
-        {
-            value = 0;
-            return isValid() && s.parameters.TryGetValue(name, out value) ? FMOD.RESULT.OK : FMOD.RESULT.ERR_INVALID_HANDLE;
-        }
-
-        public FMOD.RESULT getPlaybackState(out PLAYBACK_STATE state)
-        {
-            state = isValid() ? s.state : PLAYBACK_STATE.STOPPED;
-            return isValid() ? FMOD.RESULT.OK : FMOD.RESULT.ERR_INVALID_HANDLE;
-        }
     }
 
     public struct Bus

@@ -13,13 +13,11 @@ namespace I2.Loc
     public class LanguageData
     {
         [JsonProperty("name")] public string Name;
-        [JsonProperty("code")] public string Code;
     }
 
     public class TermData
     {
         [JsonProperty("term")] public string Term;
-        [JsonProperty("type")] public eTermType TermType;
         [JsonProperty("translations")] public string[] Languages = new string[0];
         public string GetTranslation(int languageIndex) => languageIndex >= 0 && languageIndex < Languages.Length ? Languages[languageIndex] : null;
     }

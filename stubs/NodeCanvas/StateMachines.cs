@@ -40,8 +40,6 @@ namespace NodeCanvas.StateMachines
         public List<FSMTransition> transitions = new List<FSMTransition>();
         [NonSerialized] FSMState current;
 
-        public FSMState currentState => current;
-
         protected override IEnumerable<object> Elements => states.Cast<object>().Concat(transitions.Where(t => t.condition != null).Select(t => t.condition));
 
         protected override void OnGraphStarted()

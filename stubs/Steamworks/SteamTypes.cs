@@ -46,7 +46,6 @@ namespace Steamworks
         public CSteamID m_steamIDUser;
         public int m_nGlobalRank;
         public int m_nScore;
-        public int m_cDetails;
     }
 
     public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }

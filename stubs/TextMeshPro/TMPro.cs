@@ -32,7 +32,6 @@ namespace TMPro
             }
         }
 
-        public float fontSize { get => m_fontSize; set { m_fontSize = value; SetVerticesDirty(); SetLayoutDirty(); } }
         public TMP_FontAsset font { get => m_fontAsset; set { m_fontAsset = value; SetAllDirty(); } }
         public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
 

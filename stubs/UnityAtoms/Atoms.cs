@@ -184,10 +184,7 @@ namespace UnityAtoms
     public abstract class AtomCondition<T> : ScriptableObject { public abstract bool Call(T t); }
     public abstract class AtomFunction<R, T> : ScriptableObject { public abstract R Call(T t); }
 
-    public abstract class AtomValueList<T, E> : ScriptableObject where E : AtomEvent<T>
-    {
-        [SerializeField] protected List<T> _serializedList = new List<T>();
-    }
+    public abstract class AtomValueList<T, E> : ScriptableObject where E : AtomEvent<T> { }
 
     public abstract class SetVariableValue<T, P, V, C, R, E1, E2, F, VI> : AtomAction
         where P : struct, IPair<T> where V : AtomVariable<T, P, E1, E2, F> where C : AtomBaseVariable<T>

@@ -20,7 +20,6 @@ namespace XNode
         [NonSerialized] Dictionary<string, NodePort> ports;
 
         public IEnumerable<NodePort> Ports => PortMap.Values;
-        public IEnumerable<NodePort> Inputs => Ports.Where(p => p.IsInput);
         public IEnumerable<NodePort> Outputs => Ports.Where(p => p.IsOutput);
 
         Dictionary<string, NodePort> PortMap
@@ -116,7 +115,6 @@ namespace XNode
 
         public bool IsInput => direction == IO.Input;
         public bool IsOutput => direction == IO.Output;
-        public int ConnectionCount => connections.Count;
         public bool IsConnected => connections.Count > 0;
         public NodePort Connection => connections.FirstOrDefault();
         public List<NodePort> GetConnections() => connections.ToList();
