@@ -34,10 +34,9 @@ namespace XNode
                         var a = f.GetCustomAttributes(true).OfType<PortAttribute>().FirstOrDefault();
                         if (a == null) continue;
                         var dir = a is InputAttribute ? NodePort.IO.Input : NodePort.IO.Output;
-                        if (!a.dynamicPortList) { ports[f.Name] = new NodePort(f.Name, f.FieldType, dir, a.connectionType, a.typeConstraint, this); continue; }
-                        var elementType = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments().FirstOrDefault() ?? typeof(object);
+                        if (!a.dynamicPortList) { ports[f.Name] = new NodePort(f.Name, dir, a.connectionType, this); continue; }
                         int count = (f.GetValue(this) as IList)?.Count ?? 0;
-                        for (int i = 0; i < count; i++) ports[f.Name + " " + i] = new NodePort(f.Name + " " + i, elementType, dir, a.connectionType, a.typeConstraint, this);
+                        for (int i = 0; i < count; i++) ports[f.Name + " " + i] = new NodePort(f.Name + " " + i, dir, a.connectionType, this);
                     }
                 return ports;
             }
@@ -67,22 +66,20 @@ namespace XNode
         [AttributeUsage(AttributeTargets.Field)]
         public abstract class PortAttribute : Attribute
         {
-            public ShowBackingValue backingValue;
             public ConnectionType connectionType;
-            public TypeConstraint typeConstraint;
             public bool dynamicPortList;
         }
 
         public class InputAttribute : PortAttribute
         {
             public InputAttribute(ShowBackingValue backingValue = ShowBackingValue.Unconnected, ConnectionType connectionType = ConnectionType.Multiple, TypeConstraint typeConstraint = TypeConstraint.None, bool dynamicPortList = false)
-            { this.backingValue = backingValue; this.connectionType = connectionType; this.typeConstraint = typeConstraint; this.dynamicPortList = dynamicPortList; }
+            { this.connectionType = connectionType; this.dynamicPortList = dynamicPortList; }
         }
 
         public class OutputAttribute : PortAttribute
         {
             public OutputAttribute(ShowBackingValue backingValue = ShowBackingValue.Never, ConnectionType connectionType = ConnectionType.Multiple, TypeConstraint typeConstraint = TypeConstraint.None, bool dynamicPortList = false)
-            { this.backingValue = backingValue; this.connectionType = connectionType; this.typeConstraint = typeConstraint; this.dynamicPortList = dynamicPortList; }
+            { this.connectionType = connectionType; this.dynamicPortList = dynamicPortList; }
         }
 
         [AttributeUsage(AttributeTargets.Class)] public class CreateNodeMenuAttribute : Attribute { public string menuName; public int order; public CreateNodeMenuAttribute(string menuName, int order = 0) { this.menuName = menuName; this.order = order; } }
@@ -103,14 +100,12 @@ namespace XNode
         readonly List<NodePort> connections = new List<NodePort>();
         public string fieldName { get; }
         public Node node { get; }
-        public Type ValueType { get; }
         public IO direction { get; }
         public Node.ConnectionType connectionType { get; }
-        public Node.TypeConstraint typeConstraint { get; }
 
-        public NodePort(string fieldName, Type type, IO direction, Node.ConnectionType connectionType, Node.TypeConstraint typeConstraint, Node node)
+        public NodePort(string fieldName, IO direction, Node.ConnectionType connectionType, Node node)
         {
-            this.fieldName = fieldName; ValueType = type; this.direction = direction; this.connectionType = connectionType; this.typeConstraint = typeConstraint; this.node = node;
+            this.fieldName = fieldName; this.direction = direction; this.connectionType = connectionType; this.node = node;
         }
 
         public bool IsInput => direction == IO.Input;
