@@ -4,8 +4,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { WindowsPlayer = 2, OSXPlayer = 1, LinuxPlayer = 13, WindowsEditor = 7, OSXEditor = 0, LinuxEditor = 16 }
-    public enum SystemLanguage { English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Chinese = 6, ChineseSimplified = 40, ChineseTraditional = 41, Spanish = 34, Portuguese = 28, Italian = 21, Russian = 30, Unknown = 42 }
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
 
     public static class Application
@@ -30,20 +28,10 @@ namespace UnityEngine
         }
         public static void SetPersistentDataPath(string path) { dataPath = path; PlayerPrefs.Reload(); }
 
-        public static string dataPathRoot => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string version { get; set; } = "1.0.0";
-        public static string productName => "Game";
-        public static string companyName => "Studio";
         public static string identifier => "com.studio.game";
-        public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isFocused => true;
-        public static bool isMobilePlatform => false;
         public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; } = -1;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static bool isQuitting { get; private set; }
 
         public static void Quit() => Quit(0);
@@ -90,11 +78,8 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static float dpi => 96;
         public static bool fullScreen { get; set; } = true;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRateRatio = new RefreshRate { numerator = 60, denominator = 1 } };
-        public static Resolution[] resolutions => new[] { new Resolution { width = 1280, height = 720 }, currentResolution };
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
         public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
     }

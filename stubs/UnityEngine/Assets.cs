@@ -21,16 +21,10 @@ namespace UnityEngine
         public Material() { }
         public Material(Material source) { color = source.color; }
         public Color color { get; set; } = Color.white;
-        public Shader shader { get; set; }
         readonly System.Collections.Generic.Dictionary<string, object> props = new System.Collections.Generic.Dictionary<string, object>();
         public void SetFloat(string n, float v) => props[n] = v;
         public float GetFloat(string n) => props.TryGetValue(n, out var v) ? (float)v : 0f;
-        public void SetColor(string n, Color v) => props[n] = v;
-        public Color GetColor(string n) => props.TryGetValue(n, out var v) ? (Color)v : Color.clear;
-        public void SetVector(string n, Vector4 v) => props[n] = v;
-        public void SetTexture(string n, Texture v) => props[n] = v;
         public void SetInt(string n, int v) => props[n] = (float)v;
-        public bool HasProperty(string n) => true;
     }
     public sealed class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; public static int PropertyToID(string name) => name.GetHashCode(); }
     public sealed class AudioClip : Object { public float length => 1f; }

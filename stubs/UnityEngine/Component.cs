@@ -72,7 +72,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, enableCalled, started;
-        public bool useGUILayout { get; set; }
 
         internal object Send(string message) => EngineLoop.SendMessage(this, message);
 
@@ -110,28 +109,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in Coroutine.all.Where(c => c.owner == this && c.root == routine)) c.done = true; }
         public void StopAllCoroutines() { foreach (var c in Coroutine.all.Where(c => c.owner == this)) c.done = true; }
-
-        internal static readonly List<InvokeCall> invokes = new List<InvokeCall>();
-        internal sealed class InvokeCall { public MonoBehaviour target; public string method; public float time, repeat; public bool done; }
-
-        public void Invoke(string methodName, float time) => invokes.Add(new InvokeCall { target = this, method = methodName, time = Time.time + time, repeat = -1 });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => invokes.Add(new InvokeCall { target = this, method = methodName, time = Time.time + time, repeat = repeatRate });
-        public void CancelInvoke() { foreach (var i in invokes.Where(i => i.target == this)) i.done = true; }
-        public void CancelInvoke(string methodName) { foreach (var i in invokes.Where(i => i.target == this && i.method == methodName)) i.done = true; }
-        public bool IsInvoking(string methodName) => invokes.Any(i => i.target == this && i.method == methodName && !i.done);
-        public bool IsInvoking() => invokes.Any(i => i.target == this && !i.done);
-
-        internal static void TickInvokes()
-        {
-            foreach (var i in invokes.ToArray())
-            {
-                if (i.done || i.target == null) { i.done = true; continue; }
-                if (i.time > Time.time || !i.target.isActiveAndEnabled) continue;
-                i.target.SendWithArg(i.method, null);
-                if (i.repeat > 0) i.time += i.repeat; else i.done = true;
-            }
-            invokes.RemoveAll(i => i.done);
-        }
 
         public static void print(object message) => Debug.Log(message);
     }

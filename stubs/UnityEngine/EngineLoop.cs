@@ -66,7 +66,6 @@ namespace UnityEngine
             foreach (var b in behaviours.ToArray())
                 if (b.started && b.isActiveAndEnabled) b.Send("Update");
             Coroutine.TickAll(false);
-            MonoBehaviour.TickInvokes();
             MainThread.RunPending();
             OnUpdate?.Invoke();
             foreach (var b in behaviours.ToArray())
@@ -135,7 +134,6 @@ namespace UnityEngine
             deferred.Clear();
             deferDepth = 0;
             Coroutine.all.Clear();
-            MonoBehaviour.invokes.Clear();
             Time.Reset();
             SceneManagement.SceneManager.Reset();
             InputSystem.Keyboard.Reset();

@@ -28,13 +28,8 @@ namespace UnityEngine
         }
 
         public static bool GetKeyDown(KeyCode k) => ToKey(k) is var key && key != Key.None && Keyboard.current[key].wasPressedThisFrame;
-        public static bool GetKeyUp(KeyCode k) => ToKey(k) is var key && key != Key.None && Keyboard.current[key].wasReleasedThisFrame;
-        public static bool GetKey(KeyCode k) => ToKey(k) is var key && key != Key.None && Keyboard.current[key].isPressed;
         public static bool anyKey => Keyboard.current.anyKey.isPressed;
-        public static bool anyKeyDown => Keyboard.current.anyKey.wasPressedThisFrame;
         public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static bool GetMouseButton(int button) => false;
         public static Vector3 mousePosition => Vector3.zero;
         public static Vector2 mouseScrollDelta => Vector2.zero;
     }

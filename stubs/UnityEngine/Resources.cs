@@ -19,7 +19,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes) { bytesField = bytes; textField = System.Text.Encoding.UTF8.GetString(bytes); }
         public string text => textField;
         public byte[] bytes => bytesField;
-        public long dataSize => bytesField.Length;
         public override string ToString() => text;
     }
 
@@ -153,8 +152,6 @@ namespace UnityEngine
             r.Complete();
             return r;
         }
-        public static void UnloadAsset(Object asset) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 
         // ---- JSON filling, as the editor's serializer would -------------------------------------------
 

@@ -6,15 +6,10 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float timeSinceLevelLoad => time - levelLoadTime;
         public static float realtimeSinceStartup => unscaledTime;
-        public static double timeAsDouble => time;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
-        public static float fixedUnscaledTime => unscaledTime;
         public static int frameCount { get; private set; }
         internal static float levelLoadTime;
 

@@ -26,7 +26,6 @@ namespace UnityEngine.Events
         [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         protected List<Delegate> Listeners => listeners ??= new List<Delegate>();
         public void RemoveAllListeners() => Listeners.Clear();
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
 
         /// What the editor does when a listener is wired in the inspector (the host's builders act as the editor).
         public void AddPersistentListener(Object target, string methodName, object argument = null) =>
@@ -44,7 +43,6 @@ namespace UnityEngine.Events
                 catch (Exception e) { Debug.LogException(e.InnerException ?? e); }
             }
         }
-        public int ListenerCount => Listeners.Count;
         protected void Add(Delegate d) => Listeners.Add(d);
         protected void Remove(Delegate d) { var i = Listeners.LastIndexOf(d); if (i >= 0) Listeners.RemoveAt(i); }
         protected void InvokeAll(Action<Delegate> call)

@@ -24,7 +24,6 @@ namespace UnityEngine.InputSystem
         public bool isPressed => pressed;
         public bool wasPressedThisFrame => pressedThisFrame;
         public bool wasReleasedThisFrame => releasedThisFrame;
-        public float ReadValue() => pressed ? 1f : 0f;
         public virtual string displayName { get; internal set; }
         public string name => displayName?.ToLowerInvariant();
     }
@@ -72,25 +71,10 @@ namespace UnityEngine.InputSystem
         }
 
         public KeyControl this[Key key] => keys[key];
-        public IEnumerable<KeyControl> allKeys => keys.Values;
-        public KeyControl spaceKey => keys[Key.Space];
-        public KeyControl enterKey => keys[Key.Enter];
         public KeyControl tabKey => keys[Key.Tab];
-        public KeyControl escapeKey => keys[Key.Escape];
-        public KeyControl backspaceKey => keys[Key.Backspace];
-        public KeyControl capsLockKey => keys[Key.CapsLock];
-        public KeyControl leftShiftKey => keys[Key.LeftShift];
-        public KeyControl rightShiftKey => keys[Key.RightShift];
-        public KeyControl leftCtrlKey => keys[Key.LeftCtrl];
-        public KeyControl upArrowKey => keys[Key.UpArrow];
-        public KeyControl downArrowKey => keys[Key.DownArrow];
-        public KeyControl leftArrowKey => keys[Key.LeftArrow];
-        public KeyControl rightArrowKey => keys[Key.RightArrow];
-        public KeyControl f1Key => keys[Key.F1];
         public KeyControl f2Key => keys[Key.F2];
         public KeyControl f3Key => keys[Key.F3];
         public KeyControl f4Key => keys[Key.F4];
-        public ButtonControl shiftKey => new ButtonControl { pressed = keys[Key.LeftShift].pressed || keys[Key.RightShift].pressed };
 
         /// Queues one typed character: its key goes down for a frame and the text reaches onTextInput.
         public void Type(char ch) => queue.Enqueue((KeyFor(ch), ch, null));
@@ -100,8 +84,6 @@ namespace UnityEngine.InputSystem
         /// Queues a key going down and staying down (isPressed) until Release.
         public void Hold(Key key) => toHold.Add(key);
         public void Release(Key key) => toLift.Add(key);
-        public void Compose(string ime) => queue.Enqueue((Key.None, null, ime));
-        public bool HasQueuedInput => queue.Count > 0;
 
         internal static Key KeyFor(char ch)
         {

@@ -13,8 +13,6 @@ namespace UnityEngine.SceneManagement
         internal string nameField;
         public string name => nameField;
         public string path => nameField == null ? null : "Assets/Scenes/" + nameField + ".unity";
-        public int buildIndex => SceneManager.BuildIndexOf(nameField);
-        public bool isLoaded { get { var h = handleField; return h != 0 && SceneManager.loaded.Any(s => s.handleField == h); } }
         public int handle => handleField;
         public bool IsValid() => handleField != 0;
         public GameObject[] GetRootGameObjects() { var h = handleField; return EngineLoop.gameObjects.Where(g => g.transform.parent == null && g.scene.handleField == h).ToArray(); }
@@ -35,7 +33,6 @@ namespace UnityEngine.SceneManagement
         internal static readonly Scene DontDestroyOnLoadScene = new Scene { handleField = -1, nameField = "DontDestroyOnLoad" };
 
         public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
         public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
 
         /// Registers the code that builds a scene's objects (the host's stand-in for a scene file).
@@ -46,12 +43,7 @@ namespace UnityEngine.SceneManagement
         }
 
         internal static int BuildIndexOf(string name) => builders.FindIndex(b => b.name == name);
-        public static int sceneCount => loaded.Count;
-        public static int sceneCountInBuildSettings => builders.Count;
         public static Scene GetActiveScene() => active;
-        public static bool SetActiveScene(Scene s) { var old = active; active = s; activeSceneChanged?.Invoke(old, s); return true; }
-        public static Scene GetSceneAt(int i) => loaded[i];
-        public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
 
         public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
         public static void LoadScene(int index) => LoadScene(builders[index].name);
@@ -68,8 +60,6 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation UnloadSceneAsync(string name) { var s = GetSceneByName(name); Unload(s); var op = new AsyncOperation(); op.Complete(); return op; }
-        public static AsyncOperation UnloadSceneAsync(Scene s) { Unload(s); var op = new AsyncOperation(); op.Complete(); return op; }
 
         static void Unload(Scene s)
         {
@@ -77,7 +67,6 @@ namespace UnityEngine.SceneManagement
             foreach (var go in roots) if (go.activeInHierarchy) go.Sleep();
             foreach (var go in roots) Object.DestroyNow(go);
             loaded.Remove(s);
-            sceneUnloaded?.Invoke(s);
         }
 
         /// Performs the scene loads asked for since the last frame (Unity finishes a load at the next frame).
