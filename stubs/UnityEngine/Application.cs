@@ -66,14 +66,6 @@ namespace UnityEngine
         public static readonly System.Collections.Generic.List<string> OpenedUrls = new System.Collections.Generic.List<string>();
     }
 
-    public struct Resolution
-    {
-        public int width, height;
-        public RefreshRate refreshRateRatio;
-        public override string ToString() => $"{width} x {height}";
-    }
-    public struct RefreshRate { public uint numerator, denominator; public double value => denominator == 0 ? 0 : (double)numerator / denominator; }
-
     public static class Screen
     {
         public static int width { get; private set; } = 1920;

@@ -8,10 +8,8 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float timeSinceLevelLoad => time - levelLoadTime;
         public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
-        internal static float levelLoadTime;
 
         internal static void Advance(float frame)
         {
@@ -24,7 +22,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            timeScale = 1f; deltaTime = unscaledDeltaTime = time = unscaledTime = levelLoadTime = 0; frameCount = 0;
+            timeScale = 1f; deltaTime = unscaledDeltaTime = time = unscaledTime = 0; frameCount = 0;
         }
     }
 }

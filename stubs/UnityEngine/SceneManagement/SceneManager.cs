@@ -33,7 +33,6 @@ namespace UnityEngine.SceneManagement
         internal static readonly Scene DontDestroyOnLoadScene = new Scene { handleField = -1, nameField = "DontDestroyOnLoad" };
 
         public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
 
         /// Registers the code that builds a scene's objects (the host's stand-in for a scene file).
         public static void RegisterBuilder(string name, Action build)
@@ -83,14 +82,11 @@ namespace UnityEngine.SceneManagement
                 }
                 var scene = new Scene { handleField = nextHandle++, nameField = name };
                 loaded.Add(scene);
-                var old = active;
                 if (mode == LoadSceneMode.Single) active = scene;
                 var prev = active;
                 active = scene;
                 using (EngineLoop.Defer()) builders[BuildIndexOf(name)].build();
                 active = mode == LoadSceneMode.Single ? scene : prev;
-                Time.levelLoadTime = Time.time;
-                if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(old, scene);
                 sceneLoaded?.Invoke(scene, mode);
                 op.Complete();
             }
