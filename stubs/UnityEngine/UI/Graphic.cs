@@ -63,6 +63,7 @@ namespace UnityEngine.UI
     {
         internal static readonly HashSet<Graphic> dirtyGraphics = new HashSet<Graphic>();
         static CanvasUpdateRegistry() => EngineLoop.OnLateUpdate += PerformUpdate;
+        /// Referencing the class runs its static constructor, which hooks the update into the frame loop.
         internal static void Touch() { }
 
         internal static void PerformUpdate()
