@@ -12,21 +12,7 @@ public static class AsyncUtil
     /// </summary>
     public static UniTask ToUniTask(this UnityEvent unityEvent, CancellationToken ct = default)
     {
-        var source = new UniTaskCompletionSource();
-        UnityAction handler = null;
-        var registration = ct.Register(() =>
-        {
-            unityEvent.RemoveListener(handler);
-            source.TrySetCanceled(ct);
-        });
-        handler = () =>
-        {
-            unityEvent.RemoveListener(handler);
-            registration.Dispose();
-            source.TrySetResult();
-        };
-        unityEvent.AddListener(handler);
-        return source.Task;
+        return unityEvent.OnInvokeAsync(ct);
     }
 
     public static UniTask<T> ToUniTask<T>(this UnityEvent<T> unityEvent, CancellationToken ct = default)

@@ -52,7 +52,7 @@ public class Chef : SingletonSceneMB<Chef>
     /// </summary>
     UniTask Queue(Func<CancellationToken, UniTask> task, CancellationToken ct)
     {
-        return _queue.Queue(queueCt => task(CancellationTokenSource.CreateLinkedTokenSource(ct, queueCt).Token));
+        return _queue.Queue(queueCt => task(AsyncUtil.Combine(ct, queueCt)));
     }
 
     public UniTask GoToPOI(PointOfInterest poi, CancellationToken ct = default)
