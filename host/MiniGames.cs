@@ -177,8 +177,8 @@ namespace Host
             var go = MiniGameRoot("MiniGameIceShaver");
             Text(go.transform, "prompt", "Shave", "MiniGame/Shave");
             var ice = Go("ice", go.transform);
-            go.Add<MiniGameIceShaver>("prompt", L("MiniGame/Shave"), "bashButtons", new[] { Key(go.transform, "shave left", K.LeftArrow), Key(go.transform, "shave right", K.RightArrow) },
-                "iceTransform", ice.GetComponent<RectTransform>(), "finalIceImage", Img(go.transform, "shaved ice"), "iceAnimator", ice.Add<Animator>(),
+            go.Add<MiniGameIceShaver>("bashButtons", new[] { Key(go.transform, "shave left", K.LeftArrow), Key(go.transform, "shave right", K.RightArrow) },
+                "iceTransform", ice.GetComponent<RectTransform>(), "iceAnimator", ice.Add<Animator>(),
                 "anchorMax", 100f, "moveDuration", 0.1f, "shaveCount", 6);
             return go;
         }
@@ -239,7 +239,7 @@ namespace Host
             State(ball.transform, "takoyaki", "Batter", "HalfCooked", "Cooked", "Done");
             Key(ball.transform, "turn", K.None);
             go.Add<MiniGameTakoyaki>("takoyakiTemplate", ball, "takoyakiParent", balls.transform, "stepSprites", new[] { S("Batter"), S("HalfCooked"), S("Cooked"), S("Done") }.ToList(),
-                "keys", new[] { K.F1, K.F2, K.F3, K.F4 }, "takoyakiCount", 4, "columnCount", 4);
+                "keys", new[] { K.F1, K.F2, K.F3, K.F4 }, "takoyakiCount", 4);
             return go;
         }
 

@@ -39,7 +39,6 @@ namespace Host
             Register("Rat", Rat("Rat"));
             Register("RatTwitch", Rat("RatTwitch"));
             Register("SimpleTrayItemUI", SimpleTrayItemUI());
-            Register("LevelUI2", LevelUI2(Template("LevelUI2").transform));
             Register("BaseLevelSelectionGroup", LevelPage("BaseLevelSelectionGroup", 3));
             Register("BaseLevelSelectionGroupSingle", LevelPage("BaseLevelSelectionGroupSingle", 1));
             Register("SettingOptionUI", SettingOption());
@@ -106,7 +105,7 @@ namespace Host
             var head = Go("head", go.transform).transform;
             head.localPosition = new Vector3(0, 1.5f, 0);
             var hand = Go("hand", facing).transform;
-            go.Add<Actor>("spriteRenderer", sprite, "gun", gun.transform, "facing", facing, "leaning", sprite.transform, "bobbing", sprite.transform,
+            go.Add<Actor>("spriteRenderer", sprite, "gun", gun.transform, "leaning", sprite.transform,
                 "headPosition", head, "handPosition", hand, "headWearParent", Go("headWear", head).transform, "handGrabParent", Go("handGrab", hand).transform,
                 "height", 1.5f, "sfxGunCocking", Sfx(SoundEvent.SFX.Gameplay.PelletGunCocking));
             return go;
@@ -331,7 +330,7 @@ namespace Host
             var api = go.Add<TwitchApiCallHelper>();
             go.Add<TwitchIntegrationManager>("oauth", go.Add<TwitchOAuth>("twitchApiCallHelper", api), "twitchApiCallHelper", api,
                 "twitchConnected", Variable<BoolVariable>("twitchConnected"), "twitchAccountName", Variable<StringVariable>("twitchAccountName"),
-                "onLevelChanged", Variable<VoidEvent>("onLevelChanged"), "onShiftEnd", Variable<VoidEvent>("onShiftEnd"));
+                "onLevelChanged", Variable<VoidEvent>("onLevelChanged"));
             return go;
         }
 

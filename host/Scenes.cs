@@ -138,7 +138,7 @@ namespace Host
             view.Add<LevelDetailUI>("levelText", Text(view.transform, "level"), "levelTitleText", Text(view.transform, "title"),
                 "highScoreValueText", Text(view.transform, "best"), "levelDescriptionText", Text(view.transform, "description"),
                 "questStar", Go("quest star", view.transform).Add<SpriteState>(), "start", Key(view.transform, "start", K.Enter),
-                "scorebar", Scorebar(view.transform), "backButton", view.Child<ButtonKeyObject>("back"), "notepadTransform", Go("notepad", view.transform).GetComponent<RectTransform>(),
+                "scorebar", Scorebar(view.transform), "notepadTransform", Go("notepad", view.transform).GetComponent<RectTransform>(),
                 "leaderboardGameObject", Leaderboard(view.transform), "levelLocalizedString", Term("Level/Label"));
             var difficulty = Go("difficulty", view.transform);
             difficulty.Add<DifficultySelectorUI>("prevDifficultyButton", Key(difficulty.transform, "easier", K.DownArrow),
@@ -351,7 +351,7 @@ namespace Host
             Go("ObjectPoolManager").Add<ObjectPoolManager>();
             Go("WPMTracker").Add<WPMTracker>("wpmVariable", global.wpm);
             SteamAchievements();
-            Go("ItemJumpManager").Add<ItemJumpManager>("simpleItemUIPrefab", Resources.Load<SimpleTrayItemUI>("Prefabs/SimpleTrayItemUI"), "easeType", DG.Tweening.Ease.OutQuad);
+            Go("ItemJumpManager").Add<ItemJumpManager>("simpleItemUIPrefab", Resources.Load<SimpleTrayItemUI>("Prefabs/SimpleTrayItemUI"));
             Go("RestaurantManager").Add<RestaurantManager>("CutsceneHUD", cutscene, "door", door, "chefLocation", chefSpot, "mainVirtualCamera", vcam,
                 "generators", new Dictionary<string, ITextGenerator> { ["customer"] = new PresetTextGenerator { textGenSO = Resources.Load<TextGenSO>("Words/Gen_Customer") } },
                 "defaultGenerator", new WordBankTextGenerator { WordBank = global.defaultWordBank });
@@ -398,10 +398,10 @@ namespace Host
             {
                 var p = Go(name, go.transform);
                 p.transform.localPosition = new Vector3(dx, 0);
-                return p.Add<PointOfInterest>("stopDirection", facing, "isSeat", dx != 0, "seatHeight", dx != 0 ? 0.3f : 0);
+                return p.Add<PointOfInterest>("stopDirection", facing, "isSeat", true, "seatHeight", 0.3f);
             }
             go.Add<Seat>();
-            go.Add<Table>("left", Point("left", -1, PointOfInterest.StopDirection.Right), "right", Point("right", 1, PointOfInterest.StopDirection.Left), "chef", Point("chef", 0, PointOfInterest.StopDirection.None));
+            go.Add<Table>("left", Point("left", -1, PointOfInterest.StopDirection.Right), "right", Point("right", 1, PointOfInterest.StopDirection.Left));
         }
 
         /// Typing its word takes the money of every customer group waiting to pay; it takes input only while one waits.
@@ -435,7 +435,7 @@ namespace Host
                 slots[i].delButton.receiveInputController.AddLink(noMiniGame);
             }
             var trash = Key(go.transform, "trash", K.Delete);
-            go.Add<Tray>("trashButton", trash);
+            go.Add<Tray>();
             go.Add<TrayUI>("slots", slots, "trashButton", trash);
         }
 
@@ -542,7 +542,7 @@ namespace Host
             var questStar = Go("quest star", panel.transform);
             go.Add<ResultUI>("canvasGroup", panel.Add<CanvasGroup>(), "headerText", Text(panel.transform, "result"), "statsText", Text(panel.transform, "stats"),
                 "notepadTransform", Go("notepad", panel.transform).GetComponent<RectTransform>(), "leaderboardGameObject", Leaderboard(panel.transform),
-                "challengesGameObject", Go("challenges", panel.transform), "challengesStarsIcon", new[] { questStar.Add<SpriteState>("image", questStar.Add<Image>(), "sprites", new[] { Resources.Load<Sprite>("Sprites/NoQuestStar"), Resources.Load<Sprite>("Sprites/QuestStar") }) },
+                "challengesStarsIcon", new[] { questStar.Add<SpriteState>("image", questStar.Add<Image>(), "sprites", new[] { Resources.Load<Sprite>("Sprites/NoQuestStar"), Resources.Load<Sprite>("Sprites/QuestStar") }) },
                 "scorebar", Scorebar(panel.transform), "continueButton", Words(panel.transform, "continue", "`continue`", "Result/Continue"),
                 "retryButton", Words(panel.transform, "retry", "`retry`", "Result/Retry"), "mainMenuButton", Words(panel.transform, "menu", "`menu`", "Result/MainMenu"),
                 "logo", Go("logo", panel.transform).Add<SpriteState>(), "successTitle", Term("Result/Success"), "failureTitle", Term("Result/Failure"),
@@ -577,7 +577,7 @@ namespace Host
                 var players = Enumerable.Range(1, 5).Select(i => Object.Instantiate(Resources.Load<LeaderboardItemUI>("Prefabs/LeaderboardItemUI"), board.transform)).ToArray();
                 return board.Add<LeaderboardUI>("variable", variable, "nowText", Text(Go("now", board.transform).transform, type + " now"), "bestText", Text(board.transform, type + " best"),
                     "nowPin", Go("now pin", board.transform).Add<Scrollbar>(), "bestPin", Go("best pin", board.transform).Add<Scrollbar>(), "graphParent", graph.transform,
-                    "graphBarTemplate", bar, "playerList", players, "friendData", new LeaderboardUI.LeaderboardItem[0], "sort", sort, "leaderboardType", type, "displayType", display);
+                    "graphBarTemplate", bar, "playerList", players, "sort", sort, "leaderboardType", type, "displayType", display);
             }
             return go.Add<LeaderboardManager>("leaderboardUIs", new[] {
                     Board(SteamLeaderboard.LeaderboardType.Time, global.timeElapsedNormal, Steamworks.ELeaderboardSortMethod.k_ELeaderboardSortMethodAscending, Steamworks.ELeaderboardDisplayType.k_ELeaderboardDisplayTypeTimeMilliSeconds),
