@@ -8,6 +8,7 @@ using MB_Scripts;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -21,6 +22,10 @@ namespace Host
             if (!active) go.SetActive(false);
             return go;
         }
+
+        public static Image Img(Transform parent, string name) => Go(name, parent).Add<Image>();
+
+        public static RectTransform Rect(Transform parent, string name) => Go(name, parent).GetComponent<RectTransform>();
 
         /// Adds a component (or takes the one already there) and sets the given fields: "name", value, ...
         public static T Add<T>(this GameObject go, params object[] fields) where T : Component

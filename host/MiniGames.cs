@@ -29,7 +29,7 @@ namespace Host
             var go = Template(name);
             go.Add<Canvas>();
             var header = Go("header", go.transform);
-            header.Add<MiniGameHeaderUI>("backButton", Key(header.transform, "give up", K.Delete), "timerFill", Go("time left", header.transform).GetComponent<RectTransform>());
+            header.Add<MiniGameHeaderUI>("backButton", Key(header.transform, "give up", K.Delete), "timerFill", Rect(header.transform, "time left"));
             return go;
         }
 
@@ -43,8 +43,6 @@ namespace Host
         }
         /// Shown only once the minigame picks it.
         static SpriteState Hidden(SpriteState state) { state.gameObject.SetActive(false); return state; }
-        static Image Img(Transform parent, string name) => Go(name, parent).Add<Image>();
-        static RectTransform Rect(Transform parent, string name) => Go(name, parent).GetComponent<RectTransform>();
 
         static GameObject Atole()
         {
@@ -71,7 +69,7 @@ namespace Host
                 "stepOne", one, "stepTwo", two, "removePlateAction", Key(one.transform, "take", K.Enter), "placePlateAction", Key(two.transform, "put", K.Enter),
                 "rightButton", Key(two.transform, "next", K.RightArrow), "leftButton", Key(two.transform, "previous", K.LeftArrow),
                 "utensilDisplay", Enumerable.Range(1, 3).Select(i => Img(two.transform, "choice " + i)).ToArray(),
-                "items", new[] { "CleanPlate", "Fork", "Knife", "DirtyPlate" }.Select(n => new Item { sprite = S(n) }).ToList(), "cleanPlateIndex", 0, "dirtyPlateIndex", 3);
+                "items", new[] { "CleanPlate", "Fork", "Knife", "DirtyPlate" }.Select(n => new Item { sprite = S(n) }).ToList(), "dirtyPlateIndex", 3);
             return go;
         }
 
@@ -214,7 +212,7 @@ namespace Host
                 return s;
             }).ToArray();
             return go.Add<MiniGameChoppingPart>("knifeTransform", Rect(go.transform, "knife"), "slicedSprites", slices, "chopButton", Key(go.transform, "chop", K.Space),
-                "speed", 500f, "extraRange", 40f, "yLimit", 180f, "choppingDuration", 0.2f, "OnChoppingComplete", new UnityEngine.Events.UnityEvent<bool>());
+                "OnChoppingComplete", new UnityEngine.Events.UnityEvent<bool>());
         }
 
         /// Pick the place of the mold that makes the shown moon cake; the molds are shuffled over the places
@@ -264,7 +262,7 @@ namespace Host
                 return bowl.transform;
             }
             GameObject Ball(string name) { var b = Go(name + " ball", go.transform, false); b.Add<Image>(); return b; }
-            go.Add<MiniGameTangYuan>("maxItem", 5, "left", Ball("left"), "mid", Ball("middle"), "right", Ball("right"),
+            go.Add<MiniGameTangYuan>("left", Ball("left"), "mid", Ball("middle"), "right", Ball("right"),
                 "leftButton", Key(go.transform, "drop left", K.LeftArrow), "midButton", Key(go.transform, "drop middle", K.DownArrow), "rightButton", Key(go.transform, "drop right", K.RightArrow),
                 "panelTransform", panel.transform, "leftTransform", Bowl("left"), "midTransform", Bowl("middle"), "rightTransform", Bowl("right"));
             return go;

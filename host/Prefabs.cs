@@ -156,7 +156,7 @@ namespace Host
         static GameObject RecipeVisualizer()
         {
             var go = Template("RecipeVisualizer");
-            go.Add<RecipeVisualizer>("leftImage", Go("combine left", go.transform).Add<Image>(), "rightImage", Go("combine right", go.transform).Add<Image>());
+            go.Add<RecipeVisualizer>("leftImage", Img(go.transform, "combine left"), "rightImage", Img(go.transform, "combine right"));
             return go;
         }
 
@@ -220,7 +220,7 @@ namespace Host
             for (int i = 0; i < 3; i++) stars[i] = Go("star", high.transform).Add<SpriteState>();
             go.gameObject.Add<LevelUI2>("headerUI", Words(go, "level", ""), "descUI", Text(go, "description"),
                 "levelHighScoreUI", high.Add<LevelHighscoreUI>("highscoreUI", Text(high.transform, "best"), "starsIcon", stars, "sidequestStarIcon", Go("quest star", high.transform).Add<SpriteState>()),
-                "image", Go("image", go).Add<Image>(), "image2", Go("image2", go).Add<Image>(), "_isUnlocked", true);
+                "image", Img(go, "image"), "image2", Img(go, "image2"), "_isUnlocked", true);
             // As wired in the editor: a locked level's title takes no input.
             var level = go.GetComponent<LevelUI2>();
             level.OnLocked.AddPersistentListener(level.headerUI, nameof(TextWithWordObject.SetReceiveInput), false);
@@ -252,7 +252,7 @@ namespace Host
                 "sfxFoodPicked", Sfx(SoundEvent.SFX.Gameplay.FoodPicked), "sfxFoodWarning", Sfx(SoundEvent.SFX.Gameplay.FoodWarning),
                 "sfxFoodDone", Sfx(SoundEvent.SFX.Gameplay.FoodDone), "sfxFoodBurnt", Sfx(SoundEvent.SFX.Gameplay.FoodBurnt));
             go.Add<TrayItemUI2>("image", Go("item", go.transform).Add<SpriteRenderer>(),
-                "stackUI", stack.Add<StackUI>("text", Text(stack.transform, "count"), "stackIndicator", bar.transform), "progressBar", Go("progress", go.transform).GetComponent<RectTransform>());
+                "stackUI", stack.Add<StackUI>("text", Text(stack.transform, "count"), "stackIndicator", bar.transform), "progressBar", Rect(go.transform, "progress"));
             return go;
         }
 
@@ -279,8 +279,8 @@ namespace Host
             var go = Template("ProgressionBookUI");
             var stars = Go("stars", go.transform);
             go.Add<ProgressionBookUI>("text", Text(stars.transform, "stars"), "canvasGroup", go.Add<CanvasGroup>(), "starCollectedGroup", stars.transform,
-                "bookImage", Go("book", go.transform).Add<Image>(), "lockedImage", Go("locked", go.transform, false).Add<Image>(),
-                "foodImage", Go("food", go.transform).Add<Image>(), "dimOverlay", Go("dim", go.transform).Add<Image>());
+                "bookImage", Img(go.transform, "book"), "lockedImage", Go("locked", go.transform, false).Add<Image>(),
+                "foodImage", Img(go.transform, "food"), "dimOverlay", Img(go.transform, "dim"));
             return go;
         }
 
@@ -311,7 +311,7 @@ namespace Host
             CanvasGroup Group(string name) => Go(name, go.transform).Add<CanvasGroup>();
             var show = Group("show image");
             go.Add<ScreenFXManager>("canvas", go.Add<Canvas>(), "fadeGroup", Group("fade"), "flashGroup", Group("flash"), "showImageGroup", show,
-                "image", Go("image", show.transform).Add<Image>(), "prefabContainer", Go("prefab", show.transform).transform, "narrationText", Text(go.transform, "narration"));
+                "image", Img(show.transform, "image"), "prefabContainer", Go("prefab", show.transform).transform, "narrationText", Text(go.transform, "narration"));
             return go;
         }
 

@@ -63,7 +63,7 @@ namespace Host
             Camera();
             var root = Go("Menu");
             root.Add<Canvas>();
-            var background = Go("background", root.transform).Add<Image>();
+            var background = Img(root.transform, "background");
             var fsm = ScriptableObject.CreateInstance<FSM>();
             // The machine starts in an empty state that goes to the screen a scene change asked for (menuState), else to the title.
             fsm.states.Add(new FSMState { name = "Entry" });
@@ -128,7 +128,7 @@ namespace Host
         /// The open book: two pages of the progression's levels; typing a level's title opens its detail.
         static void Levels(GameObject view)
         {
-            view.Add<LevelSelectionUI>("imageOpenBook", Go("open book", view.transform).Add<Image>(), "backButton", view.Child<ButtonKeyObject>("back"),
+            view.Add<LevelSelectionUI>("imageOpenBook", Img(view.transform, "open book"), "backButton", view.Child<ButtonKeyObject>("back"),
                 "prevButton", Key(view.transform, "previous page", K.LeftArrow), "nextButton", Key(view.transform, "next page", K.RightArrow),
                 "groupPositionLeft", Go("left page", view.transform).transform, "groupPositionRight", Go("right page", view.transform).transform);
         }
@@ -138,7 +138,7 @@ namespace Host
             view.Add<LevelDetailUI>("levelText", Text(view.transform, "level"), "levelTitleText", Text(view.transform, "title"),
                 "highScoreValueText", Text(view.transform, "best"), "levelDescriptionText", Text(view.transform, "description"),
                 "questStar", Go("quest star", view.transform).Add<SpriteState>(), "start", Key(view.transform, "start", K.Enter),
-                "scorebar", Scorebar(view.transform), "notepadTransform", Go("notepad", view.transform).GetComponent<RectTransform>(),
+                "scorebar", Scorebar(view.transform), "notepadTransform", Rect(view.transform, "notepad"),
                 "leaderboardGameObject", Leaderboard(view.transform), "levelLocalizedString", Term("Level/Label"));
             var difficulty = Go("difficulty", view.transform);
             difficulty.Add<DifficultySelectorUI>("prevDifficultyButton", Key(difficulty.transform, "easier", K.DownArrow),
@@ -205,11 +205,11 @@ namespace Host
             {
                 var up = Go(name, parent, false);
                 return up.Add<UpgradeGroupUI>("image", up.Add<Image>(), "disableObject", Go("off", up.transform),
-                    "indicators", Enumerable.Range(0, 3).Select(i => Go("stage", up.transform).Add<Image>()).ToArray(), "textWordObject", Words(up.transform, name + " word", ""));
+                    "indicators", Enumerable.Range(0, 3).Select(i => Img(up.transform, "stage")).ToArray(), "textWordObject", Words(up.transform, name + " word", ""));
             }
             view.Add<EndlessUI>("options", rows, "startEndless", Words(view.transform, "start", "`start`", "Endless/Start"), "restaurant", SingletonSO<GlobalRef>.I.levelProgressions,
                 "prevButton", Key(view.transform, "previous", K.PageUp), "nextButton", Key(view.transform, "next", K.PageDown),
-                "restaurantBookImage", Go("book", view.transform).Add<Image>(),
+                "restaurantBookImage", Img(view.transform, "book"),
                 "dishGroupUis", Enumerable.Range(1, 4).Select(i => Pick(rows[3].transform, "dish " + i)).ToArray(), "pageControl", Pages(rows[3].transform),
                 "customerGroups", Enumerable.Range(1, 4).Select(i => Pick(rows[4].transform, "customer " + i)).ToArray(), "customerPageControl", Pages(rows[4].transform),
                 "upgradeGroupUis", Enumerable.Range(1, 4).Select(i => Upgrade(rows[5].transform, "upgrade " + i)).ToArray(), "upgradePageControl", Pages(rows[5].transform));
@@ -256,7 +256,7 @@ namespace Host
         {
             var bar = Go("scorebar", parent);
             var markers = Enumerable.Range(1, 3).Select(i => (UIState)Go("star goal " + i, bar.transform).Add<SpriteState>()).ToArray();
-            return bar.Add<ScorebarUI>("fill", Go("fill", bar.transform).GetComponent<RectTransform>(), "goalMarkers", markers);
+            return bar.Add<ScorebarUI>("fill", Rect(bar.transform, "fill"), "goalMarkers", markers);
         }
     
         /// The credits scroll (faster while a key is held), then back to the level books.
@@ -429,8 +429,7 @@ namespace Host
             for (int i = 0; i < slots.Length; i++)
             {
                 var slot = Go("tray " + (i + 1), go.transform);
-                Image Part(string name) => Go(name, slot.transform).Add<Image>();
-                slots[i] = slot.Add<TraySlotUI>("index", i, "leftTray", Part("left"), "midTray", Part("mid"), "rightTray", Part("right"), "slot", slot.Add<Image>(),
+                slots[i] = slot.Add<TraySlotUI>("index", i, "leftTray", Img(slot.transform, "left"), "midTray", Img(slot.transform, "mid"), "rightTray", Img(slot.transform, "right"), "slot", slot.Add<Image>(),
                     "delButton", Key(slot.transform, "trash " + (i + 1), K.Digit1 + i));
                 slots[i].delButton.receiveInputController.AddLink(noMiniGame);
             }
@@ -453,7 +452,7 @@ namespace Host
         {
             var go = Go("UpgradeUI", parent, false);
             var popup = Go("upgrade popup", go.transform, false);
-            popup.Add<UpgradePopup>("titleText", Text(popup.transform, "upgrade"), "upgradeImage", Go("image", popup.transform).Add<Image>(),
+            popup.Add<UpgradePopup>("titleText", Text(popup.transform, "upgrade"), "upgradeImage", Img(popup.transform, "image"),
                 "starCountText", Text(popup.transform, "stars"), "descText", Text(popup.transform, "upgrade description"), "priceText", Text(popup.transform, "price"),
                 "buyButton", Words(popup.transform, "buy", "`buy`", "Upgrade/Buy"), "closeButton", Key(popup.transform, "close", K.Escape),
                 "buySFX", Sfx(SoundEvent.SFX.UI.Success));
@@ -477,8 +476,8 @@ namespace Host
             var progress = Go("quest progress", go.transform);
             progress.Add<CircularProgressBarUI>("segmentTemplate", Go("segment", progress.transform).Add<RadialWipeUI>());
             var icon = Go("quest status", go.transform);
-            go.Add<SideQuestUI>("iconImage", Go("quest icon", go.transform).Add<Image>(), "progressBar", progress, "descLabel", Text(go.transform, "side quest"),
-                "statusImage", Go("quest status background", go.transform).Add<Image>(), "statusIcon", icon.Add<SpriteState>("image", icon.Add<Image>(), "sprites", new[] { Resources.Load<Sprite>("Sprites/QuestFailed"), Resources.Load<Sprite>("Sprites/QuestDone") }));
+            go.Add<SideQuestUI>("iconImage", Img(go.transform, "quest icon"), "progressBar", progress, "descLabel", Text(go.transform, "side quest"),
+                "statusImage", Img(go.transform, "quest status background"), "statusIcon", icon.Add<SpriteState>("image", icon.Add<Image>(), "sprites", new[] { Resources.Load<Sprite>("Sprites/QuestFailed"), Resources.Load<Sprite>("Sprites/QuestDone") }));
         }
 
         /// The pause menu: opened with escape while pausing is allowed; it pauses the restaurant while open.
@@ -526,11 +525,11 @@ namespace Host
             var content = Go("entry", go.transform);
             var customer = Go("customer", content.transform);
             SpriteState[] Stars(string name) => Enumerable.Range(1, 3).Select(i => Go(name, customer.transform).Add<SpriteState>()).ToArray();
-            var entries = Go("entries", go.transform).GetComponent<RectTransform>();
+            var entries = Rect(go.transform, "entries");
             return go.Add<WikiUI>("categories", categories, "locked", categories.Length > 0 ? categories[0].Locked : null, "bookmarkButtons", bookmarks,
                 "contentSelectionParent", entries, "contentSelectionPrefab", Resources.Load<SettingOptionUI>("Prefabs/SettingOptionUI"),
                 "contentObject", content, "categoryTitle", Text(go.transform, "category"), "contentTitle", Text(content.transform, "entry title"),
-                "contentDesc", Text(content.transform, "entry text"), "imageSize", content.Add<LayoutElement>(), "contentImage", Go("entry image", content.transform).Add<Image>(),
+                "contentDesc", Text(content.transform, "entry text"), "imageSize", content.Add<LayoutElement>(), "contentImage", Img(content.transform, "entry image"),
                 "contentPrefabParent", Go("entry prefab", content.transform).transform, "pageControl", Pages(content.transform), "customerObject", customer.Add<CanvasGroup>(),
                 "patience", Stars("patience"), "tips", Stars("tips"), "scrollRect", go.Add<ScrollRect>("content", entries));
         }
@@ -541,7 +540,7 @@ namespace Host
             var panel = Go("result", go.transform);
             var questStar = Go("quest star", panel.transform);
             go.Add<ResultUI>("canvasGroup", panel.Add<CanvasGroup>(), "headerText", Text(panel.transform, "result"), "statsText", Text(panel.transform, "stats"),
-                "notepadTransform", Go("notepad", panel.transform).GetComponent<RectTransform>(), "leaderboardGameObject", Leaderboard(panel.transform),
+                "notepadTransform", Rect(panel.transform, "notepad"), "leaderboardGameObject", Leaderboard(panel.transform),
                 "challengesStarsIcon", new[] { questStar.Add<SpriteState>("image", questStar.Add<Image>(), "sprites", new[] { Resources.Load<Sprite>("Sprites/NoQuestStar"), Resources.Load<Sprite>("Sprites/QuestStar") }) },
                 "scorebar", Scorebar(panel.transform), "continueButton", Words(panel.transform, "continue", "`continue`", "Result/Continue"),
                 "retryButton", Words(panel.transform, "retry", "`retry`", "Result/Retry"), "mainMenuButton", Words(panel.transform, "menu", "`menu`", "Result/MainMenu"),
@@ -556,9 +555,9 @@ namespace Host
             go.Add<GuidedTutorialManager>("enableTutorial", SingletonSO<SettingManager>.I.enableTutorial, "focusMask", Go("focus", go.transform).Add<CanvasGroup>(),
                 "behaviourTreeOwner", go.Add<BehaviourTreeOwner>());
             var popup = Go("TutorialPopUp", parent, false);
-            popup.Add<TutorialPopUp>("imageGroup", Go("image group", popup.transform).GetComponent<RectTransform>(), "image", Go("image", popup.transform).Add<Image>(),
+            popup.Add<TutorialPopUp>("imageGroup", Rect(popup.transform, "image group"), "image", Img(popup.transform, "image"),
                 "title", Text(popup.transform, "tutorial"), "description", Text(popup.transform, "tutorial text"),
-                "buttonGroup", Go("buttons", popup.transform).GetComponent<RectTransform>(), "continueButton", Key(popup.transform, "continue", K.Enter));
+                "buttonGroup", Rect(popup.transform, "buttons"), "continueButton", Key(popup.transform, "continue", K.Enter));
         }
 
         /// The leaderboards of a won level: completion time and WPM, each with its score histogram and the friends' best.
