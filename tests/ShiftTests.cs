@@ -16,7 +16,13 @@ namespace Tests
 
         static bool InMenu() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu" && Shows("enter");
 
-        static void TypeWord(WordObject w) => Type(w.Word.primaryText);
+        /// Types a random word, first drawing a new one while another word would take the same keys.
+        static void TypeWord(WordObject w)
+        {
+            while (UnityEngine.Object.FindObjectsOfType<WordObject>().Any(o => o != w && o.Word.primaryText.Length > 0 && w.Word.primaryText.StartsWith(o.Word.primaryText)))
+                w.TextGenerator = w.TextGenerator;
+            Type(w.Word.primaryText);
+        }
 
         /// Types each menu word, a second apart.
         static void TypeEach(params string[] inputs)
