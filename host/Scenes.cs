@@ -196,6 +196,10 @@ namespace Host
             var speeds = new[] { (endless.globalSpeed, "GlobalSpeed"), (endless.wordLength, "WordLength"), (endless.customerSpawnRate, "CustomerSpawnRate"), (endless.ratSpawnRate, "RatSpawnRate") }
                 .Select(v => FloatOption(rows[2].transform, v.Item2, v.Item1, "Endless/" + v.Item2)).ToArray();
             rows[2].gameObject.Add<MasterControlUI>("controls", speeds);
+            // Only the highlighted row's arrows change its values.
+            foreach (var row in rows)
+                foreach (var key in row.GetComponentsInChildren<ButtonKeyObject>(true).Where(k => k.keyCode is K.LeftArrow or K.RightArrow))
+                    row.onHighlighted.AddListener(key.SetReceiveInput);
             DishGroupUI Pick(Transform parent, string name)
             {
                 var pick = Go(name, parent, false);

@@ -160,8 +160,10 @@ namespace Tests
             // Endless offers the dishes and customers unlocked in the save.
             foreach (var guid in new[] { "dish.burger", "dish.fries", "customer.regular" }) SingletonSO<SavingManager>.I.saveData.UnlockContent(guid);
             SingletonSO<SettingManager>.I.enableTutorial.Value = false;
-            TypeEach("start", "endless", "rats", "open");
+            TypeEach("start", "endless", "<leftArrow>", "rats", "open");
             Assert.True(G.CurrentLevel.isEndless && G.isEndless.Value);
+            // The arrow changed only the highlighted row's value: fewer tables, the same speed.
+            Assert.Equal((2, 0.5f), (SingletonSO<EndlessSettings>.I.maxCustomerGroup.Value, SingletonSO<EndlessSettings>.I.globalSpeed.Value));
             // The rats switched off in the options leave the endless level without its rat wave.
             Assert.False(G.CurrentLevel.enableMouse);
             // Nobody is served: the customers run out of patience and leave angry.
