@@ -122,6 +122,7 @@ namespace Host
             Object.Instantiate(Resources.Load<GameObject>("Prefabs/ProgressionBookUI"), books.transform).name = "book";
             books.Add<LevelSelectBooksUI>("prevButton", Key(view.transform, "previous", K.LeftArrow),
                 "nextButton", Key(view.transform, "next", K.RightArrow), "selectButton", Key(view.transform, "open", K.Enter));
+            Difficulty(view.transform);
             return books;
         }
 
@@ -131,6 +132,7 @@ namespace Host
             view.Add<LevelSelectionUI>("imageOpenBook", Img(view.transform, "open book"), "backButton", view.Child<ButtonKeyObject>("back"),
                 "prevButton", Key(view.transform, "previous page", K.LeftArrow), "nextButton", Key(view.transform, "next page", K.RightArrow),
                 "groupPositionLeft", Go("left page", view.transform).transform, "groupPositionRight", Go("right page", view.transform).transform);
+            Difficulty(view.transform);
         }
 
         static void LevelDetail(GameObject view)
@@ -140,7 +142,12 @@ namespace Host
                 "questStar", Go("quest star", view.transform).Add<SpriteState>(), "start", Key(view.transform, "start", K.Enter),
                 "scorebar", Scorebar(view.transform), "notepadTransform", Rect(view.transform, "notepad"),
                 "leaderboardGameObject", Leaderboard(view.transform), "levelLocalizedString", Term("Level/Label"));
-            var difficulty = Go("difficulty", view.transform);
+        }
+
+        /// The difficulty, picked with the up and down arrows where the books and levels shown follow it.
+        static void Difficulty(Transform parent)
+        {
+            var difficulty = Go("difficulty", parent);
             difficulty.Add<DifficultySelectorUI>("prevDifficultyButton", Key(difficulty.transform, "easier", K.DownArrow),
                 "nextDifficultyButton", Key(difficulty.transform, "harder", K.UpArrow), "difficultyText", Text(difficulty.transform, "difficulty"));
         }

@@ -52,11 +52,12 @@ namespace Tests
             Type(levels[1].level.title.ToString().ToLower());
             Wait(1);
             Assert.Equal("LevelSelectDetail", ActiveView());
-            Open(levels[0].level.title.ToString().ToLower(), "LevelDetail");
-            Assert.Same(levels[0].level, SingletonSO<GlobalRef>.I.CurrentLevel);
+            // The difficulty is picked on the level list, so the level detail opens showing that difficulty's best.
             Type("<upArrow>");
             Assert.True(WaitUntil(() => Shows("Hard")));
             Assert.Equal(LevelDifficulty.Hard, SingletonSO<GameBalance>.I.difficulty.Value);
+            Open(levels[0].level.title.ToString().ToLower(), "LevelDetail");
+            Assert.Same(levels[0].level, SingletonSO<GlobalRef>.I.CurrentLevel);
         }
 
         [Theory]

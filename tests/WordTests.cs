@@ -25,8 +25,8 @@ namespace Tests
         {
             SingletonSO<SettingManager>.I.enableTutorial.Value = false;
             Assert.True(WaitUntil(() => Shows("start")));
-            Type("start"); Wait(1); Type("play"); Wait(1); Type("<enter>"); Wait(1); Type("opening day"); Wait(1);
-            Type("<upArrow>"); Wait(0.2f); Type("<upArrow>"); Wait(0.2f); Type("<enter>");
+            Type("start"); Wait(1); Type("play"); Wait(1); Type("<enter>"); Wait(1);
+            Type("<upArrow>"); Wait(0.2f); Type("<upArrow>"); Wait(0.2f); Type("opening day"); Wait(1); Type("<enter>");
             Assert.True(WaitUntil(() => Shows("skip")));
             Type("skip");
             Assert.Equal(LevelDifficulty.VeryHard, SingletonSO<GameBalance>.I.difficulty.Value);
