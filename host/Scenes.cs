@@ -266,7 +266,8 @@ namespace Host
         static ScorebarUI Scorebar(Transform parent)
         {
             var bar = Go("scorebar", parent);
-            var markers = Enumerable.Range(1, 3).Select(i => (UIState)Go("star goal " + i, bar.transform).Add<SpriteState>()).ToArray();
+            var markers = Enumerable.Range(1, 3).Select(i => Go("star goal " + i, bar.transform)).Select(m => (UIState)m.Add<SpriteState>("image", m.Add<Image>(),
+                "sprites", new[] { Resources.Load<Sprite>("Sprites/NoStar"), Resources.Load<Sprite>("Sprites/Star") })).ToArray();
             return bar.Add<ScorebarUI>("fill", Rect(bar.transform, "fill"), "goalMarkers", markers);
         }
     

@@ -86,6 +86,8 @@ namespace Tests
             Type("skip");
             Assert.True(WaitUntil(() => Shows("continue"), 20));
             Assert.True(G.CurrentLevel.TempStarObtained > 0);
+            // The score bar's goal markers show the stars won.
+            Assert.Equal(G.CurrentLevel.TempStarObtained, UnityEngine.Object.FindObjectOfType<ResultUI>().GetComponentsInChildren<UnityEngine.UI.Image>().Count(i => i.sprite?.name == "Star"));
             var stats = VisibleTexts().First(t => t.StartsWith("Sales"));
             Assert.Contains($"Sales {G.totalSales.Value}", stats);
             Assert.Contains("WPM", stats);
