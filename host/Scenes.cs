@@ -487,7 +487,9 @@ namespace Host
             var paused = ui.Add<AtomsBoolController>("_combiner", BoolController.Combiner.Or,
                 "_links", new[] { new AtomsBoolController.AtomsBoolControllerLink { reference = global.isPauseMenuActive }, new AtomsBoolController.AtomsBoolControllerLink { reference = global.isForcePaused } });
             paused.onValueChanged.AddListener(v => global.isPaused.Value = v);
-            Key(ui.transform, "pause", K.Escape).OnKeyReleased.AddListener(() => global.TogglePauseMenu(true));
+            var pause = Key(ui.transform, "pause", K.Escape);
+            pause.OnKeyReleased.AddListener(() => global.TogglePauseMenu(true));
+            pause.receiveInputController.AddLink(Go("can pause", ui.transform).Add<AtomsBoolController>("_links", new[] { new AtomsBoolController.AtomsBoolControllerLink { reference = global.canPause } }));
 
             var go = Go("PauseMenuUI", ui.transform, false);
             var menu = go.Add<PauseMenuUI>();

@@ -59,6 +59,12 @@ namespace Tests
             Assert.Equal("4", stars.text);
             TypeOnly("grill");
             Assert.True(WaitUntil(() => Shows("buy")));
+            // The escape that closes the popup does not pause.
+            Type("<escape>");
+            Wait(1);
+            Assert.False(Shows("paused"));
+            TypeOnly("grill");
+            Assert.True(WaitUntil(() => Shows("buy")));
             TypeOnly("buy");
             Assert.True(WaitUntil(() => stars.text == "1"));
             Assert.Equal(process * 0.7f, grill.processTime, 3);
