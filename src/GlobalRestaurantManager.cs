@@ -220,7 +220,7 @@ public class GlobalRestaurantManager : SingletonMB<GlobalRestaurantManager>
     public void StateChangedHandler()
     {
         // Each state sets the HUD, cutscene flag, forced pause and music; only Gameplay also
-        // clears isPaused.
+        // closes the pause menu and clears isPaused.
         switch (State)
         {
             case GameState.Gameplay:
@@ -228,6 +228,7 @@ public class GlobalRestaurantManager : SingletonMB<GlobalRestaurantManager>
                 RestaurantManager.I.CutsceneHUD.SetActive(false);
                 SingletonSO<GlobalRef>.I.isCutscene.Value = false;
                 SingletonSO<GlobalRef>.I.ToggleForcePause(false);
+                SingletonSO<GlobalRef>.I.TogglePauseMenu(false, true);
                 SingletonSO<GlobalRef>.I.isPaused.Value = false;
                 
                 UpgradeUI.I.gameObject.SetActive(false);

@@ -107,8 +107,12 @@ namespace Tests
         public void ThePauseMenuStopsTheShiftClockOpensSettingsAndWikiAndQuitsToTheMenu()
         {
             StartLevel("opening day");
+            // A pause in the intro ends when the shift starts: menu and clock agree.
+            Type("<escape>");
+            Assert.True(WaitUntil(() => Shows("paused"), 2));
             Type("skip");
             Assert.True(WaitUntil(() => G.timeElapsed.Value > 1, 10));
+            Assert.False(Shows("paused"));
             Type("<escape>");
             Assert.True(WaitUntil(() => Shows("paused"), 2));
             float clock = G.timeElapsed.Value;
