@@ -64,7 +64,7 @@ namespace Host
             Resources.Load<Rat>("Prefabs/RatTwitch").ratKilled = global.ratKilled;
             foreach (var prefab in new[] { "Prefabs/ItemPicker", "Prefabs/CustomerUI" })
                 foreach (var noMiniGame in Resources.Load<GameObject>(prefab).GetComponentsInChildren<AtomsBoolController>(true))
-                    noMiniGame.Set("_links", new[] { new AtomsBoolController.AtomsBoolControllerLink { reference = global.isMiniGameActive, invert = true } });
+                    noMiniGame.Set("_links", new[] { new AtomsBoolController.AtomsBoolControllerLink { reference = global.isMiniGameActive, invert = true }, new AtomsBoolController.AtomsBoolControllerLink { reference = global.isPaused, invert = true } });
             Resources.Load<TwitchIntegrationManager>("Prefabs/TwitchIntegrationManager").Set("commands", Resources.LoadAll<GameCommand>("Commands"));
             Resources.Load<GlobalLeaderboard>("Prefabs/GlobalLeaderboard").newLeaderboardApi = Resources.Load<GraphQlClient.Core.GraphApi>("Leaderboard/LeaderboardApi");
         }
@@ -91,8 +91,8 @@ namespace Host
             return go;
         }
 
-        /// A link that is off while a minigame plays: the kitchen's words wait, and only the minigame's words take input.
-        /// (Its variable is set in Link.)
+        /// A link that is off while a minigame plays (only its words take input) or the shift is paused (pause menu, result screen).
+        /// (Its variables are set in Link.)
         static BoolController.BoolControllerLink NoMiniGame(GameObject go) => new BoolController.BoolControllerLink { reference = go.Add<AtomsBoolController>() };
 
         static GameObject Actor()

@@ -116,6 +116,10 @@ namespace Tests
             Type("<escape>");
             Assert.True(WaitUntil(() => Shows("paused"), 2));
             float clock = G.timeElapsed.Value;
+            // A station's word typed under the menu picks nothing.
+            var meat = UnityEngine.Object.FindObjectsOfType<ItemPicker>().First(p => p.name == "Meat");
+            int stack = meat.currentStack;
+            TypeWord(meat.wordObject);
             Wait(3);
             Assert.Equal(clock, G.timeElapsed.Value);
             Type("settings");
@@ -130,6 +134,8 @@ namespace Tests
             Assert.Equal(clock, G.timeElapsed.Value);
             Type("resume");
             Assert.True(WaitUntil(() => !Shows("paused") && G.timeElapsed.Value > clock, 3));
+            Wait(1);
+            Assert.Equal(stack, meat.currentStack);
             QuitToMenu();
         }
 
@@ -190,6 +196,8 @@ namespace Tests
             Assert.Equal(0, G.CurrentLevel.TempStarObtained);
             Type("<escape>");
             Assert.False(G.isPauseMenuActive.Value);
+            // The result screen's words alone take input.
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ItemPicker>(), p => Takes(p.wordObject));
             Type("retry");
             Assert.True(WaitUntil(() => Shows("skip"), 10));
             Assert.Equal("Level1_1", G.CurrentLevel.name);
