@@ -146,7 +146,7 @@ namespace Tests
             SingletonSO<SavingManager>.I.saveData.UnlockContent("customer.forgetful");
             StartLevel("opening day");
             Type("skip");
-            Wait(1);
+            Assert.True(WaitUntil(() => G.timeElapsed.Value > 0, 10));
             Type("<escape>");
             Wait(1);
             Type("wiki");
