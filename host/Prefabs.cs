@@ -64,7 +64,7 @@ namespace Host
             Resources.Load<Rat>("Prefabs/RatTwitch").ratKilled = global.ratKilled;
             foreach (var prefab in new[] { "Prefabs/ItemPicker", "Prefabs/CustomerUI" })
                 foreach (var noMiniGame in Resources.Load<GameObject>(prefab).GetComponentsInChildren<AtomsBoolController>(true))
-                    noMiniGame.Set("_links", new[] { new AtomsBoolController.AtomsBoolControllerLink { reference = global.isMiniGameActive, invert = true }, new AtomsBoolController.AtomsBoolControllerLink { reference = global.isPaused, invert = true } });
+                    noMiniGame.Set("_links", new[] { global.isMiniGameActive, global.isPaused, global.isCutscene, global.isUpgrade }.Select(v => new AtomsBoolController.AtomsBoolControllerLink { reference = v, invert = true }).ToArray());
             Resources.Load<TwitchIntegrationManager>("Prefabs/TwitchIntegrationManager").Set("commands", Resources.LoadAll<GameCommand>("Commands"));
             Resources.Load<GlobalLeaderboard>("Prefabs/GlobalLeaderboard").newLeaderboardApi = Resources.Load<GraphQlClient.Core.GraphApi>("Leaderboard/LeaderboardApi");
         }
@@ -91,7 +91,8 @@ namespace Host
             return go;
         }
 
-        /// A link that is off while a minigame plays (only its words take input) or the shift is paused (pause menu, result screen).
+        /// A link that is on only while the shift plays: off while a minigame plays (only its words take input), while paused
+        /// (pause menu, result screen), in a cutscene and in the upgrade shop.
         /// (Its variables are set in Link.)
         static BoolController.BoolControllerLink NoMiniGame(GameObject go) => new BoolController.BoolControllerLink { reference = go.Add<AtomsBoolController>() };
 

@@ -52,6 +52,7 @@ namespace Tests
         public void AnUpgradeBoughtWithStarsBeforeTheShiftSpeedsTheGrillAndIsSaved()
         {
             OpenLunchRush(false);
+            Assert.DoesNotContain(Object.FindObjectsOfType<ItemPicker>(), p => p.wordObject.receiveInputController.value);
             var grill = ((ItemNodeModifierEffect)Upgrade("GrillUpgrade")).itemNode;
             float process = grill.processTime, burn = grill.burnTime;
             var stars = SingletonMB<UpgradeUI>.I.starCountText;

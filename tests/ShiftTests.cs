@@ -107,6 +107,7 @@ namespace Tests
         public void ThePauseMenuStopsTheShiftClockOpensSettingsAndWikiAndQuitsToTheMenu()
         {
             StartLevel("opening day");
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ItemPicker>(), p => Takes(p.wordObject));
             // A pause in the intro ends when the shift starts: menu and clock agree.
             Type("<escape>");
             Assert.True(WaitUntil(() => Shows("paused"), 2));
