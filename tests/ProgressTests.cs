@@ -52,11 +52,18 @@ namespace Tests
         public void AnUpgradeBoughtWithStarsBeforeTheShiftSpeedsTheGrillAndIsSaved()
         {
             OpenLunchRush(false);
+            Assert.DoesNotContain(Object.FindObjectsOfType<ItemPicker>(), p => p.wordObject.receiveInputController.value);
             var grill = ((ItemNodeModifierEffect)Upgrade("GrillUpgrade")).itemNode;
             float process = grill.processTime, burn = grill.burnTime;
             var stars = SingletonMB<UpgradeUI>.I.starCountText;
             Assert.True(WaitUntil(() => Shows("grill")));
             Assert.Equal("4", stars.text);
+            TypeOnly("grill");
+            Assert.True(WaitUntil(() => Shows("buy")));
+            // The escape that closes the popup does not pause.
+            Type("<escape>");
+            Wait(1);
+            Assert.False(Shows("paused"));
             TypeOnly("grill");
             Assert.True(WaitUntil(() => Shows("buy")));
             TypeOnly("buy");

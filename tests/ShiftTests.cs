@@ -109,11 +109,20 @@ namespace Tests
         public void ThePauseMenuStopsTheShiftClockOpensSettingsAndWikiAndQuitsToTheMenu()
         {
             StartLevel("opening day");
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ItemPicker>(), p => Takes(p.wordObject));
+            // A pause in the intro ends when the shift starts: menu and clock agree.
+            Type("<escape>");
+            Assert.True(WaitUntil(() => Shows("paused"), 2));
             Type("skip");
             Assert.True(WaitUntil(() => G.timeElapsed.Value > 1, 10));
+            Assert.False(Shows("paused"));
             Type("<escape>");
             Assert.True(WaitUntil(() => Shows("paused"), 2));
             float clock = G.timeElapsed.Value;
+            // A station's word typed under the menu picks nothing.
+            var meat = UnityEngine.Object.FindObjectsOfType<ItemPicker>().First(p => p.name == "Meat");
+            int stack = meat.currentStack;
+            TypeWord(meat.wordObject);
             Wait(3);
             Assert.Equal(clock, G.timeElapsed.Value);
             Type("settings");
@@ -128,6 +137,8 @@ namespace Tests
             Assert.Equal(clock, G.timeElapsed.Value);
             Type("resume");
             Assert.True(WaitUntil(() => !Shows("paused") && G.timeElapsed.Value > clock, 3));
+            Wait(1);
+            Assert.Equal(stack, meat.currentStack);
             QuitToMenu();
         }
 
@@ -138,7 +149,7 @@ namespace Tests
             SingletonSO<SavingManager>.I.saveData.UnlockContent("customer.forgetful");
             StartLevel("opening day");
             Type("skip");
-            Wait(1);
+            Assert.True(WaitUntil(() => G.timeElapsed.Value > 0, 10));
             Type("<escape>");
             Wait(1);
             Type("wiki");
@@ -190,6 +201,8 @@ namespace Tests
             Assert.Equal(0, G.CurrentLevel.TempStarObtained);
             Type("<escape>");
             Assert.False(G.isPauseMenuActive.Value);
+            // The result screen's words alone take input.
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ItemPicker>(), p => Takes(p.wordObject));
             Type("retry");
             Assert.True(WaitUntil(() => Shows("skip"), 10));
             Assert.Equal("Level1_1", G.CurrentLevel.name);
