@@ -91,7 +91,7 @@ namespace Core.LevelManagement
         {
             // In edit mode, waves are built here so that auto waves exist before their data is
             // collected.
-            if (!Application.isPlaying && !levelData.IsWaveSet)
+            if (!Application.isPlaying)
             {
                 SetupWave();
             }
@@ -587,7 +587,6 @@ namespace Core.LevelManagement
             // This runs after the wave Setup calls, because each wave's maxScore is read from the
             // waves after they are set up.
             SetGoalAuto();
-            PopulateWaveData();
         }
 
         public void TickWave(float currentTime)
