@@ -91,6 +91,19 @@ public static class AsyncUtil
     }
 
     /// <summary>
+    /// Counts restaurant time: it stands still while paused and follows the time scale.
+    /// </summary>
+    public static async UniTask WaitRestaurantTime(float seconds, CancellationToken ct)
+    {
+        while (seconds > 0)
+        {
+            await UniTask.Yield(ct);
+            if (!SingletonSO<GlobalRef>.I.isPaused.Value)
+                seconds -= Time.deltaTime * SingletonMB<RestaurantManager>.I.GetTimeScale();
+        }
+    }
+
+    /// <summary>
     /// Awaits the tween; when the token is cancelled first, the tween is completed at once so its
     /// end state is always reached.
     /// </summary>

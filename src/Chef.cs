@@ -78,16 +78,7 @@ public class Chef : SingletonSceneMB<Chef>
     /// </summary>
     public UniTask WaitForSeconds(float seconds, CancellationToken ct = default)
     {
-        return Queue(async token =>
-        {
-            float elapsed = 0;
-            while (elapsed < seconds)
-            {
-                await UniTask.Yield(token);
-                if (!SingletonSO<GlobalRef>.I.isPaused.Value)
-                    elapsed += Time.deltaTime * SingletonMB<RestaurantManager>.I.GetTimeScale();
-            }
-        }, ct);
+        return Queue(token => AsyncUtil.WaitRestaurantTime(seconds, token), ct);
     }
 
     public bool HasNextAction()

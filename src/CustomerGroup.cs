@@ -147,7 +147,7 @@ public class CustomerGroup : MonoBehaviour
         Order();
         if (customerType.forgetDish)
         {
-            await WaitRestaurantTime(ForgetDelay, ct);
+            await AsyncUtil.WaitRestaurantTime(ForgetDelay, ct);
             _customerUI.dishRequester.Forget();
         }
 
@@ -167,7 +167,7 @@ public class CustomerGroup : MonoBehaviour
         {
             var eating = Instantiate(SingletonSO<GlobalRef>.I.eatingVFX, _seat.transform.position, Quaternion.identity, transform);
             eating.SetSprites(_servedDishes.Select(dish => dish.sprite).ToList());
-            await WaitRestaurantTime(EatDuration, ct);
+            await AsyncUtil.WaitRestaurantTime(EatDuration, ct);
             Destroy(eating.gameObject);
         }
 
@@ -233,18 +233,5 @@ public class CustomerGroup : MonoBehaviour
         await UniTask.WhenAll(_customers.Select(actor => actor.GoToWorld(_door, WalkType.Normal, ct)).ToArray());
         SingletonMB<RestaurantEvents>.I.CustomerLeft(this);
         Destroy(gameObject);
-    }
-
-    /// <summary>
-    /// Counts restaurant time: it stands still while paused and follows the time scale.
-    /// </summary>
-    private static async UniTask WaitRestaurantTime(float seconds, CancellationToken ct)
-    {
-        while (seconds > 0)
-        {
-            await UniTask.Yield(ct);
-            if (!SingletonSO<GlobalRef>.I.isPaused.Value)
-                seconds -= Time.deltaTime * SingletonMB<RestaurantManager>.I.GetTimeScale();
-        }
     }
 }
