@@ -80,7 +80,7 @@ public class Pathfinding : SingletonSceneMB<Pathfinding>
 
         void SortDown(T item)
         {
-            for (;;)
+            while (true)
             {
                 int left = item.HeapIndex * 2 + 1, right = left + 1;
                 if (left >= _items.Count) return;
@@ -107,10 +107,12 @@ public class Pathfinding : SingletonSceneMB<Pathfinding>
         Vector2 bottomLeft = (Vector2)transform.position - gridWorldSize / 2;
         _grid = new Node[sizeX, sizeY];
         for (int x = 0; x < sizeX; x++)
-        for (int y = 0; y < sizeY; y++)
         {
-            var position = bottomLeft + new Vector2(x + 0.5f, y + 0.5f) * cellSize;
-            _grid[x, y] = new Node { x = x, y = y, position = position, walkable = !obstacles.Exists(rect => rect.Contains(position)) };
+            for (int y = 0; y < sizeY; y++)
+            {
+                var position = bottomLeft + new Vector2(x + 0.5f, y + 0.5f) * cellSize;
+                _grid[x, y] = new Node { x = x, y = y, position = position, walkable = !obstacles.Exists(rect => rect.Contains(position)) };
+            }
         }
     }
 
@@ -142,19 +144,21 @@ public class Pathfinding : SingletonSceneMB<Pathfinding>
             if (current == target) return Retrace(start, target);
 
             for (int dx = -1; dx <= 1; dx++)
-            for (int dy = -1; dy <= 1; dy++)
             {
-                int x = current.x + dx, y = current.y + dy;
-                if ((dx == 0 && dy == 0) || x < 0 || y < 0 || x >= _grid.GetLength(0) || y >= _grid.GetLength(1)) continue;
-                var neighbour = _grid[x, y];
-                if (!neighbour.walkable || closed.Contains(neighbour)) continue;
-                int g = current.g + Distance(current, neighbour);
-                if (g >= neighbour.g) continue;
-                neighbour.g = g;
-                neighbour.h = Distance(neighbour, target);
-                neighbour.parent = current;
-                if (open.Contains(neighbour)) open.UpdateItem(neighbour);
-                else open.Add(neighbour);
+                for (int dy = -1; dy <= 1; dy++)
+                {
+                    int x = current.x + dx, y = current.y + dy;
+                    if ((dx == 0 && dy == 0) || x < 0 || y < 0 || x >= _grid.GetLength(0) || y >= _grid.GetLength(1)) continue;
+                    var neighbour = _grid[x, y];
+                    if (!neighbour.walkable || closed.Contains(neighbour)) continue;
+                    int g = current.g + Distance(current, neighbour);
+                    if (g >= neighbour.g) continue;
+                    neighbour.g = g;
+                    neighbour.h = Distance(neighbour, target);
+                    neighbour.parent = current;
+                    if (open.Contains(neighbour)) open.UpdateItem(neighbour);
+                    else open.Add(neighbour);
+                }
             }
         }
         return Array.Empty<Vector2>();
