@@ -101,5 +101,5 @@ namespace NodeCanvas.Tasks.Conditions
 
 namespace NodeCanvas.DialogueTrees
 {
-    public interface IDialogueActor { string name { get; } }
+    static class DialogueTreesPlaceholder { }
 }

@@ -11,7 +11,7 @@ namespace Sirenix.OdinInspector
 namespace Sirenix.Utilities
 {
     // The game only imports this namespace; Odin's extension helpers are not called.
-    public static class StringExtensions { }
+    static class UtilitiesPlaceholder { }
 }
 
 namespace Sirenix.Serialization

@@ -1,5 +1,5 @@
-// Stand-in for Highlight Plus (HighlightPlus): the game only imports the namespace, so it holds just the effect component's name.
+// Stand-in for Highlight Plus (HighlightPlus): the game only imports the namespace, so it holds a placeholder alone.
 namespace HighlightPlus
 {
-    public class HighlightEffect : UnityEngine.MonoBehaviour { }
+    static class HighlightPlaceholder { }
 }

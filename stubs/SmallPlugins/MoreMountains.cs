@@ -1,5 +1,5 @@
-// Stand-in for MoreMountains.Tools: the game only imports the namespace, so it holds just one component's name.
+// Stand-in for MoreMountains.Tools: the game only imports the namespace, so it holds a placeholder alone (a namespace reaches another assembly only through a type).
 namespace MoreMountains.Tools
 {
-    public class MMProgressBar : UnityEngine.MonoBehaviour { }
+    static class ToolsPlaceholder { }
 }

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UIElements: the game only imports the namespace, so it holds the base element type alone.
+// Stand-in for UnityEngine.UIElements: the game only imports the namespace, so it holds a placeholder alone.
 namespace UnityEngine.UIElements
 {
-    public class VisualElement { }
+    static class UIElementsPlaceholder { }
 }
