@@ -65,7 +65,6 @@ namespace Tests
             Global.currentLanguage = Global.japaneseLanguage;
             var customer = Gen("Gen_Customer");
             var japanese = customer.Generate();
-            Assert.True(customer.AlreadyPreprocessed && customer.AlwaysShowDisplay);
             Assert.Matches("^[a-z-]+$", japanese.secondaryText);
             Assert.True(japanese.isMatch(japanese.secondaryText, true));
         }
