@@ -165,16 +165,16 @@ namespace Tests
             Assert.NotEqual(name, Saving.UserName);
         }
 
-        [Theory]
-        [InlineData(2, 6)]
-        public void TrayUpgradeStagesWidenTheTrayOnceHoweverOftenTheyAreApplied(int stage, int traySize)
+        [Fact]
+        public void TrayUpgradeStagesWidenTheTrayOnceHoweverOftenTheyAreApplied()
         {
             var tray = Upgrade("TrayUpgrade");
-            for (int i = 0; i < stage; i++) tray.UpgradeEffect();
+            tray.UpgradeEffect();
+            tray.UpgradeEffect();
             for (int i = 0; i < 2; i++) { tray.ResetEffect(); tray.ApplyEffect(); }
-            Assert.Equal(traySize, SingletonSO<GameBalance>.I.GetTraySize());
-            Assert.Equal(stage == 2, tray.IsMaxUpgrade());
-            Assert.Equal(new[] { 0, 2, 6 }[stage], Saving.saveData.SpentStars);
+            Assert.Equal(6, SingletonSO<GameBalance>.I.GetTraySize());
+            Assert.True(tray.IsMaxUpgrade());
+            Assert.Equal(6, Saving.saveData.SpentStars);
         }
 
         [Fact]
@@ -190,20 +190,19 @@ namespace Tests
             Assert.True(listener.value);
         }
 
-        [Theory]
-        [InlineData("SetFailure", SideQuest.Status.FAILURE)]
-        public void AQuestStatusIsFinalOnceSetAndOnlySuccessCountsForTheStar(string end, SideQuest.Status status)
+        [Fact]
+        public void AQuestStatusIsFinalOnceSetAndOnlySuccessCountsForTheStar()
         {
             var level = Level(1);
             var quest = level.sideQuest;
             new GameObject("quests").AddComponent<SideQuestManager>();
             quest.AddCount(2);
-            typeof(SideQuest.Runtime).GetMethod(end).Invoke(quest.runtime, null);
+            quest.runtime.SetFailure();
             quest.AddCount(5);
-            Assert.Equal(status, quest.status);
+            Assert.Equal(SideQuest.Status.FAILURE, quest.status);
             Assert.Equal(2, quest.count);
             level.UpdateTempResult();
-            Assert.Equal(status == SideQuest.Status.SUCCESS, level.TempSideQuestCompleted);
+            Assert.False(level.TempSideQuestCompleted);
         }
     }
 }
