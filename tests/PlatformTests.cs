@@ -214,10 +214,9 @@ public class DeveloperBehaviourTests : GameTest
 {
     // J30
     [Theory]
-    [InlineData("UnidecodeTest", "Ri |Yue")]
+    [InlineData("UnidecodeTest", "Ri |Yue |906 lines, 2130 syllables")]
     [InlineData("LifeCycleDebug", "dev: AwakeMainMenu|dev: OnEnableMainMenu|dev: StartMainMenu|dev: OnDisableMainMenu|dev: OnDestroyMainMenu")]
     [InlineData("TestAwaiter", "")]
-    [InlineData("Testing", "")]
     [InlineData("TestReflection", "Sync Value|test.SyncValue returned True|True True")]
     [InlineData("DebugLog", "hello")]
     [InlineData("DebugMB", "hello")]
@@ -225,15 +224,13 @@ public class DeveloperBehaviourTests : GameTest
     [InlineData("TestKeystroke", "ㅎㅏㄴ")]
     [InlineData("TestChinese", "True")]
     [InlineData("TestLatin", "STRAẞE True")]
-    [InlineData("TestJapanese", "日本/に,ほん\n日本な/に,ほん,な\nかな")]
-    [InlineData("AnalyticsManager", "True")]
+    [InlineData("TestJapanese", "日本/に,ほん\n日本な/に,ほん,な\n日本する/に,ほん,す,る\nかな")]
+    [InlineData("AnalyticsManager", "[Analytics] {\"eventName\":\"levelCompleted\",\"eventParams\":{\"levelName\":\"FoodCourt-1\",\"levelScore\":0,\"levelStar\":0,\"difficulty\":3,\"userTag\":\"user\"},\"userID\":\"user\",\"eventTimestamp\":\"now\"}")]
     public void EachDeveloperBehaviourDoesItsWorkOnceAdded(string behaviour, string expected)
     {
-        var logs = new List<string>();
-        Application.LogCallback log = (c, _, type) => { if (type == LogType.Log) logs.Add(c); };
-        var (stderr, analytics) = (Console.Error, new StringWriter());
-        Application.logMessageReceived += log;
-        Console.SetError(analytics);
+        // The whole stderr is read, so a warning, error or exception logged on the way fails too.
+        var (stderr, output) = (Console.Error, new StringWriter());
+        Console.SetError(output);
         try
         {
             var (go, hidden) = (new GameObject("dev"), new GameObject("hidden"));
@@ -243,7 +240,11 @@ public class DeveloperBehaviourTests : GameTest
             var c = go.AddComponent(GameHost.GameAssembly.GetTypes().Single(t => t.Name == behaviour));
             if (c is TestKeystroke k) (k.inputField, k.output) = (new GameObject("input").AddComponent<TMP_InputField>(), hidden.AddComponent<TextMeshProUGUI>());
             if (c is Testing.TestReflection r) (r.find, r.relativeObject) = ("dev/hidden", go.transform);
-            if (c is AnalyticsManager) typeof(AnalyticsManager).GetField("enableAnalytics", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, true);
+            if (c is AnalyticsManager)
+            {
+                typeof(AnalyticsManager).GetField("enableAnalytics", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, true);
+                SingletonSO<SavingManager>.I.UserName = "user";
+            }
             go.SetActive(true);
             Step(2);
             string result = c switch
@@ -259,7 +260,7 @@ public class DeveloperBehaviourTests : GameTest
                 {
                     j.JmDictFurigana = new TextAsset("[{'text':'日本','furigana':[{'ruby':'日','rt':'に'},{'ruby':'本','rt':'ほん'}]}]");
                     j.ParseKanjiReadings();
-                    j.inputs = "日本\n日本な\nかな";
+                    j.inputs = "日本\n日本な\n日本する\nかな";
                     j.Process();
                 }) + j.outputs,
                 AnalyticsManager a => Run(() =>
@@ -267,16 +268,20 @@ public class DeveloperBehaviourTests : GameTest
                     var global = SingletonSO<GlobalRef>.I;
                     global.CurrentLevel = (global.CurrentProgression = global.levelProgressions.levelProgressions[0]).GetLevel(0);
                     a.LevelCompletedCustomEvent();
-                }) + Regex.Match(analytics.ToString(), "levelCompleted.*FoodCourt-1").Success,
+                }),
                 LifeCycleDebug => Run(() => { O.Destroy(go); Step(); }),
-                UnidecodeTest => Run(() => logs[0] = logs[0][..7].Replace('\n', '|')),
+                UnidecodeTest => Run(() =>
+                {
+                    var text = output.ToString();
+                    output.GetStringBuilder().Clear().Append($"{text[..8]}\n{Regex.Matches(text, "^([A-Z][a-z]* )+$", RegexOptions.Multiline).Count} lines, {text.Count(x => x == ' ')} syllables");
+                }),
                 _ => "",
             };
-            Assert.Equal(expected, string.Join("|", logs.Append(result).Where(x => x != "")));
+            var lines = output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Append(result).Where(x => x != "");
+            Assert.Equal(expected, Regex.Replace(string.Join("|", lines), @"\d{4}-\d\d-\d\d [\d:.]+", "now"));
         }
         finally
         {
-            Application.logMessageReceived -= log;
             Console.SetError(stderr);
         }
     }
