@@ -364,7 +364,7 @@ namespace Host
             var atoms = Prefabs.SteamAtoms;
             Go("SteamStatsAchievements").Add<SteamStatsAchievements>(
                 "achievements", System.Enum.GetValues(typeof(Achievement)).Cast<Achievement>().Select(a => new Achievement_t(a, a.ToString(), "") { triggerEvent = (VoidEvent)atoms[a.ToString()] }).ToArray(),
-                "stats", System.Enum.GetNames(typeof(SteamStats)).Select(n => new Stat_t { pchName = n, variable = (IntVariable)atoms[n] }).ToArray());
+                "stats", System.Enum.GetNames(typeof(SteamStats)).Select(n => new Stat_t { pchName = n, variable = n == nameof(SteamStats.RatKilled) ? SingletonSO<GlobalRef>.I.ratKilled : (IntVariable)atoms[n] }).ToArray());
             var dishes = SingletonSO<GlobalRef>.I.levelProgressions.levelProgressions.Select(p => p.levelType.recipe).Distinct().SelectMany(r => r.finalNodes).ToArray();
             var bindings = Go("SteamAchievementBindings").Add<SteamAchievementBindings>("allType", SingletonSO<GlobalRef>.I.customerTypes.ToArray(), "allDish", dishes,
                 "seniorCustomer", SingletonSO<GlobalRef>.I.customerTypes.LastOrDefault(),

@@ -6,6 +6,7 @@ using Core.LevelManagement;
 using Core.MiniGame;
 using Core.Words;
 using RS.Util;
+using Steamworks;
 using UnityEngine;
 using Xunit;
 using Image = UnityEngine.UI.Image;
@@ -122,6 +123,7 @@ public class KitchenTests : GameTest
         TypeWord(rat.wordObject);
         Assert.True(WaitUntil(() => !rat));
         Assert.Equal(killed + 1, Global.ratKilled.Value);
+        Assert.True(WaitUntil(() => SteamUserStats.GetStat(nameof(SteamStats.RatKilled), out int steam) && steam == Global.ratKilled.Value)); // the Steam stat follows it
         Assert.True(dish ? TrayDishes.Contains("Tamale") : Global.totalSales.Value == 25);
     }
 
