@@ -138,7 +138,7 @@ namespace Host
             return go;
         }
 
-        /// Draw the sauce line point to point with the keys F1..F6.
+        /// Draw the sauce line point to point with the keys F5..F10 (F2..F4 are the debug shortcuts).
         static GameObject Donburi()
         {
             var go = MiniGameRoot("MiniGameDonburi");
@@ -152,7 +152,7 @@ namespace Host
                             "transitionImage", Img(line.transform, "wipe"), "transitionDuration", 0.2f);
                     }
             go.Add<MiniGameDonburi>("donburi", State(go.transform, "bowl", "Donburi", "DonburiSpicy"),
-                "actionButtons", Enumerable.Range(0, 6).Select(i => Key(go.transform, "point " + (i + 1), K.F1 + i)).ToArray(), "sauceParent", sauce.transform, "sauceCount", 3);
+                "actionButtons", Enumerable.Range(0, 6).Select(i => Key(go.transform, "point " + (i + 1), K.F5 + i)).ToArray(), "sauceParent", sauce.transform, "sauceCount", 3);
             return go;
         }
 
@@ -237,7 +237,7 @@ namespace Host
             State(ball.transform, "takoyaki", "Batter", "HalfCooked", "Cooked", "Done");
             Key(ball.transform, "turn", K.None);
             go.Add<MiniGameTakoyaki>("takoyakiTemplate", ball, "takoyakiParent", balls.transform, "stepSprites", new[] { S("Batter"), S("HalfCooked"), S("Cooked"), S("Done") }.ToList(),
-                "keys", new[] { K.F1, K.F2, K.F3, K.F4 }, "takoyakiCount", 4);
+                "keys", new[] { K.F5, K.F6, K.F7, K.F8 }, "takoyakiCount", 4);
             return go;
         }
 

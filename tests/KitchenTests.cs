@@ -151,6 +151,7 @@ public class KitchenTests : GameTest
     {
         var (cells, output) = (row.Split(), int.Parse(row.Split()[3]));
         OpenKitchen(cells[0]);
+        Global.HasDebugConsole.Value = true; // its shortcuts (F2 cancel, F3 win, F4 UI) work in every kitchen
         var stops = new List<int>();
         CookingManager.I.OnMiniGameStop.AddListener(stops.Add);
         Pick(cells[1]);
@@ -177,7 +178,7 @@ public class KitchenTests : GameTest
         switch (game)
         {
             case MiniGameAtole: Type("vanilla" + Times(8, "<leftArrow><rightArrow>")); break;
-            case MiniGameTakoyaki: Type(Times(3, "<f1><f2><f3><f4>")); break;
+            case MiniGameTakoyaki: Type(Times(3, "<f5><f6><f7><f8>")); break;
             case MiniGameTamale: Type("<leftArrow><upArrow><rightArrow>"); break;
             case MiniGameIceShaver: Keys(Times(3, "<leftArrow> <rightArrow> ").Split(' ')); break;
             case MiniGameDoughMartabak: Keys("xxxxxxxx", "", "<leftArrow>", "<upArrow>", "<rightArrow>"); break; // kneaded by keys no word takes
@@ -203,11 +204,12 @@ public class KitchenTests : GameTest
                     Keys("<rightArrow>", i < 3 ? "<leftArrow>" : "");
                 }
                 break;
-            case MiniGameDonburi: // the sauce lines to draw are named by their points, followed from an end
+            case MiniGameDonburi: // the sauce lines to draw are named by their points (keys F5..F10), followed from an end
                 var lines = game.GetComponentsInChildren<SpriteStateTransition>(true).Where(l => l.State == 1).Select(l => l.name).ToList();
                 char at = lines.SelectMany(l => l).GroupBy(c => c).First(g => g.Count() == 1).Key;
-                Keys($"<f{at}>");
-                for (string line; (line = lines.FirstOrDefault(l => l.Contains(at))) != null; lines.Remove(line)) Keys($"<f{at = line.Replace(at.ToString(), "")[0]}>");
+                string Point(char p) => $"<f{p - '0' + 4}>";
+                Keys(Point(at));
+                for (string line; (line = lines.FirstOrDefault(l => l.Contains(at))) != null; lines.Remove(line)) Keys(Point(at = line.Replace(at.ToString(), "")[0]));
                 break;
             case MiniGameTempura tempura:
                 foreach (Transform piece in tempura.orderTempurasParent) Type($"<digit{tempura.tempuraSprites.IndexOf(piece.GetComponentInChildren<Image>().sprite) + 1}>");
