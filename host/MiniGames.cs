@@ -78,8 +78,10 @@ namespace Host
         {
             var go = MiniGameRoot("MiniGameBeer");
             Text(go.transform, "prompt", "Pour", "MiniGame/Fill");
-            go.Add<MiniGameBeer>("imageFill", Rect(go.transform, "beer"), "imageFoam", Rect(go.transform, "foam"), "imageFoamBottom", Rect(go.transform, "foam bottom"),
-                "imageFoamTop", Rect(go.transform, "foam top"), "rectMinMaxTarget", Rect(go.transform, "target"), "actionButton", Key(go.transform, "pour", K.Space),
+            // Bars that the game stretches between anchor heights of the glass.
+            RectTransform Bar(string name, string sprite) { var bar = Img(go.transform, name); bar.sprite = S(sprite); bar.rectTransform.anchorMin = bar.rectTransform.anchorMax = bar.rectTransform.sizeDelta = Vector2.zero; return bar.rectTransform; }
+            go.Add<MiniGameBeer>("imageFill", Bar("beer", "Beer"), "imageFoam", Bar("foam", "Foam"), "imageFoamBottom", Rect(go.transform, "foam bottom"),
+                "imageFoamTop", Rect(go.transform, "foam top"), "rectMinMaxTarget", Bar("target", "BeerTarget"), "actionButton", Key(go.transform, "pour", K.Space),
                 "foamRateRange", new Vector2(0.5f, 0.8f), "convertRateRange", new Vector2(0.5f, 0.7f), "convertSpeedRange", new Vector2(1f, 1.5f),
                 "targetRange", new Vector2(0.5f, 0.7f), "targetSpanRange", new Vector2(0.15f, 0.25f), "Timer", 8f);
             return go;
@@ -205,13 +207,19 @@ namespace Host
         static MiniGameChoppingPart Chopping(Transform parent, string name)
         {
             var go = Go(name, parent, false);
+            // The knife's track (y -200..200): a piece is cut while the knife's middle is on it (±40).
+            go.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 400);
             var slices = Enumerable.Range(0, 3).Select(i =>
             {
                 var s = State(go.transform, "piece " + (i + 1), "Whole", "Sliced");
                 s.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -120 + 120 * i);
+                s.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 80);
                 return s;
             }).ToArray();
-            return go.Add<MiniGameChoppingPart>("knifeTransform", Rect(go.transform, "knife"), "slicedSprites", slices, "chopButton", Key(go.transform, "chop", K.Space),
+            var knife = Img(go.transform, "knife");
+            knife.sprite = S("Knife");
+            knife.rectTransform.sizeDelta = new Vector2(100, 40);
+            return go.Add<MiniGameChoppingPart>("knifeTransform", knife.rectTransform, "slicedSprites", slices, "chopButton", Key(go.transform, "chop", K.Space),
                 "OnChoppingComplete", new UnityEngine.Events.UnityEvent<bool>());
         }
 
@@ -258,7 +266,7 @@ namespace Host
             Transform Bowl(string name)
             {
                 var bowl = Go(name + " bowl", panel.transform);
-                for (int i = 0; i < 5; i++) Img(bowl.transform, "outline " + (i + 1)).sprite = S("TangYuanOutline");
+                for (int i = 0; i < 5; i++) Img(bowl.transform, $"{name} outline {i + 1}").sprite = S("TangYuanOutline");
                 return bowl.transform;
             }
             GameObject Ball(string name) { var b = Go(name + " ball", go.transform, false); b.Add<Image>(); return b; }

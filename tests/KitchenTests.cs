@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Core.Dish;
 using Core.LevelManagement;
 using Core.MiniGame;
 using Core.Words;
+using Host;
 using RS.Util;
 using Steamworks;
 using UnityEngine;
@@ -167,6 +169,25 @@ public class KitchenTests : GameTest
         Assert.Equal(output >= 0, TrayDishes.Contains(cells[2]));
     }
 
+    static readonly Dictionary<string, string> Screen = new();
+
+    /// What the host has printed last for a name, as it prints after each frame.
+    static string Printed(string name)
+    {
+        var output = TextPrinter.Output;
+        TextPrinter.Output = line => Screen[line[..line.IndexOf(": ")]] = line[(line.IndexOf(": ") + 2)..];
+        try { TextPrinter.PrintChanged(); } finally { TextPrinter.Output = output; }
+        return Screen.GetValueOrDefault(name, "");
+    }
+
+    /// The middle and top of the place printed for a picture ("[Knife] 45-55%").
+    static (float middle, float top) Place(string name)
+    {
+        var span = Regex.Match(Printed(name), @"(-?\d+)-(\d+)%$").Groups;
+        float lo = float.Parse(span[1].Value), hi = float.Parse(span[2].Value);
+        return ((lo + hi) / 2, hi);
+    }
+
     /// Plays a minigame as a player reading its screen would, with its keys and words.
     static void Play(MiniGame game)
     {
@@ -174,7 +195,9 @@ public class KitchenTests : GameTest
         string Shown(string name) => game.GetComponentsInChildren<Image>(true).First(i => i.name == name).sprite.name;
         void Keys(params string[] keys) { foreach (var key in keys) { Type(key); Wait(0.2f); } }
         string Times(int n, string keys) => string.Concat(Enumerable.Repeat(keys, n));
-        Step(2); // its Start sets it up
+        Screen.Clear();
+        Printed(""); // as it comes up, before its Start sets it up
+        Step(2);
         switch (game)
         {
             case MiniGameAtole: Type("vanilla" + Times(8, "<leftArrow><rightArrow>")); break;
@@ -186,9 +209,9 @@ public class KitchenTests : GameTest
             case MiniGameTerangBulan: Type("cheese"); Chop(game); break;
             case MiniGameBibimbap: Type(string.Concat(Enumerable.Range(1, 4).Select(i => new[] { "egg", "carrot", "spinach", "sprout", "beef" }[State("wanted " + i)])) + "done"); break;
             case MiniGameCSD csd: Type(string.Concat(csd.recipesUI.text.Split('\n').Select(line => line.Split(". ")[1]))); break;
-            case MiniGameBeer beer: // let go when the beer reaches the middle of the target band (the rect's anchors)
+            case MiniGameBeer: // let go when the beer reaches the middle of the target band
                 Type("<space down>");
-                Assert.True(WaitUntil(() => beer.imageFill.anchorMax.y >= (beer.rectMinMaxTarget.anchorMax.y + beer.rectMinMaxTarget.anchorMin.y) / 2, 8));
+                Assert.True(WaitUntil(() => Place("beer").top >= Place("target").middle, 8));
                 Type("<space up>");
                 break;
             case MiniGameBBQ bbq:
@@ -220,7 +243,7 @@ public class KitchenTests : GameTest
                 break;
             case MiniGameTangYuan: // as many balls in each bowl as it shows outlines
                 foreach (var (bowl, key) in new[] { ("left", "<leftArrow>"), ("middle", "<downArrow>"), ("right", "<rightArrow>") })
-                    Type(Times(game.GetComponentsInChildren<Transform>().First(t => t.name == bowl + " bowl").GetComponentsInChildren<Image>().Count(o => o.enabled), key));
+                    Type(Times(Enumerable.Range(1, 5).Count(i => Printed($"{bowl} outline {i}") == "[TangYuanOutline]"), key));
                 break;
             case MiniGameJiggae jiggae: // puts in each wanted ingredient that comes to the middle, passes the others
                 var wanted = Enumerable.Range(1, 5).Select(i => State("wanted " + i)).ToList();
@@ -234,16 +257,16 @@ public class KitchenTests : GameTest
         }
     }
 
-    /// Chops each part's pieces as the knife passes over them.
+    /// Chops each part's pieces as the printed knife passes over them.
     static void Chop(MiniGame game)
     {
+        var pieces = new[] { "piece 1", "piece 2", "piece 3" };
         foreach (var part in game.GetComponentsInChildren<MiniGameChoppingPart>(true))
         {
-            var pieces = part.GetComponentsInChildren<SpriteState>(true);
-            var knife = part.GetComponentsInChildren<RectTransform>(true).First(r => r.name == "knife");
-            while (pieces.Any(p => p.State == 0))
+            Assert.True(WaitUntil(() => part.gameObject.activeInHierarchy, 5));
+            while (pieces.Any(p => Printed(p).StartsWith("[Whole]")))
             {
-                Assert.True(WaitUntil(() => part.gameObject.activeInHierarchy && pieces.Any(p => p.State == 0 && Mathf.Abs(p.GetComponent<RectTransform>().anchoredPosition.y - knife.anchoredPosition.y) < 20), 5));
+                Assert.True(WaitUntil(() => pieces.Any(p => Printed(p).StartsWith("[Whole]") && Mathf.Abs(Place(p).middle - Place("knife").middle) < 5), 5));
                 Type("<space>");
                 Wait(0.3f);
             }
