@@ -40,14 +40,6 @@ public class KitchenTests : GameTest
     }
     static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 
-    /// Types a word read from the scene; when another word is the same or starts it, it draws again, as for each new word.
-    static void TypeWord(WordObject word)
-    {
-        while (Object.FindObjectsOfType<WordObject>().Any(w => w != word && w.Word.primaryText.Length > 0 && word.Word.primaryText.StartsWith(w.Word.primaryText)))
-            word.TextGenerator = word.TextGenerator;
-        Type(word.Word.primaryText);
-    }
-
     static void Pick(string node) => TypeWord(Station(node).wordObject);
 
     /// Cooks a dish of the first level: fries (potato, fryer) or a burger (meat onto the grill, bun, grilled patty).

@@ -2,8 +2,6 @@ using System.IO;
 using System.Linq;
 using Core.Dish;
 using Core.LevelManagement;
-using Core.Words;
-using Core.Words.Generator;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,15 +17,6 @@ namespace Tests
         // The assets as the game reaches them, through GlobalRef.
         static Level Level(int index) => G.levelProgressions.levelProgressions[0].GetLevel(index);
         static AbstractUpgradeEffect Upgrade(string name) => Level(0).levelType.upgradeData.upgrades.First(u => u.name == name);
-
-        /// Types a word after giving any random (station or customer) word that would take the same keys a new one.
-        static void TypeOnly(string text, WordObject own = null)
-        {
-            foreach (var w in Object.FindObjectsOfType<WordObject>().Where(w => w != own && w.TextGenerator != null && !(w.TextGenerator is ConstantTextGenerator)))
-                while (w.Word.primaryText.Length > 0 && (text.StartsWith(w.Word.primaryText) || w.Word.primaryText.StartsWith(text)))
-                    w.TextGenerator = w.TextGenerator;
-            Type(text);
-        }
 
         /// Wins the first level on paper and saves it.
         static void WinFirstLevel()
@@ -57,9 +46,9 @@ namespace Tests
             var stars = SingletonMB<UpgradeUI>.I.starCountText;
             Assert.True(WaitUntil(() => Shows("grill")));
             Assert.Equal("4", stars.text);
-            TypeOnly("grill");
+            Type("grill");
             Assert.True(WaitUntil(() => Shows("buy")));
-            TypeOnly("buy");
+            Type("buy");
             Assert.True(WaitUntil(() => stars.text == "1"));
             Assert.Equal(process * 0.7f, grill.processTime, 3);
             Assert.Equal(burn * 1.5f, grill.burnTime, 3);
@@ -79,7 +68,7 @@ namespace Tests
             Assert.True(WaitUntil(() => Shows("Fill the tray three times") && G.timeElapsed.Value > 0, 10));
             var quest = G.CurrentLevel.sideQuest;
             var pickers = Object.FindObjectsOfType<ItemPicker>();
-            void Pick(string station) { var word = pickers.First(p => p.name == station).wordObject; TypeOnly(word.Word.primaryText, word); }
+            void Pick(string station) => TypeWord(pickers.First(p => p.name == station).wordObject);
             for (int i = 0; i < 3 && quest.status == SideQuest.Status.ACTIVE; i++)
             {
                 Pick("Potato");

@@ -16,14 +16,6 @@ namespace Tests
 
         static bool InMenu() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu" && Shows("enter");
 
-        /// Types a random word, first drawing a new one while another word would take the same keys.
-        static void TypeWord(WordObject w)
-        {
-            while (UnityEngine.Object.FindObjectsOfType<WordObject>().Any(o => o != w && o.Word.primaryText.Length > 0 && w.Word.primaryText.StartsWith(o.Word.primaryText)))
-                w.TextGenerator = w.TextGenerator;
-            Type(w.Word.primaryText);
-        }
-
         /// Types each menu word, a second apart.
         static void TypeEach(params string[] inputs)
         {

@@ -46,6 +46,9 @@ namespace Tests
         {
             foreach (var token in GameHost.Tokens(text)) { GameHost.Feed(token); EngineLoop.Step(); }
         }
+
+        /// Types the word a word object shows.
+        protected static void TypeWord(Core.Words.WordObject word) => Type(word.Word.primaryText);
     }
 
     /// A test that starts the game the way the host does: hooks, prefabs, scenes, main menu.

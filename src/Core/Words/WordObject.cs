@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using Core.Words.Generator;
 using Cysharp.Threading.Tasks;
@@ -145,12 +146,30 @@ namespace Core.Words
 
         /// <summary>
         /// A generator that isn't already preprocessed gets its word preprocessed for the current
-        /// language (romaji readings for Japanese, letters without accents for French, ...).
+        /// language (romaji readings for Japanese, letters without accents for French, ...). A word
+        /// that takes the same keys as another shown word is drawn again, a few times at most.
         /// </summary>
         WordMatchBase GenerateWord()
         {
-            var word = _textGenerator.Generate();
-            return _textGenerator.AlreadyPreprocessed ? word : word.PreProcessWordMatch();
+            WordMatchBase word;
+            int draws = 0;
+            do
+            {
+                word = _textGenerator.Generate();
+                word = _textGenerator.AlreadyPreprocessed ? word : word.PreProcessWordMatch();
+            }
+            while (++draws < 10 && TakesSameKeys(word));
+            return word;
+        }
+
+        /// <summary>
+        /// Whether another word is the same as this one, starts with it or is its start: typing
+        /// would only ever reach one of them.
+        /// </summary>
+        bool TakesSameKeys(WordMatchBase word)
+        {
+            return FindObjectsOfType<WordObject>().Any(other => other != this && other._word.secondaryText.Length > 0
+                && other._word.isPartialMatch(word.secondaryText, false) && word.isPartialMatch(other._word.secondaryText, false));
         }
 
         /// <summary>
