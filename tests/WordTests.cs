@@ -49,6 +49,12 @@ namespace Tests
             double hard = MeanLength(station);
             SingletonSO<GameBalance>.I.SetDifficulty((int)LevelDifficulty.VeryEasy);
             Assert.True(hard > MeanLength(station) + 1, "very hard words are longer");
+
+            // In French the stations and the customers take their words from the French bank.
+            Global.currentLanguage = Global.frenchLanguage;
+            var french = Resources.Load<WordBankLocSO>("Words/FoodWords").cachedWords.Select(w => w.secondaryText);
+            Assert.All(Enumerable.Range(0, 20), _ => Assert.Contains(Gen("Gen_Station").Generate().secondaryText, french));
+            Assert.All(Enumerable.Range(0, 20), _ => Assert.Contains(Gen("Gen_Customer").Generate().secondaryText, french));
         }
 
         [Fact]
