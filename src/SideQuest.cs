@@ -113,6 +113,7 @@ public class SideQuest : ScriptableObject {
                 return;
             }
             status = Status.SUCCESS;
+            SingletonSO<GlobalRef>.I.totalSales.Value += sideQuest.bonusScoreComplete;
             OnSuccess.Invoke();
             OnStatusChanged.Invoke();
             // Only success raises the global SideQuestCompleteEvent; failure fires the local
@@ -137,8 +138,10 @@ public class SideQuest : ScriptableObject {
             if (sideQuest.type != Type.COUNT) {
                 return;
             }
+            int before = count;
             // Clamped to 0..maxCount, e.g. AddCount(5) at 2 of 3 gives 3.
             count = Mathf.Clamp(value, 0, sideQuest.maxCount);
+            SingletonSO<GlobalRef>.I.totalSales.Value += (count - before) * sideQuest.bonusScoreCount;
             OnCountChanged.Invoke();
             OnProgressChanged.Invoke();
             if (sideQuest.autoComplete) {

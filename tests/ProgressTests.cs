@@ -77,6 +77,8 @@ namespace Tests
                 WaitUntil(() => SingletonMB<Tray>.I.slots.Count > i, 10);
             }
             Assert.Equal(SideQuest.Status.SUCCESS, quest.status);
+            // Each count and the completion pay their bonus into the sales.
+            Assert.Equal(quest.maxBonusScore, G.totalSales.Value);
             Assert.Equal("QuestDone", SingletonMB<SideQuestUI>.I.statusIcon.image.sprite.name);
             DebugConsoleCommands.win();
             Assert.True(WaitUntil(() => Shows("skip"), 20));
