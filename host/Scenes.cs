@@ -317,7 +317,17 @@ namespace Host
             var x = -8f;
             var items = global.CurrentLevel.GetAllPossibleDish().SelectMany(LevelType.GetAllNodes).OfType<ItemNode>().Distinct();
             foreach (var node in items) Station(node, new Vector3(x += 2, 3));
-            for (int i = 0; i < levelType.maxDineIn; i++) DineInTable(i, new Vector3(-6 + 4 * i, -2));
+            // After the level type's tables, one more for each stage of the seat upgrade, switched on by an UpgradeListener once it is bought.
+            var seats = Resources.Load<AbstractUpgradeEffect>("Upgrades/SeatUpgrade");
+            for (int i = 0; i < levelType.maxDineIn + seats.GetMaxStageCount(); i++)
+            {
+                var table = DineInTable(i, new Vector3(-6 + 4 * i, -2));
+                if (i < levelType.maxDineIn) continue;
+                var listener = table.Add<UpgradeListener>();
+                listener.onValueChanged.AddListener(table.SetActive);
+                listener.stageTrueThreshold = i - levelType.maxDineIn + 1;
+                listener.upgrade = seats;
+            }
             for (int i = 0; i < levelType.maxTakeOut; i++) Go("take-out " + (i + 1)).Add<Seat>().transform.position = new Vector3(4 + 1.5f * i, -4);
             CashRegister(new Vector3(6, 0));
 
@@ -390,7 +400,7 @@ namespace Host
         }
 
         /// A dine-in table: a seat with a table, customers sit left and right of it.
-        static void DineInTable(int index, Vector3 position)
+        static GameObject DineInTable(int index, Vector3 position)
         {
             var go = Go("table " + (index + 1));
             go.transform.position = position;
@@ -402,6 +412,7 @@ namespace Host
             }
             go.Add<Seat>();
             go.Add<Table>("left", Point("left", -1, PointOfInterest.StopDirection.Right), "right", Point("right", 1, PointOfInterest.StopDirection.Left));
+            return go;
         }
 
         /// Typing its word takes the money of every customer group waiting to pay; it takes input only while one waits.

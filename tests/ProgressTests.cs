@@ -38,23 +38,31 @@ namespace Tests
 
         // J14
         [Fact]
-        public void AnUpgradeBoughtWithStarsBeforeTheShiftSpeedsTheGrillAndIsSaved()
+        public void UpgradesBoughtWithStarsBeforeTheShiftSpeedTheGrillAddATableAndAreSaved()
         {
+            Level(2).SetTempResult(Level(2).MaxGoal, true, 1);
             OpenLunchRush(false);
             var grill = ((ItemNodeModifierEffect)Upgrade("GrillUpgrade")).itemNode;
             float process = grill.processTime, burn = grill.burnTime;
             var stars = SingletonMB<UpgradeUI>.I.starCountText;
             Assert.True(WaitUntil(() => Shows("grill")));
-            Assert.Equal("4", stars.text);
+            Assert.Equal("8", stars.text);
             Type("grill");
             Assert.True(WaitUntil(() => Shows("buy")));
             Type("buy");
-            Assert.True(WaitUntil(() => stars.text == "1"));
+            Assert.True(WaitUntil(() => stars.text == "5"));
             Assert.Equal(process * 0.7f, grill.processTime, 3);
             Assert.Equal(burn * 1.5f, grill.burnTime, 3);
+            // The seat upgrade's UpgradeListener switches on one more table for the customers.
+            Assert.Equal(2, Object.FindObjectsOfType<Table>().Length);
+            Type("seats");
+            Assert.True(WaitUntil(() => Shows("buy")));
+            Type("buy");
+            Assert.True(WaitUntil(() => stars.text == "3"));
+            Assert.Equal(3, Object.FindObjectsOfType<Table>().Length);
             Saving.Load();
-            Assert.Equal(1, Saving.saveData.UpgradeDatas["GrillUpgrade"].CurrentStage);
-            Assert.Equal(1, Saving.saveData.AvailableStars);
+            Assert.Equal((1, 1), (Saving.saveData.UpgradeDatas["GrillUpgrade"].CurrentStage, Saving.saveData.UpgradeDatas["SeatUpgrade"].CurrentStage));
+            Assert.Equal(3, Saving.saveData.AvailableStars);
         }
 
         // J15

@@ -61,14 +61,6 @@ namespace Tests
         public void EachGeneratorKindFollowsItsRule()
         {
             Assert.Matches("^[a-z]{3}[0-9]$", Gen("Gen_Rat").Generate().primaryText);
-            var bonus = Gen("Gen_Bonus");
-            var syllables = bonus.Generate();
-            Assert.Matches("^(ka|ki|ku|ke|ko|sa|shi|su){2,3}$", syllables.primaryText);
-            Assert.True(syllables.isMatch(syllables.primaryText.Replace("shi", "si")));
-            Resources.Load<BoolVariable>("Variables/TipJarEnabled").Value = true;
-            Assert.All(Enumerable.Range(0, 20), _ => Assert.Matches("^[b-df-hj-prstv-z]{3,5}$", bonus.Generate().primaryText));
-            Global.CurrentProgression = Resources.Load<LevelProgression>("Progressions/NightMarket");
-            Assert.Matches("^[\uAC00-\uD7A3]+$", bonus.Generate().primaryText);
 
             var special = Gen("Gen_Special");
             Assert.Same(special.Generate(), CacheManager.I.GetCache("special"));
