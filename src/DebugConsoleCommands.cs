@@ -132,6 +132,7 @@ public class DebugConsoleCommands : MonoBehaviour {
             Debug.Log($"Level {levelIndex} not found!");
             return;
         }
+        SingletonSO<GlobalRef>.I.CurrentProgression = progression;
         SingletonSO<GlobalRef>.I.PlayLevel(level, null);
     }
 

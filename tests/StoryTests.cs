@@ -95,6 +95,12 @@ namespace Tests
                 // Boots again as `GAME_DEBUG_CONSOLE=1 dotnet run --project host` does.
                 Environment.SetEnvironmentVariable("GAME_DEBUG_CONSOLE", "1");
                 try { GameHost.Boot(DataDir); } finally { Environment.SetEnvironmentVariable("GAME_DEBUG_CONSOLE", null); }
+                // From the main menu, level 2-1 plays in its own chapter, so it is recorded as 2-1.
+                Assert.True(WaitUntil(() => Shows("start")));
+                GameHost.RunConsoleCommand("startLevel 2 1");
+                Assert.True(WaitUntil(() => Shows("skip")));
+                Assert.Equal(("Level2_1", 1), (SingletonSO<GlobalRef>.I.CurrentLevel.name, SingletonSO<GlobalRef>.I.CurrentProgression.GetIndex()));
+                SingletonSO<GlobalRef>.I.GoToScene_MainMenu();
             }
             OpenFirstLevel(skip: true);
             GameHost.RunConsoleCommand("changeItemWord bun pancake");
