@@ -34,12 +34,13 @@ namespace Tests
             var bank = Resources.Load<WordBankSO>("Words/DefaultWordBank").Words.Concat(Resources.Load<WordBankLocSO>("Words/FoodWords").cachedWords.Select(w => w.secondaryText));
             var stations = Object.FindObjectsOfType<ItemPicker>().Where(p => p.itemNode.textGenerator != null).ToList();
             Assert.All(stations, s => Assert.Contains(s.wordObject.Word.secondaryText, bank));
-            // However often the stations draw, no two shown words are the same or start one another.
-            var shown = Object.FindObjectsOfType<WordObject>().Select(w => w.Word).Where(w => w.secondaryText.Length > 0);
+            // However often the stations draw and customers come in, no two words (shown or still hidden) are the same or start one another.
             for (int i = 0; i < 10; i++)
             {
                 stations.ForEach(s => s.wordObject.TextGenerator = s.wordObject.TextGenerator);
-                Assert.DoesNotContain(shown, a => shown.Any(b => a != b && b.secondaryText.StartsWith(a.secondaryText, System.StringComparison.OrdinalIgnoreCase)));
+                DebugConsoleCommands.SpawnCustomer();
+                var words = Object.FindObjectsOfType<WordObject>(true).Select(w => w.Word).Where(w => w.secondaryText.Length > 0).ToList();
+                Assert.DoesNotContain(words, a => words.Any(b => a != b && b.secondaryText.StartsWith(a.secondaryText, System.StringComparison.OrdinalIgnoreCase)));
             }
             Assert.Contains(Gen("Gen_Restaurant").Generate().secondaryText, bank);
             RestaurantManager.I.currentLevel = Resources.Load<Level>("Levels/Level2_1");

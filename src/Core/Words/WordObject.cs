@@ -163,12 +163,12 @@ namespace Core.Words
         }
 
         /// <summary>
-        /// Whether another word is the same as this one, starts with it or is its start: typing
-        /// would only ever reach one of them.
+        /// Whether another word, shown or still hidden (a customer's before it sits down), is the
+        /// same as this one, starts with it or is its start: typing would only ever reach one of them.
         /// </summary>
         bool TakesSameKeys(WordMatchBase word)
         {
-            return FindObjectsOfType<WordObject>().Any(other => other != this && other._word.secondaryText.Length > 0
+            return FindObjectsOfType<WordObject>(true).Any(other => other != this && other._word.secondaryText.Length > 0
                 && other._word.isPartialMatch(word.secondaryText, false) && word.isPartialMatch(other._word.secondaryText, false));
         }
 
