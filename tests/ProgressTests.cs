@@ -2,8 +2,6 @@ using System.IO;
 using System.Linq;
 using Core.Dish;
 using Core.LevelManagement;
-using Core.Words;
-using Core.Words.Generator;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,15 +17,6 @@ namespace Tests
         // The assets as the game reaches them, through GlobalRef.
         static Level Level(int index) => G.levelProgressions.levelProgressions[0].GetLevel(index);
         static AbstractUpgradeEffect Upgrade(string name) => Level(0).levelType.upgradeData.upgrades.First(u => u.name == name);
-
-        /// Types a word after giving any random (station or customer) word that would take the same keys a new one.
-        static void TypeOnly(string text, WordObject own = null)
-        {
-            foreach (var w in Object.FindObjectsOfType<WordObject>().Where(w => w != own && w.TextGenerator != null && !(w.TextGenerator is ConstantTextGenerator)))
-                while (w.Word.primaryText.Length > 0 && (text.StartsWith(w.Word.primaryText) || w.Word.primaryText.StartsWith(text)))
-                    w.TextGenerator = w.TextGenerator;
-            Type(text);
-        }
 
         /// Wins the first level on paper and saves it.
         static void WinFirstLevel()
@@ -49,30 +38,38 @@ namespace Tests
 
         // J14
         [Fact]
-        public void AnUpgradeBoughtWithStarsBeforeTheShiftSpeedsTheGrillAndIsSaved()
+        public void UpgradesBoughtWithStarsBeforeTheShiftSpeedTheGrillAddATableAndAreSaved()
         {
+            Level(2).SetTempResult(Level(2).MaxGoal, true, 1);
             OpenLunchRush(false);
             Assert.DoesNotContain(Object.FindObjectsOfType<ItemPicker>(), p => p.wordObject.receiveInputController.value);
             var grill = ((ItemNodeModifierEffect)Upgrade("GrillUpgrade")).itemNode;
             float process = grill.processTime, burn = grill.burnTime;
             var stars = SingletonMB<UpgradeUI>.I.starCountText;
             Assert.True(WaitUntil(() => Shows("grill")));
-            Assert.Equal("4", stars.text);
-            TypeOnly("grill");
+            Assert.Equal("8", stars.text);
+            Type("grill");
             Assert.True(WaitUntil(() => Shows("buy")));
             // The escape that closes the popup does not pause.
             Type("<escape>");
             Wait(1);
             Assert.False(Shows("paused"));
-            TypeOnly("grill");
+            Type("grill");
             Assert.True(WaitUntil(() => Shows("buy")));
-            TypeOnly("buy");
-            Assert.True(WaitUntil(() => stars.text == "1"));
+            Type("buy");
+            Assert.True(WaitUntil(() => stars.text == "5"));
             Assert.Equal(process * 0.7f, grill.processTime, 3);
             Assert.Equal(burn * 1.5f, grill.burnTime, 3);
+            // The seat upgrade's UpgradeListener switches on one more table for the customers.
+            Assert.Equal(2, Object.FindObjectsOfType<Table>().Length);
+            Type("seats");
+            Assert.True(WaitUntil(() => Shows("buy")));
+            Type("buy");
+            Assert.True(WaitUntil(() => stars.text == "3"));
+            Assert.Equal(3, Object.FindObjectsOfType<Table>().Length);
             Saving.Load();
-            Assert.Equal(1, Saving.saveData.UpgradeDatas["GrillUpgrade"].CurrentStage);
-            Assert.Equal(1, Saving.saveData.AvailableStars);
+            Assert.Equal((1, 1), (Saving.saveData.UpgradeDatas["GrillUpgrade"].CurrentStage, Saving.saveData.UpgradeDatas["SeatUpgrade"].CurrentStage));
+            Assert.Equal(3, Saving.saveData.AvailableStars);
         }
 
         // J15
@@ -86,7 +83,7 @@ namespace Tests
             Assert.True(WaitUntil(() => Shows("Fill the tray three times") && G.timeElapsed.Value > 0, 10));
             var quest = G.CurrentLevel.sideQuest;
             var pickers = Object.FindObjectsOfType<ItemPicker>();
-            void Pick(string station) { var word = pickers.First(p => p.name == station).wordObject; TypeOnly(word.Word.primaryText, word); }
+            void Pick(string station) => TypeWord(pickers.First(p => p.name == station).wordObject);
             for (int i = 0; i < 3 && quest.status == SideQuest.Status.ACTIVE; i++)
             {
                 Pick("Potato");
@@ -95,6 +92,8 @@ namespace Tests
                 WaitUntil(() => SingletonMB<Tray>.I.slots.Count > i, 10);
             }
             Assert.Equal(SideQuest.Status.SUCCESS, quest.status);
+            // Each count and the completion pay their bonus into the sales.
+            Assert.Equal(quest.maxBonusScore, G.totalSales.Value);
             Assert.Equal("QuestDone", SingletonMB<SideQuestUI>.I.statusIcon.image.sprite.name);
             DebugConsoleCommands.win();
             Assert.True(WaitUntil(() => Shows("skip"), 20));

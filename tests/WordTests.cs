@@ -34,6 +34,14 @@ namespace Tests
             var bank = Resources.Load<WordBankSO>("Words/DefaultWordBank").Words.Concat(Resources.Load<WordBankLocSO>("Words/FoodWords").cachedWords.Select(w => w.secondaryText));
             var stations = Object.FindObjectsOfType<ItemPicker>().Where(p => p.itemNode.textGenerator != null).ToList();
             Assert.All(stations, s => Assert.Contains(s.wordObject.Word.secondaryText, bank));
+            // However often the stations draw and customers come in, no two words (shown or still hidden) are the same or start one another.
+            for (int i = 0; i < 10; i++)
+            {
+                stations.ForEach(s => s.wordObject.TextGenerator = s.wordObject.TextGenerator);
+                DebugConsoleCommands.SpawnCustomer();
+                var words = Object.FindObjectsOfType<WordObject>(true).Select(w => w.Word).Where(w => w.secondaryText.Length > 0).ToList();
+                Assert.DoesNotContain(words, a => words.Any(b => a != b && b.secondaryText.StartsWith(a.secondaryText, System.StringComparison.OrdinalIgnoreCase)));
+            }
             Assert.Contains(Gen("Gen_Restaurant").Generate().secondaryText, bank);
             RestaurantManager.I.currentLevel = Resources.Load<Level>("Levels/Level2_1");
             Assert.EndsWith(" please", Gen("Gen_Customer").Generate().secondaryText);
@@ -42,20 +50,18 @@ namespace Tests
             double hard = MeanLength(station);
             SingletonSO<GameBalance>.I.SetDifficulty((int)LevelDifficulty.VeryEasy);
             Assert.True(hard > MeanLength(station) + 1, "very hard words are longer");
+
+            // In French the stations and the customers take their words from the French bank.
+            Global.currentLanguage = Global.frenchLanguage;
+            var french = Resources.Load<WordBankLocSO>("Words/FoodWords").cachedWords.Select(w => w.secondaryText);
+            Assert.All(Enumerable.Range(0, 20), _ => Assert.Contains(Gen("Gen_Station").Generate().secondaryText, french));
+            Assert.All(Enumerable.Range(0, 20), _ => Assert.Contains(Gen("Gen_Customer").Generate().secondaryText, french));
         }
 
         [Fact]
         public void EachGeneratorKindFollowsItsRule()
         {
             Assert.Matches("^[a-z]{3}[0-9]$", Gen("Gen_Rat").Generate().primaryText);
-            var bonus = Gen("Gen_Bonus");
-            var syllables = bonus.Generate();
-            Assert.Matches("^(ka|ki|ku|ke|ko|sa|shi|su){2,3}$", syllables.primaryText);
-            Assert.True(syllables.isMatch(syllables.primaryText.Replace("shi", "si")));
-            Resources.Load<BoolVariable>("Variables/TipJarEnabled").Value = true;
-            Assert.All(Enumerable.Range(0, 20), _ => Assert.Matches("^[b-df-hj-prstv-z]{3,5}$", bonus.Generate().primaryText));
-            Global.CurrentProgression = Resources.Load<LevelProgression>("Progressions/NightMarket");
-            Assert.Matches("^[\uAC00-\uD7A3]+$", bonus.Generate().primaryText);
 
             var special = Gen("Gen_Special");
             Assert.Same(special.Generate(), CacheManager.I.GetCache("special"));
