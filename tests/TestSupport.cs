@@ -15,6 +15,9 @@ namespace Tests
     public abstract class EngineTest : IDisposable
     {
         protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        /// What game code threw into the frame's input and event calls: the engine logs it and goes on, as Unity does; the test fails on it unless it takes it out.
+        protected readonly List<string> Thrown = new List<string>();
+        readonly Application.LogCallback thrown;
 
         protected EngineTest()
         {
@@ -22,12 +25,15 @@ namespace Tests
             Resources.ClearCache();
             Directory.CreateDirectory(DataDir);
             Application.SetPersistentDataPath(DataDir);
+            Application.logMessageReceived += thrown = (c, _, t) => { if (t == LogType.Exception && c.Contains("EngineLoop.Raise")) Thrown.Add(c); };
         }
 
         public virtual void Dispose()
         {
             EngineLoop.Reset();
+            Application.logMessageReceived -= thrown;
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
+            Assert.Empty(Thrown);
         }
 
         protected static void Step(int frames = 1) => EngineLoop.Step(frames);

@@ -120,6 +120,15 @@ namespace Tests
             Assert.True(WaitUntil(() => Shows("Caps Lock is on")));
             Type("<capsLock>");
             Assert.True(WaitUntil(() => !Shows("Caps Lock is on")));
+
+            // (The s above began the title's start.) Typed on then off in the settings, the word's last key still reaches the spawner, whose pop-up fails: logged, and the game goes on.
+            SingletonSO<SettingManager>.I.enableKeypressIndicator.Value = false;
+            Type("tart"); Wait(1); Type("settings"); Wait(1); Type("key display"); Wait(1); Type("key display");
+            Assert.Contains("KeyDisplayPopUp", Assert.Single(Thrown));
+            Thrown.Clear();
+            Wait(1.5f);
+            Type("s");
+            Assert.Empty(Object.FindObjectsOfType<KeyDisplayPopUp>());
         }
 
         [Fact]

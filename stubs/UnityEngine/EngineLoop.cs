@@ -57,7 +57,7 @@ namespace UnityEngine
             Time.Advance(FrameLength);
             SceneManagement.SceneManager.ProcessPending();
             InputSystem.Keyboard.current.BeginFrame();
-            OnBeginFrame?.Invoke();
+            Raise(OnBeginFrame, h => h());
             RunStarts();
             // One physics step a frame while game time runs (none while paused), before Update as in Unity.
             if (Time.deltaTime > 0)
@@ -67,13 +67,22 @@ namespace UnityEngine
                 if (b.started && b.isActiveAndEnabled) b.Send("Update");
             Coroutine.TickAll(false);
             MainThread.RunPending();
-            OnUpdate?.Invoke();
+            Raise(OnUpdate, h => h());
             foreach (var b in behaviours.ToArray())
                 if (b.started && b.isActiveAndEnabled) b.Send("LateUpdate");
-            OnLateUpdate?.Invoke();
+            Raise(OnLateUpdate, h => h());
             Coroutine.TickAll(true);
             ProcessDestroys();
-            OnEndOfFrame?.Invoke();
+            Raise(OnEndOfFrame, h => h());
+        }
+
+        /// Calls each handler of an event the frame raises: what one throws is logged and the frame goes on, as in Unity.
+        internal static void Raise<T>(T handlers, Action<T> call) where T : Delegate
+        {
+            if (handlers != null)
+                foreach (T h in handlers.GetInvocationList())
+                    try { call(h); }
+                    catch (Exception e) { Debug.LogException(e); }
         }
 
         public static void Step(int frames) { for (int i = 0; i < frames; i++) Step(); }

@@ -116,7 +116,7 @@ namespace UnityEngine.InputSystem
             {
                 // A key let go (or pressed) this frame goes down again only in the next one, as a real key comes up first; what follows waits with it.
                 if (later |= key != Key.None && (keys[key].releasedThisFrame || toRelease.Contains(key))) { queue.Enqueue((key, ch, ime)); continue; }
-                if (ime != null) { onIMECompositionChange?.Invoke(new IMECompositionString(ime)); continue; }
+                if (ime != null) { EngineLoop.Raise(onIMECompositionChange, h => h(new IMECompositionString(ime))); continue; }
                 if (key != Key.None && !toRelease.Contains(key))
                 {
                     var kc = keys[key];
@@ -126,7 +126,7 @@ namespace UnityEngine.InputSystem
                     anyKey.pressed = anyKey.pressedThisFrame = true;
                     anyKey.releasedThisFrame = false;
                 }
-                if (ch.HasValue) onTextInput?.Invoke(ch.Value);
+                if (ch.HasValue) EngineLoop.Raise(onTextInput, h => h(ch.Value));
             }
         }
 

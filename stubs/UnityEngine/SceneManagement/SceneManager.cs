@@ -87,7 +87,7 @@ namespace UnityEngine.SceneManagement
                 active = scene;
                 using (EngineLoop.Defer()) builders[BuildIndexOf(name)].build();
                 active = mode == LoadSceneMode.Single ? scene : prev;
-                sceneLoaded?.Invoke(scene, mode);
+                EngineLoop.Raise(sceneLoaded, h => h(scene, mode));
                 op.Complete();
             }
         }
