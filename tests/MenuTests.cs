@@ -136,7 +136,9 @@ namespace Tests
         {
             FinishTheLastLevel();
             Assert.True(WaitUntil(() => VisibleTexts().Any(t => t.StartsWith("Thanks for playing"))));
-            Assert.True(WaitUntil(() => ActiveView() == "LevelSelect", 60));
+            // A held key scrolls them faster (back after 20 s otherwise).
+            Type("<space down>");
+            Assert.True(WaitUntil(() => ActiveView() == "LevelSelect", 12));
         }
 
         [Fact]

@@ -106,9 +106,11 @@ namespace UnityEngine.InputSystem
             foreach (var k in toHold) { keys[k].pressed = keys[k].pressedThisFrame = true; }
             toLift.Clear();
             toHold.Clear();
-            anyKey.pressedThisFrame = false;
-            anyKey.releasedThisFrame = anyKey.pressed;
-            anyKey.pressed = false;
+            // Any key is down while a held key is, and typed keys press it below.
+            bool held = keys.Values.Any(k => k.pressed);
+            anyKey.pressedThisFrame = held && !anyKey.pressed;
+            anyKey.releasedThisFrame = anyKey.pressed && !held;
+            anyKey.pressed = held;
             var events = queue.ToArray();
             queue.Clear();
             bool later = false;
