@@ -127,6 +127,20 @@ public class PlatformTests : GameTest
         Restart();
         Assert.True(WaitForServer(() => File.ReadAllText(board).Contains(entry.uuid)));
         Until(() => Save.SavedEntries.Count == 0);
+
+        // Steam kept its boards and achievements across the start: each level's time board gives that level's best.
+        int Best(int level)
+        {
+            var global = SingletonSO<GlobalRef>.I;
+            global.CurrentLevel = (global.CurrentProgression = global.levelProgressions.levelProgressions[0]).GetLevel(level);
+            var best = SingletonMB<SteamLeaderboard>.I.DownloadUserScore(SteamLeaderboard.LeaderboardType.Time, default, true);
+            Until(() => best.GetAwaiter().IsCompleted);
+            return best.GetAwaiter().GetResult();
+        }
+        Assert.Equal(0, Best(1));
+        Assert.Equal(entry.completeTime, Best(0));
+        PlayFirstLevel();
+        Until(() => SteamUserStats.GetAchievement(nameof(Achievement.FirstPerfect), out var got) && got);
     }
 
     [Fact]

@@ -11,7 +11,7 @@ namespace Steamworks
 
         public static bool RestartAppIfNecessary(AppId_t appId) => false;
         public static bool Init() => true;
-        public static void Shutdown() => pending.Clear();
+        public static void Shutdown() { pending.Clear(); SteamUserStats.Shutdown(); }
 
         public static void RunCallbacks()
         {

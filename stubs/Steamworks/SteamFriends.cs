@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET's SteamUser and SteamFriends (Steamworks): one local user and a couple of friends.
+// Stand-in for Steamworks.NET's SteamUser and SteamFriends (Steamworks): one local user, with no friends.
 using System;
 using System.Collections.Generic;
 
@@ -15,8 +15,6 @@ namespace Steamworks
         internal static readonly Dictionary<CSteamID, string> Names = new Dictionary<CSteamID, string>
         {
             [SteamUser.Local] = Environment.GetEnvironmentVariable("STEAM_PERSONA_NAME") ?? "Player",
-            [new CSteamID(76561198000000002)] = "Mika",
-            [new CSteamID(76561198000000003)] = "Jun",
         };
 
         public static string GetPersonaName() => Names[SteamUser.Local];

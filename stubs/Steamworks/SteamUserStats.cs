@@ -1,6 +1,9 @@
-// Stand-in for Steamworks.NET's SteamUserStats (Steamworks): achievements, stats and leaderboards kept in memory; what changes is printed to stderr.
+// Stand-in for Steamworks.NET's SteamUserStats (Steamworks): achievements, stats and leaderboards kept across starts in steam.json in the game's data folder; what changes is printed to stderr.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
+using UnityEngine;
 
 namespace Steamworks
 {
@@ -10,7 +13,7 @@ namespace Steamworks
         {
             public string name;
             public ELeaderboardSortMethod sort;
-            public readonly Dictionary<CSteamID, int> scores = new Dictionary<CSteamID, int>();
+            public readonly Dictionary<ulong, int> scores = new Dictionary<ulong, int>();
 
             public bool Better(int a, int b) => sort == ELeaderboardSortMethod.k_ELeaderboardSortMethodAscending ? a < b : a > b;
 
@@ -18,17 +21,40 @@ namespace Steamworks
             {
                 var list = sort == ELeaderboardSortMethod.k_ELeaderboardSortMethodAscending
                     ? scores.OrderBy(s => s.Value) : scores.OrderByDescending(s => s.Value);
-                return list.Select((s, i) => new LeaderboardEntry_t { m_steamIDUser = s.Key, m_nScore = s.Value, m_nGlobalRank = i + 1 }).ToArray();
+                return list.Select((s, i) => new LeaderboardEntry_t { m_steamIDUser = new CSteamID(s.Key), m_nScore = s.Value, m_nGlobalRank = i + 1 }).ToArray();
             }
 
             public int Rank(CSteamID user) => Ranked().FirstOrDefault(e => e.m_steamIDUser == user).m_nGlobalRank;
         }
 
+        /// What Steam keeps for the user between starts; a board's handle is its place in the list.
+        sealed class Kept
+        {
+            public readonly Dictionary<string, bool> achievements = new Dictionary<string, bool>();
+            public readonly Dictionary<string, int> stats = new Dictionary<string, int>();
+            public readonly List<Board> boards = new List<Board>();
+        }
+
         static bool received;
-        static readonly Dictionary<string, bool> achievements = new Dictionary<string, bool>();
-        static readonly Dictionary<string, int> stats = new Dictionary<string, int>();
-        static readonly List<Board> boards = new List<Board>();
+        static string keptPath;
+        static Kept kept;
+        static Kept K
+        {
+            get
+            {
+                var path = Path.Combine(Application.persistentDataPath, "steam.json");
+                if (path != keptPath) (keptPath, kept) = (path, File.Exists(path) ? JsonConvert.DeserializeObject<Kept>(File.ReadAllText(path)) : new Kept());
+                return kept;
+            }
+        }
+        static void Keep() { var json = JsonConvert.SerializeObject(K); File.WriteAllText(keptPath, json); }
+        static Dictionary<string, bool> achievements => K.achievements;
+        static Dictionary<string, int> stats => K.stats;
+        static List<Board> boards => K.boards;
         static readonly List<LeaderboardEntry_t[]> downloads = new List<LeaderboardEntry_t[]>();
+
+        /// The session ends: the next one asks for the stats again, and what Steam kept is read back.
+        internal static void Shutdown() => (received, keptPath) = (false, null);
 
         public static bool RequestCurrentStats()
         {
@@ -65,7 +91,7 @@ namespace Steamworks
 
         public static bool StoreStats()
         {
-            if (received) SteamAPI.Queue(new UserStatsStored_t { m_eResult = EResult.k_EResultOK });
+            if (received) { Keep(); SteamAPI.Queue(new UserStatsStored_t { m_eResult = EResult.k_EResultOK }); }
             return received;
         }
 
@@ -74,6 +100,7 @@ namespace Steamworks
             if (!received) return false;
             stats.Clear();
             if (bAchievementsToo) achievements.Clear();
+            Keep();
             return true;
         }
 
@@ -84,6 +111,7 @@ namespace Steamworks
             {
                 boards.Add(new Board { name = pchLeaderboardName, sort = eLeaderboardSortMethod });
                 index = boards.Count - 1;
+                Keep();
             }
             return SteamAPI.Queue(new LeaderboardFindResult_t { m_hSteamLeaderboard = new SteamLeaderboard_t((ulong)index + 1), m_bLeaderboardFound = 1 });
         }
@@ -93,8 +121,9 @@ namespace Steamworks
             var board = boards[(int)hSteamLeaderboard.m_SteamLeaderboard - 1];
             int previous = board.Rank(SteamUser.Local);
             bool changed = eLeaderboardUploadScoreMethod == ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodForceUpdate
-                || !board.scores.TryGetValue(SteamUser.Local, out var old) || board.Better(nScore, old);
-            if (changed) board.scores[SteamUser.Local] = nScore;
+                || !board.scores.TryGetValue(SteamUser.Local.m_SteamID, out var old) || board.Better(nScore, old);
+            if (changed) board.scores[SteamUser.Local.m_SteamID] = nScore;
+            if (changed) Keep();
             if (changed) System.Console.Error.WriteLine($"[Steam] leaderboard {board.name}: {nScore}");
             return SteamAPI.Queue(new LeaderboardScoreUploaded_t
             {
