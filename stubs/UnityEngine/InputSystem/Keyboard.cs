@@ -106,9 +106,11 @@ namespace UnityEngine.InputSystem
             foreach (var k in toHold) { keys[k].pressed = keys[k].pressedThisFrame = true; }
             toLift.Clear();
             toHold.Clear();
-            anyKey.pressedThisFrame = false;
-            anyKey.releasedThisFrame = anyKey.pressed;
-            anyKey.pressed = false;
+            // Any key is down while a held key is, and typed keys press it below.
+            bool held = keys.Values.Any(k => k.pressed);
+            anyKey.pressedThisFrame = held && !anyKey.pressed;
+            anyKey.releasedThisFrame = anyKey.pressed && !held;
+            anyKey.pressed = held;
             var events = queue.ToArray();
             queue.Clear();
             bool later = false;
@@ -116,7 +118,7 @@ namespace UnityEngine.InputSystem
             {
                 // A key let go (or pressed) this frame goes down again only in the next one, as a real key comes up first; what follows waits with it.
                 if (later |= key != Key.None && (keys[key].releasedThisFrame || toRelease.Contains(key))) { queue.Enqueue((key, ch, ime)); continue; }
-                if (ime != null) { onIMECompositionChange?.Invoke(new IMECompositionString(ime)); continue; }
+                if (ime != null) { EngineLoop.Raise(onIMECompositionChange, h => h(new IMECompositionString(ime))); continue; }
                 if (key != Key.None && !toRelease.Contains(key))
                 {
                     var kc = keys[key];
@@ -126,7 +128,7 @@ namespace UnityEngine.InputSystem
                     anyKey.pressed = anyKey.pressedThisFrame = true;
                     anyKey.releasedThisFrame = false;
                 }
-                if (ch.HasValue) onTextInput?.Invoke(ch.Value);
+                if (ch.HasValue) EngineLoop.Raise(onTextInput, h => h(ch.Value));
             }
         }
 
