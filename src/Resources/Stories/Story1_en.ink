@@ -27,6 +27,7 @@ Chef: Ready to cook?
 
 === Outro ===
 @!StopBGM
+@Init Chef ChefLocation Right
 @Init NPC_Guest Door Left
 Chef: Phew, what a shift! #tired
 NPC_Guest: That was delicious. See you tomorrow!

@@ -24,6 +24,7 @@ Chef: Prêt à cuisiner ?
 
 === Outro ===
 @!StopBGM
+@Init Chef ChefLocation Right
 @Init NPC_Guest Door Left
 Chef: Ouf, quel service ! #tired
 NPC_Guest: C'était délicieux. À demain !

@@ -24,6 +24,7 @@ Chef: 料理の準備はいい？
 
 === Outro ===
 @!StopBGM
+@Init Chef ChefLocation Right
 @Init NPC_Guest Door Left
 Chef: ふう、大変な一日だった！ #tired
 NPC_Guest: とてもおいしかった。また明日ね！

@@ -24,6 +24,7 @@ Chef: 准备好做菜了吗？
 
 === Outro ===
 @!StopBGM
+@Init Chef ChefLocation Right
 @Init NPC_Guest Door Left
 Chef: 呼，今天真忙！ #tired
 NPC_Guest: 太好吃了，明天见！

@@ -36,6 +36,8 @@ NPC_Critic: Not bad at all. Five stars! #quest
 
 === Outro ===
 @!StopBGM
+@Init Chef ChefLocation Right
+@Init NPC_Critic Door Left
 NPC_Critic: Warm soup, quick service.
 Chef: So... how many stars?
 NPC_Critic: Read the paper tomorrow.

@@ -35,6 +35,8 @@ NPC_Critic: Pas mal du tout. Cinq étoiles ! #quest
 
 === Outro ===
 @!StopBGM
+@Init Chef ChefLocation Right
+@Init NPC_Critic Door Left
 NPC_Critic: Soupe chaude, service rapide.
 Chef: Alors... combien d'étoiles ?
 NPC_Critic: Lisez le journal demain.

@@ -35,6 +35,8 @@ NPC_Critic: なかなかだ。星五つ！ #quest
 
 === Outro ===
 @!StopBGM
+@Init Chef ChefLocation Right
+@Init NPC_Critic Door Left
 NPC_Critic: 温かいスープに、早いサービス。
 Chef: それで…星はいくつですか？
 NPC_Critic: 明日の新聞を読みたまえ。

@@ -35,6 +35,8 @@ NPC_Critic: 相当不错。五颗星！ #quest
 
 === Outro ===
 @!StopBGM
+@Init Chef ChefLocation Right
+@Init NPC_Critic Door Left
 NPC_Critic: 汤很热，上菜很快。
 Chef: 那么……几颗星？
 NPC_Critic: 明天看报纸吧。
