@@ -99,6 +99,8 @@ namespace Host
         {
             var go = Template("Actor");
             go.Add<Animator>();
+            go.Add<Rigidbody2D>();
+            go.Add<BoxCollider2D>();
             var sprite = Go("actor", go.transform).Add<SpriteRenderer>();
             var facing = Go("facing", go.transform).transform;
             var gun = Go("gun", facing);
@@ -195,6 +197,8 @@ namespace Host
         {
             var go = Template(name);
             go.Add<Animator>();
+            go.Add<Rigidbody2D>();
+            go.Add<BoxCollider2D>();
             var word = WordObject("word", go.transform);
             word.GetComponent<WordObjectHighlighter>().textObject.name = "rat";
             // A chat command's rat (RatTwitch) takes the viewer's word instead.

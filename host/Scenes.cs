@@ -309,6 +309,10 @@ namespace Host
 
             var door = Go("Door").Add<Door>();
             door.transform.position = new Vector3(9, -4);
+            // Customers and rats come in through the door and pass this trigger, which starts their tutorials.
+            var intro = Go("IntroCollider", door.transform);
+            intro.Add<IntroCollider>();
+            intro.Add<BoxCollider2D>("isTrigger", true, "size", new Vector2(2, 2));
             var chefSpot = Go("ChefLocation").transform;
             chefSpot.position = new Vector3(0, 1);
             var chef = Go("Chef");

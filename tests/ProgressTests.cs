@@ -100,8 +100,35 @@ namespace Tests
 
         // J17
         [Fact]
-        public void TheUpgradeTutorialGuidesThePurchaseWaitsForThePlayerAndIsRecordedAsDone()
+        public void TheShiftAndUpgradeTutorialsGuideThePlayerWaitForThemAndAreRecordedAsDone()
         {
+            // Level 1-1 with the tutorials on (the default): the first customer comes in through the door's trigger.
+            foreach (var input in new[] { "start", "play", "<enter>", "opening day", "<enter>" }) { Type(input); Wait(1); }
+            Assert.True(WaitUntil(() => Shows("skip"), 10));
+            Type("skip");
+            foreach (var text in new[] { "A customer!", "Orders", "A burger" }) { Assert.True(WaitUntil(() => Shows(text))); Wait(1); Type("<enter>"); }
+            var pickers = Object.FindObjectsOfType<ItemPicker>();
+            void Pick(string station) { var word = pickers.First(p => p.name == station).wordObject; TypeOnly(word.Word.primaryText, word); }
+            Assert.True(WaitUntil(() => Shows("Start here")));
+            Wait(1);
+            Pick("Bun");
+            // A rat comes in through the same trigger.
+            SingletonMB<RestaurantManager>.I.SpawnRat();
+            Assert.True(WaitUntil(() => Shows("A rat!")));
+            TypeOnly("rat");
+            // The second customer orders fries: the fryer cooks while the step waits for it.
+            Assert.True(WaitUntil(() => Shows("Fries")));
+            Wait(1);
+            Type("<enter>");
+            Pick("Potato");
+            Assert.True(WaitUntil(() => pickers.First(p => p.name == "Fryer").processed && !G.isTutorial.Value, 10));
+            Pick("Fryer");
+            Assert.True(WaitUntil(() => SingletonMB<Tray>.I.slots.Any(s => s.item.name == "Fries"), 5));
+            Saving.Load();
+            Assert.Subset(Saving.saveData.TutorialIsDones.Keys.ToHashSet(), new[] { "CustomerSpawn", "CustomerOrder", "Dish_Burger", "RatSpawn", "Dish_Fries" }.ToHashSet());
+
+            GameHost.Boot(DataDir);
+            Step(2);
             OpenLunchRush(true);
             Assert.True(WaitUntil(() => Shows("Stars from your shifts buy upgrades.")));
             Assert.True(G.isTutorial.Value && G.isPaused.Value);

@@ -59,10 +59,13 @@ namespace UnityEngine
             InputSystem.Keyboard.current.BeginFrame();
             OnBeginFrame?.Invoke();
             RunStarts();
-            // One physics step a frame while game time runs (none while paused), before Update as in Unity.
+            // One physics step a frame while game time runs (none while paused), with its trigger messages, before Update as in Unity.
             if (Time.deltaTime > 0)
+            {
                 foreach (var b in behaviours.ToArray())
                     if (b.started && b.isActiveAndEnabled) b.Send("FixedUpdate");
+                Collider2D.SendTriggerEnters();
+            }
             foreach (var b in behaviours.ToArray())
                 if (b.started && b.isActiveAndEnabled) b.Send("Update");
             Coroutine.TickAll(false);
