@@ -37,7 +37,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J23_TheIntroShowsItsLinesRunsItsCommandsAndTakesTheTypedChoice()
+        public void J23_TheIntroAndOutroShowTheirLinesRunTheirCommandsAndTheIntroTakesTheTypedChoice()
         {
             OpenFirstLevel();
             Assert.True(WaitUntil(() => Shows("The sun rises over a small restaurant.")));
@@ -56,6 +56,13 @@ namespace Tests
             Assert.False(Shows("Then let's open the doors!"));
             Continue();
             Assert.True(WaitUntil(() => !StoryManager.I.isPlayingStory && Shows("00:00")));
+            // After the shift the outro's speakers are back on stage and say each line.
+            DebugConsoleCommands.win();
+            Assert.True(WaitUntil(() => Shows("Phew, what a shift!")));
+            Continue();
+            Assert.True(WaitUntil(() => Shows("That was delicious. See you tomorrow!")));
+            Continue();
+            Assert.True(WaitUntil(() => Shows("retry")));
         }
 
         [Fact]
