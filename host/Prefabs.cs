@@ -63,8 +63,11 @@ namespace Host
             Resources.Load<Rat>("Prefabs/Rat").ratKilled = global.ratKilled;
             Resources.Load<Rat>("Prefabs/RatTwitch").ratKilled = global.ratKilled;
             foreach (var prefab in new[] { "Prefabs/ItemPicker", "Prefabs/CustomerUI" })
-                foreach (var noMiniGame in Resources.Load<GameObject>(prefab).GetComponentsInChildren<AtomsBoolController>(true))
-                    noMiniGame.Set("_links", new[] { global.isMiniGameActive, global.isPaused, global.isCutscene, global.isUpgrade }.Select(v => new AtomsBoolController.AtomsBoolControllerLink { reference = v, invert = true }).ToArray());
+                foreach (var link in Resources.Load<GameObject>(prefab).GetComponentsInChildren<AtomsBoolController>(true))
+                    link.Set("_links", (link.combiner == BoolController.Combiner.Or
+                        ? new[] { (global.isForcePaused, true), (global.isTutorial, false) }
+                        : new[] { global.isMiniGameActive, global.isPauseMenuActive, global.isCutscene, global.isUpgrade }.Select(v => (v, true)))
+                        .Select(l => new AtomsBoolController.AtomsBoolControllerLink { reference = l.Item1, invert = l.Item2 }).ToArray());
             Resources.Load<TwitchIntegrationManager>("Prefabs/TwitchIntegrationManager").Set("commands", Resources.LoadAll<GameCommand>("Commands"));
             Resources.Load<GlobalLeaderboard>("Prefabs/GlobalLeaderboard").newLeaderboardApi = Resources.Load<GraphQlClient.Core.GraphApi>("Leaderboard/LeaderboardApi");
         }
@@ -91,10 +94,11 @@ namespace Host
             return go;
         }
 
-        /// A link that is on only while the shift plays: off while a minigame plays (only its words take input), while paused
-        /// (pause menu, result screen), in a cutscene and in the upgrade shop.
-        /// (Its variables are set in Link.)
-        static BoolController.BoolControllerLink NoMiniGame(GameObject go) => new BoolController.BoolControllerLink { reference = go.Add<AtomsBoolController>() };
+        /// Links that are on only while the shift plays: off while a minigame plays (only its words take input), under the pause
+        /// menu, in a cutscene and in the upgrade shop, and while a forced pause (the result screen) holds, unless a tutorial step waits for typing.
+        /// (Their variables are set in Link.)
+        static BoolController.BoolControllerLink[] NoMiniGame(GameObject go) => new[] { go.Add<AtomsBoolController>(), go.AddComponent<AtomsBoolController>().Set("_combiner", BoolController.Combiner.Or) }
+            .Select(c => new BoolController.BoolControllerLink { reference = c }).ToArray();
 
         static GameObject Actor()
         {
@@ -135,7 +139,7 @@ namespace Host
             }
             var word = WordObject("customer", go.transform);
             word.GetComponent<WordObjectHighlighter>().textObject.name = "customer";
-            word.Add<BoolController>("_links", new[] { NoMiniGame(word) });
+            word.Add<BoolController>("_links", NoMiniGame(word));
             go.Add<CustomerUI>("dishRequester", requester, "patienceIndicator", patience.Add<PatienceIndicatorUI>("spriteStates", hearts), "wordObject", word);
             return go;
         }
@@ -253,7 +257,7 @@ namespace Host
             var stack = Go("stack", go.transform);
             var bar = Go("bar", stack.transform);
             Go("line", bar.transform).Add<geniikw.DataRenderer2D.UILine>();
-            go.Add<ItemPicker>("chefPosition", spot.transform, "wordStack", go.Add<WordStack>("wordObject", WordObject("word", go.transform), "receiveInputController", go.Add<BoolController>("_links", new[] { NoMiniGame(go) })),
+            go.Add<ItemPicker>("chefPosition", spot.transform, "wordStack", go.Add<WordStack>("wordObject", WordObject("word", go.transform), "receiveInputController", go.Add<BoolController>("_links", NoMiniGame(go))),
                 "sfxFoodPicked", Sfx(SoundEvent.SFX.Gameplay.FoodPicked), "sfxFoodWarning", Sfx(SoundEvent.SFX.Gameplay.FoodWarning),
                 "sfxFoodDone", Sfx(SoundEvent.SFX.Gameplay.FoodDone), "sfxFoodBurnt", Sfx(SoundEvent.SFX.Gameplay.FoodBurnt));
             go.Add<TrayItemUI2>("image", Go("item", go.transform).Add<SpriteRenderer>(),

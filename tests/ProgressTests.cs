@@ -114,14 +114,14 @@ namespace Tests
             Type("skip");
             foreach (var text in new[] { "A customer!", "Orders", "A burger" }) { Assert.True(WaitUntil(() => Shows(text))); Wait(1); Type("<enter>"); }
             var pickers = Object.FindObjectsOfType<ItemPicker>();
-            void Pick(string station) { var word = pickers.First(p => p.name == station).wordObject; TypeOnly(word.Word.primaryText, word); }
+            void Pick(string station) => TypeWord(pickers.First(p => p.name == station).wordObject);
             Assert.True(WaitUntil(() => Shows("Start here")));
             Wait(1);
             Pick("Bun");
             // A rat comes in through the same trigger.
             SingletonMB<RestaurantManager>.I.SpawnRat();
             Assert.True(WaitUntil(() => Shows("A rat!")));
-            TypeOnly("rat");
+            Type("rat");
             // The second customer orders fries: the fryer cooks while the step waits for it.
             Assert.True(WaitUntil(() => Shows("Fries")));
             Wait(1);
