@@ -124,6 +124,9 @@ namespace Tests
 
             var entry = Assert.Single(Save.SavedEntries);
             Assert.True(entry.wpm > 0 && entry.completeTime > 0);
+            var typed = (UnityAtoms.BaseAtoms.IntVariable)Prefabs.SteamAtoms[nameof(SteamStats.WordTyped)];
+            typed.Value = 1000;
+            Step();
             Restart();
             Assert.True(WaitForServer(() => File.ReadAllText(board).Contains(entry.uuid)));
             Until(() => Save.SavedEntries.Count == 0);
@@ -139,8 +142,11 @@ namespace Tests
             }
             Assert.Equal(0, Best(1));
             Assert.Equal(entry.completeTime, Best(0));
+            // A new start's stat counts from 0 until Steam gives back the kept one.
+            typed.Value = 0;
             PlayFirstLevel();
             Until(() => SteamUserStats.GetAchievement(nameof(Achievement.FirstPerfect), out var got) && got);
+            Until(() => typed.Value >= 1000);
         }
 
         [Fact]
