@@ -111,10 +111,11 @@ namespace Tests
             Type("<escape>");
             Assert.True(WaitUntil(() => Shows("paused"), 2));
             float clock = G.timeElapsed.Value;
-            // A station's word typed under the menu picks nothing.
+            // A station's word typed under the menu picks nothing (a word whose letters start no menu word, which they would hold).
             var meat = UnityEngine.Object.FindObjectsOfType<ItemPicker>().First(p => p.name == "Meat");
             int stack = meat.currentStack;
-            TypeWord(meat.wordObject);
+            DebugConsoleCommands.ChangeItemWord("meat", "beef");
+            Type("beef");
             Wait(3);
             Assert.Equal(clock, G.timeElapsed.Value);
             Type("settings");
