@@ -9,7 +9,6 @@ namespace Eflatun.SceneReference
     {
         [SerializeField] string sceneName;
         public SceneReference() { }
-        public SceneReference(string sceneName) { this.sceneName = sceneName; }
         public string Name => sceneName;
     }
 }

@@ -70,7 +70,7 @@ namespace ParadoxNotion.Design
 
 namespace ParadoxNotion.Serialization
 {
-    public interface ISerializedReflectedInfo { string AsString(); }
+    public interface ISerializedReflectedInfo { }
 
     // A field stored as its declaring type's name and the field name (JSON: {"type": "GlobalRef", "name": "someField"}).
     [Serializable]

@@ -89,14 +89,6 @@ namespace NodeCanvas.Tasks.Conditions
             return true;
         }
     }
-
-    // True in the frame a task of the graph sent the named event.
-    [Serializable]
-    public class CheckEvent : ConditionTask
-    {
-        public string eventName;
-        protected override bool OnCheck() => ((Graph)ownerSystem).receivedEvents.Contains(eventName);
-    }
 }
 
 namespace NodeCanvas.DialogueTrees

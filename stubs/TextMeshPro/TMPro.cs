@@ -33,7 +33,6 @@ namespace TMPro
         }
 
         public TMP_FontAsset font { get => m_fontAsset; set { m_fontAsset = value; SetAllDirty(); } }
-        public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
 
         public void SetText(string sourceText, bool syncTextInputBox = true) => text = sourceText;
 

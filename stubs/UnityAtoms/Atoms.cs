@@ -179,10 +179,10 @@ namespace UnityAtoms
         }
     }
 
-    public abstract class AtomAction : ScriptableObject { public abstract void Do(); }
+    public abstract class AtomAction : ScriptableObject { }
     public abstract class AtomAction<T> : ScriptableObject { public abstract void Do(T t); }
-    public abstract class AtomCondition<T> : ScriptableObject { public abstract bool Call(T t); }
-    public abstract class AtomFunction<R, T> : ScriptableObject { public abstract R Call(T t); }
+    public abstract class AtomCondition<T> : ScriptableObject { }
+    public abstract class AtomFunction<R, T> : ScriptableObject { }
 
     public abstract class AtomValueList<T, E> : ScriptableObject where E : AtomEvent<T> { }
 
@@ -193,7 +193,6 @@ namespace UnityAtoms
     {
         [SerializeField] protected V _variable;
         [SerializeField] protected R _value;
-        public override void Do() => _variable.Value = _value.Value;
     }
 
     public abstract class SyncVariableInstancerToCollection<T, V, VI> : MonoBehaviour where V : AtomBaseVariable<T> where VI : MonoBehaviour

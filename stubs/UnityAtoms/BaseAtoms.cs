@@ -22,7 +22,6 @@ namespace UnityAtoms.BaseAtoms
     public sealed class BoolReference : AtomReference<bool, BoolPair, BoolConstant, BoolVariable, BoolEvent, BoolPairEvent, BoolBoolFunction, BoolVariableInstancer>
     {
         public BoolReference() { }
-        public BoolReference(bool value) : base(value) { }
         protected override bool ValueEquals(bool other) => Value == other;
     }
 
@@ -37,7 +36,6 @@ namespace UnityAtoms.BaseAtoms
     public sealed class IntReference : AtomReference<int, IntPair, IntConstant, IntVariable, IntEvent, IntPairEvent, IntIntFunction, IntVariableInstancer>
     {
         public IntReference() { }
-        public IntReference(int value) : base(value) { }
         protected override bool ValueEquals(int other) => Value == other;
     }
 
@@ -52,7 +50,6 @@ namespace UnityAtoms.BaseAtoms
     public sealed class FloatReference : AtomReference<float, FloatPair, FloatConstant, FloatVariable, FloatEvent, FloatPairEvent, FloatFloatFunction, FloatVariableInstancer>
     {
         public FloatReference() { }
-        public FloatReference(float value) : base(value) { }
         protected override bool ValueEquals(float other) => Value == other;
     }
 
@@ -67,7 +64,6 @@ namespace UnityAtoms.BaseAtoms
     public sealed class StringReference : AtomReference<string, StringPair, StringConstant, StringVariable, StringEvent, StringPairEvent, StringStringFunction, StringVariableInstancer>
     {
         public StringReference() { }
-        public StringReference(string value) : base(value) { }
         protected override bool ValueEquals(string other) => Value == other;
     }
 }

@@ -29,7 +29,6 @@ namespace UnityEngine
         public static void SetPersistentDataPath(string path) { dataPath = path; PlayerPrefs.Reload(); }
 
         public static string version { get; set; } = "1.0.0";
-        public static string identifier => "com.studio.game";
         public static bool isPlaying => true;
         public static bool runInBackground { get; set; }
         public static bool isQuitting { get; private set; }
@@ -72,7 +71,6 @@ namespace UnityEngine
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
         public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
     }
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
         }
 
         public static bool GetKeyDown(KeyCode k) => ToKey(k) is var key && key != Key.None && Keyboard.current[key].wasPressedThisFrame;
-        public static bool anyKey => Keyboard.current.anyKey.isPressed;
         public static bool GetMouseButtonDown(int button) => false;
         public static Vector3 mousePosition => Vector3.zero;
         public static Vector2 mouseScrollDelta => Vector2.zero;

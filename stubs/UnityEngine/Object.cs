@@ -35,7 +35,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) { if (obj is null || obj.destroyed) return; if (!EngineLoop.pendingDestroy.Contains(obj)) EngineLoop.pendingDestroy.Add(obj); }
         public static void Destroy(Object obj, float t) { if (obj is null) return; if (t <= 0) Destroy(obj); else EngineLoop.delayedDestroy.Add((Time.time + t, obj)); }
         public static void DestroyImmediate(Object obj) => DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyNow(obj);
 
         internal static void DestroyNow(Object obj)
         {
@@ -59,8 +58,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType<T>(includeInactive).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType(typeof(T), includeInactive).Cast<T>().ToArray();
-        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
-        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
         public static Object[] FindObjectsOfType(Type type, bool includeInactive)
         {
             var result = new List<Object>();
@@ -78,17 +75,12 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)InstantiateCore(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)InstantiateCore(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)InstantiateCore(original, parent, instantiateInWorldSpace);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             var copy = (T)InstantiateCore(original, parent, false, position, rotation);
             return copy;
         }
-        public static Object Instantiate(Object original) => InstantiateCore(original, null, false);
-        public static Object Instantiate(Object original, Transform parent) => InstantiateCore(original, parent, false);
-
-        public static Object Instantiate(Object original, Transform parent, bool worldSpace) => InstantiateCore(original, parent, worldSpace);
 
         static Object InstantiateCore(Object original, Transform parent, bool worldSpace, Vector3? position = null, Quaternion? rotation = null)
         {

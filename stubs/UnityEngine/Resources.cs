@@ -18,11 +18,8 @@ namespace UnityEngine
         public TextAsset(string text) { textField = text; bytesField = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { bytesField = bytes; textField = System.Text.Encoding.UTF8.GetString(bytes); }
         public string text => textField;
-        public byte[] bytes => bytesField;
         public override string ToString() => text;
     }
-
-    public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
 
     public static class Resources
     {
@@ -124,7 +121,6 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static Object[] LoadAll(string path, Type type)
         {
             path = Norm(path);
@@ -143,14 +139,6 @@ namespace UnityEngine
             foreach (var pair in registered)
                 if ((path.Length == 0 || pair.Key.StartsWith(path + "/", StringComparison.OrdinalIgnoreCase)) && Fit(pair.Value, type) is Object o && !result.Contains(o)) result.Add(o);
             return result.ToArray();
-        }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var r = new ResourceRequest { asset = Load(path, type) };
-            r.Complete();
-            return r;
         }
 
         // ---- JSON filling, as the editor's serializer would -------------------------------------------

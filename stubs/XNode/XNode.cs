@@ -20,7 +20,6 @@ namespace XNode
         [NonSerialized] Dictionary<string, NodePort> ports;
 
         public IEnumerable<NodePort> Ports => PortMap.Values;
-        public IEnumerable<NodePort> Outputs => Ports.Where(p => p.IsOutput);
 
         Dictionary<string, NodePort> PortMap
         {
@@ -45,12 +44,6 @@ namespace XNode
         public NodePort GetPort(string fieldName) => PortMap.TryGetValue(fieldName, out var p) ? p : null;
         public NodePort GetInputPort(string fieldName) => GetPort(fieldName) is NodePort p && p.IsInput ? p : null;
         public NodePort GetOutputPort(string fieldName) => GetPort(fieldName) is NodePort p && p.IsOutput ? p : null;
-
-        public T GetInputValue<T>(string fieldName, T fallback = default)
-        {
-            var port = GetInputPort(fieldName);
-            return port != null && port.IsConnected ? port.GetInputValue<T>() : fallback;
-        }
 
         public virtual object GetValue(NodePort port)
         {
@@ -81,10 +74,6 @@ namespace XNode
             public OutputAttribute(ShowBackingValue backingValue = ShowBackingValue.Never, ConnectionType connectionType = ConnectionType.Multiple, TypeConstraint typeConstraint = TypeConstraint.None, bool dynamicPortList = false)
             { this.connectionType = connectionType; this.dynamicPortList = dynamicPortList; }
         }
-
-        [AttributeUsage(AttributeTargets.Class)] public class CreateNodeMenuAttribute : Attribute { public string menuName; public int order; public CreateNodeMenuAttribute(string menuName, int order = 0) { this.menuName = menuName; this.order = order; } }
-        [AttributeUsage(AttributeTargets.Class)] public class NodeTintAttribute : Attribute { public Color color; public NodeTintAttribute(string hex) { ColorUtility.TryParseHtmlString(hex, out color); } public NodeTintAttribute(float r, float g, float b) { color = new Color(r, g, b); } }
-        [AttributeUsage(AttributeTargets.Class)] public class NodeWidthAttribute : Attribute { public int width; public NodeWidthAttribute(int width) { this.width = width; } }
     }
 
     [Serializable]
@@ -131,8 +120,6 @@ namespace XNode
         public void ClearConnections() { foreach (var p in connections.ToArray()) Disconnect(p); }
 
         public object GetOutputValue() => IsInput ? null : node.GetValue(this);
-        public object GetInputValue() => Connection?.GetOutputValue();
-        public T GetInputValue<T>() => GetInputValue() is T t ? t : default;
     }
 
     // A graph asset: "nodes" lists node assets (paths) or inline nodes ({"$type": ...}); their connections are wired when it loads.

@@ -25,7 +25,6 @@ namespace UnityEngine.InputSystem
         public bool wasPressedThisFrame => pressedThisFrame;
         public bool wasReleasedThisFrame => releasedThisFrame;
         public virtual string displayName { get; internal set; }
-        public string name => displayName?.ToLowerInvariant();
     }
 
     public sealed class KeyControl : ButtonControl
@@ -39,7 +38,6 @@ namespace UnityEngine.InputSystem
     {
         readonly string text;
         public IMECompositionString(string text) { this.text = text; }
-        public int Count => text?.Length ?? 0;
         public override string ToString() => text ?? "";
     }
 
@@ -78,7 +76,6 @@ namespace UnityEngine.InputSystem
 
         /// Queues one typed character: its key goes down for a frame and the text reaches onTextInput.
         public void Type(char ch) => queue.Enqueue((KeyFor(ch), ch, null));
-        public void Type(string text) { foreach (var ch in text) Type(ch); }
         /// Queues a press of one key for one frame, with the text it types if any.
         public void Press(Key key) => queue.Enqueue((key, key == Key.Backspace ? '\b' : key == Key.Tab ? '\t' : key == Key.Space ? ' ' : (char?)null, null));
         /// Queues a key going down and staying down (isPressed) until Release.

@@ -12,15 +12,10 @@ namespace UnityEngine.SceneManagement
         internal int handleField;
         internal string nameField;
         public string name => nameField;
-        public string path => nameField == null ? null : "Assets/Scenes/" + nameField + ".unity";
-        public int handle => handleField;
-        public bool IsValid() => handleField != 0;
         public GameObject[] GetRootGameObjects() { var h = handleField; return EngineLoop.gameObjects.Where(g => g.transform.parent == null && g.scene.handleField == h).ToArray(); }
         public bool Equals(Scene o) => handleField == o.handleField;
         public override bool Equals(object o) => o is Scene s && Equals(s);
         public override int GetHashCode() => handleField;
-        public static bool operator ==(Scene a, Scene b) => a.handleField == b.handleField;
-        public static bool operator !=(Scene a, Scene b) => a.handleField != b.handleField;
     }
 
     public static class SceneManager
@@ -45,11 +40,8 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => active;
 
         public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
-        public static void LoadScene(int index) => LoadScene(builders[index].name);
         public static void LoadScene(string name, LoadSceneMode mode) => Queue(name, mode);
         public static AsyncOperation LoadSceneAsync(string name) => Queue(name, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int index) => Queue(builders[index].name, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode) => Queue(name, mode);
 
         static AsyncOperation Queue(string name, LoadSceneMode mode)
         {
