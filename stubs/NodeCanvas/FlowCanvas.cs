@@ -1,4 +1,4 @@
-// Stand-in for FlowCanvas: flow scripts whose nodes register flow/value ports; calling a flow output runs the connected inputs.
+// Stand-in for FlowCanvas: the node types the game derives from, with flow and value ports; no flow script is built here, so an output has only the inputs connected to it.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -34,18 +34,14 @@ namespace FlowCanvas
     [Serializable]
     public abstract class FlowNode
     {
-        [NonSerialized] internal Dictionary<string, object> ports;
-
         public virtual string name => GetType().GetCustomAttribute<NameAttribute>()?.name ?? GetType().Name;
 
         protected abstract void RegisterPorts();
         public virtual void OnGraphStarted() { }
         public virtual void OnGraphStoped() { }
 
-        internal void BuildPorts() { ports = new Dictionary<string, object>(); RegisterPorts(); }
-        protected FlowOutput AddFlowOutput(string name) => Add(name, new FlowOutput(name));
-        protected ValueOutput AddValueOutput(string name, Type type, Func<object> getter) => Add(name, new ValueOutput(name, type, getter));
-        T Add<T>(string name, T port) { ports[name] = port; return port; }
+        protected FlowOutput AddFlowOutput(string name) => new FlowOutput(name);
+        protected ValueOutput AddValueOutput(string name, Type type, Func<object> getter) => new ValueOutput(name, type, getter);
     }
 
     [Serializable]

@@ -14,13 +14,7 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged = new ToggleEvent();
     }
 
-    public class Slider : Selectable
-    {
-        [Serializable] public class SliderEvent : UnityEvent<float> { }
-        [SerializeField] float m_MinValue, m_MaxValue = 1, m_Value;
-        [SerializeField] bool m_WholeNumbers;
-        public SliderEvent onValueChanged = new SliderEvent();
-    }
+    public class Slider : Selectable { }
 
     public class Scrollbar : Selectable
     {
