@@ -584,9 +584,11 @@ namespace Host
             go.Add<GuidedTutorialManager>("enableTutorial", SingletonSO<SettingManager>.I.enableTutorial, "focusMask", Go("focus", go.transform).Add<CanvasGroup>(),
                 "behaviourTreeOwner", go.Add<BehaviourTreeOwner>());
             var popup = Go("TutorialPopUp", parent, false);
-            popup.Add<TutorialPopUp>("imageGroup", Rect(popup.transform, "image group"), "image", Img(popup.transform, "image"),
+            var imageGroup = Rect(popup.transform, "image group");
+            var buttonGroup = Rect(popup.transform, "buttons");
+            popup.Add<TutorialPopUp>("imageGroup", imageGroup, "image", Img(imageGroup, "image"),
                 "title", Text(popup.transform, "tutorial"), "description", Text(popup.transform, "tutorial text"),
-                "buttonGroup", Rect(popup.transform, "buttons"), "continueButton", Key(popup.transform, "continue", K.Enter));
+                "buttonGroup", buttonGroup, "continueButton", Key(buttonGroup, "continue", K.Enter));
         }
 
         /// The leaderboards of a won level: completion time and WPM, each with its score histogram and the friends' best.

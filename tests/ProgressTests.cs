@@ -117,7 +117,12 @@ namespace Tests
             void Pick(string station) => TypeWord(pickers.First(p => p.name == station).wordObject);
             Assert.True(WaitUntil(() => Shows("Start here")));
             Wait(1);
+            // This step has no continue: enter leaves it, and only typing the bun's word ends it.
+            Type("<enter>");
+            Wait(1);
+            Assert.True(Shows("Start here"));
             Pick("Bun");
+            Assert.True(WaitUntil(() => !Shows("Start here")));
             // A rat comes in through the same trigger.
             SingletonMB<RestaurantManager>.I.SpawnRat();
             Assert.True(WaitUntil(() => Shows("A rat!")));
