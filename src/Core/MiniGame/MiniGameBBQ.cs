@@ -107,9 +107,9 @@ namespace Core.MiniGame
             foreach (KeyValuePair<Image, int> keyValue in _displayOrder.ToList())
             {
                 int from = keyValue.Value;
-                // An offset that would pass ±2 jumps to the far side first. For example, 2 moving
-                // +1 becomes -2 and then -1.
-                if (Mathf.Abs(from + dirMultiplier) > 2) { from *= -1; }
+                // An offset that would leave the ring of images jumps to the far side first. For
+                // example, with four images 2 moving +1 becomes -2 and then -1; with three, 1 does.
+                if (Mathf.Abs(from + dirMultiplier) > utensilDisplay.Length / 2f) { from -= dirMultiplier * utensilDisplay.Length; }
                 int to = from + dirMultiplier;
                 Move(keyValue.Key, from, to);
             }
@@ -161,11 +161,11 @@ namespace Core.MiniGame
             foreach (KeyValuePair<Image, int> keyValue in _displayOrder)
             {
                 int currentIndex = _ingredientIndex + keyValue.Value;
-                // Overflow always maps to 0, while underflow counts back from the end. With 4
-                // entries, 4 and 5 both show entry 0, and -1 shows entry 3.
+                // Overflow wraps to the start, while underflow counts back from the end. With 4
+                // entries, 4 shows entry 0, 5 shows entry 1, and -1 shows entry 3.
                 if (currentIndex >= _ingredientIndexes.Count)
                 {
-                    currentIndex = 0;
+                    currentIndex %= _ingredientIndexes.Count;
                 }
                 else if (currentIndex < 0)
                 {
