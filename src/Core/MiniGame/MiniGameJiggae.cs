@@ -150,15 +150,15 @@ namespace Core.MiniGame
             {
                 var displayIndex = _ingredientIndex + pair.Value;
 
-                // Indexes past the end wrap only to 0, which is correct only while the offset is
-                // at most one beyond the range.
+                // Indexes past the end wrap to the start, e.g. 6 with 5 items gives 1.
                 if (displayIndex >= _ingredientIndexes.Count)
                 {
-                    displayIndex = 0;
+                    displayIndex %= _ingredientIndexes.Count;
                 }else if (displayIndex < 0)
                 {
-                    // Negative offsets count back from the end, e.g. -1 with 5 items gives 4.
-                    displayIndex = _ingredientIndexes.Count - Mathf.Abs(displayIndex);
+                    // Negative offsets count back from the end, e.g. -1 with 5 items gives 4 and
+                    // -2 with 1 item gives 0.
+                    displayIndex = (displayIndex % _ingredientIndexes.Count + _ingredientIndexes.Count) % _ingredientIndexes.Count;
                 }
 
                 var state = _ingredientIndexes[displayIndex];
