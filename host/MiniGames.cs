@@ -241,7 +241,7 @@ namespace Host
         {
             var go = MiniGameRoot("MiniGameTakoyaki");
             var balls = Go("balls", go.transform);
-            var ball = Go("ball", go.transform);
+            var ball = Go("ball", balls.transform); // the template sits in the row it fills
             State(ball.transform, "takoyaki", "Batter", "HalfCooked", "Cooked", "Done");
             Key(ball.transform, "turn", K.None);
             go.Add<MiniGameTakoyaki>("takoyakiTemplate", ball, "takoyakiParent", balls.transform, "stepSprites", new[] { S("Batter"), S("HalfCooked"), S("Cooked"), S("Done") }.ToList(),

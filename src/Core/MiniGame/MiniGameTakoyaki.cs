@@ -53,7 +53,8 @@ namespace Core.MiniGame
                 }
                 
                 // The template is destroyed only after the copies are made; Destroy takes effect
-                // at frame end, so the loop below may still see the template as a child.
+                // at frame end, so it first leaves the parent, where the loop below would see it.
+                takoyakiTemplate.transform.SetParent(null);
                 Destroy(takoyakiTemplate);
                 
                 _lastStep = stepSprites.Count - 1;
