@@ -48,7 +48,8 @@ namespace Core.MiniGame
             var offset = 2;
             orderToppings[_currentOrderIndex].State = topping + offset;
 
-            if (orderToppings[_currentOrderIndex].State == targetToppings[_currentOrderIndex].State + offset)
+            // A topping past the last target matches none, so it fails like a wrong one.
+            if (_currentOrderIndex < targetToppings.Length && orderToppings[_currentOrderIndex].State == targetToppings[_currentOrderIndex].State + offset)
             {
                 _currentOrderIndex++;
 
