@@ -226,9 +226,9 @@ namespace Core.MiniGame
         {
             for (int i = questions.Count - 1; i > 0; i--)
             {
-                // Range with ints excludes the upper bound, so index i never swaps with itself and
-                // the shuffle never leaves every element in place.
-                int rand = UnityEngine.Random.Range(0, i);
+                // Range with ints excludes the upper bound, so i + 1 lets index i stay in place and
+                // every order is equally likely.
+                int rand = UnityEngine.Random.Range(0, i + 1);
                 (questions[i], questions[rand]) = (questions[rand], questions[i]);
             }
 

@@ -115,7 +115,7 @@ namespace Core.MiniGame
             // Kills any sequence from a previous round before items are repositioned, so old
             // tweens don't fight the new layout.
             _sequence.Kill();
-            StopCoroutine(PauseAndGrabItem());
+            StopAllCoroutines();
             refillKeyButton.enabled = true;
             stopKeyButton.enabled = true;
             
