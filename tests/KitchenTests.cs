@@ -141,6 +141,7 @@ namespace Tests
         [InlineData("Level2_2 Ice ShavedIce 0")]
         [InlineData("Level1_2 Batter Takoyaki -1")] // given up
         [InlineData("Level1_2 Tap Beer -2")] // out of time
+        [InlineData("Level1_3 Rice Bibimbap -3")] // a topping past the order spoils it
         public void EachMiniGamePlayedInItsDishStepReportsItsOutputAndSendsItToTheTray(string row)
         {
             var (cells, output) = (row.Split(), int.Parse(row.Split()[3]));
@@ -153,7 +154,7 @@ namespace Tests
             // The martabak's dough is a minigame whose output starts the next one.
             while (CookingManager.I.activeMiniGame is MiniGame game)
             {
-                if (output >= 0) Play(game);
+                if (output >= 0 || output == -3) Play(game, output == -3);
                 else if (output == -1) Type("<delete>");
                 Assert.True(WaitUntil(() => !ReferenceEquals(CookingManager.I.activeMiniGame, game), 10), game.name);
             }
@@ -181,7 +182,7 @@ namespace Tests
         }
 
         /// Plays a minigame as a player reading its screen would, with its keys and words.
-        static void Play(MiniGame game)
+        static void Play(MiniGame game, bool spoil = false)
         {
             int State(string name) => game.GetComponentsInChildren<SpriteState>(true).First(s => s.name == name).State;
             string Shown(string name) => game.GetComponentsInChildren<Image>(true).First(i => i.name == name).sprite.name;
@@ -199,16 +200,18 @@ namespace Tests
                 case MiniGameDoughMartabak: Keys("xxxxxxxx", "", "<leftArrow>", "<upArrow>", "<rightArrow>"); break; // kneaded by keys no word takes
                 case MiniGameMartabak: Chop(game); break;
                 case MiniGameTerangBulan: Type("cheese"); Chop(game); break;
-                case MiniGameBibimbap: Type(string.Concat(Enumerable.Range(1, 4).Select(i => new[] { "egg", "carrot", "spinach", "sprout", "beef" }[State("wanted " + i)])) + "done"); break;
+                case MiniGameBibimbap: Type(string.Concat(Enumerable.Range(1, 4).Select(i => new[] { "egg", "carrot", "spinach", "sprout", "beef" }[State("wanted " + i)])) + (spoil ? "egg" : "") + "done"); break;
                 case MiniGameCSD csd: Type(string.Concat(csd.recipesUI.text.Split('\n').Select(line => line.Split(". ")[1]))); break;
                 case MiniGameBeer: // let go when the beer reaches the middle of the target band
                     Type("<space down>");
                     Assert.True(WaitUntil(() => Place("beer").top >= Place("target").middle, 8));
                     Type("<space up>");
                     break;
-                case MiniGameBBQ bbq:
-                    Keys("<enter>");
-                    Keys(Times(Field<List<int>>(bbq, "_ingredientIndexes").IndexOf(bbq.cleanPlateIndex), "<rightArrow> ").Split(' '));
+                case MiniGameBBQ bbq: // after two moves one way the middle still shows what enter puts down
+                    var plates = Field<List<int>>(bbq, "_ingredientIndexes");
+                    Keys("<enter>", "<rightArrow>", "<rightArrow>");
+                    Assert.Equal(bbq.items[plates[Field<int>(bbq, "_ingredientIndex")]].sprite, Field<Dictionary<Image, int>>(bbq, "_displayOrder").Single(p => p.Value == 0).Key.sprite);
+                    Keys(Times((plates.IndexOf(bbq.cleanPlateIndex) + plates.Count - 2) % plates.Count, "<rightArrow> ").Split(' '));
                     Keys("<enter>");
                     break;
                 case MiniGameDango:
