@@ -149,6 +149,7 @@ public class AudioManager2 : SingletonSO<AudioManager2>
 
         bgmInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
         bgmInstance.release();
+        bgmInstance.clearHandle();
     }
 
     public void PlaySFX(string sfxPath)

@@ -226,6 +226,11 @@ namespace Tests
             audio.PlayBGM(SoundEvent.BGM.UI.MainMenu);
             audio.bgmInstance.getTimelinePosition(out var resumed);
             Assert.Equal(left, resumed);
+            // Asked for again while it fades out, the stopped music plays again.
+            audio.StopBGM();
+            audio.PlayBGM(SoundEvent.BGM.UI.MainMenu);
+            Step(2);
+            Assert.Equal(1, Playing("event:/BGM/UI/MainMenu"));
         }
     }
 

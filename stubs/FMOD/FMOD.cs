@@ -80,6 +80,7 @@ namespace FMOD.Studio
         });
 
         public FMOD.RESULT release() => Do(s => s.released = true);
+        public void clearHandle() => s = null;
         public FMOD.RESULT setTimelinePosition(int position) => Do(s => s.position = position);
         public FMOD.RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false) => Do(s => s.parameters[name] = value);
 
