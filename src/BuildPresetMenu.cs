@@ -29,6 +29,9 @@ public class BuildPresetMenu : MonoBehaviour {
             }
         }
 
+#if UNITY_EDITOR
+        UnityEditor.PlayerSettings.SetScriptingDefineSymbolsForGroup(UnityEditor.EditorUserBuildSettings.selectedBuildTargetGroup, _symbols);
+#endif
         _symbols = string.Empty;
     }
 }

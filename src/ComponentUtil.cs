@@ -174,7 +174,7 @@ public static class ComponentUtil
     {
         var minMax = GetRectInternal(trans, checkRecursive);
         Rect rect = new Rect();
-        if (minMax.min != Vector2.positiveInfinity && minMax.max != Vector2.negativeInfinity)
+        if (!minMax.min.Equals(Vector2.positiveInfinity) && !minMax.max.Equals(Vector2.negativeInfinity))
         {
             rect.min = minMax.min;
             rect.max = minMax.max;

@@ -102,7 +102,7 @@ public class IndexSelector : MonoBehaviour
 
     void OnSelectableSelected(ISelectable selectable, bool toggled)
     {
-        if (preventRecursive)
+        if (preventRecursive || preventRecursiveIndex)
         {
             return;
         }
