@@ -120,6 +120,9 @@ namespace Tests
             Assert.Equal(clock, G.timeElapsed.Value);
             Type("settings");
             Assert.True(WaitUntil(() => Shows("tutorial") && Shows("fullscreen"), 2));
+            int closed = 0;
+            ((UnityEngine.Events.UnityEvent)typeof(MB_Scripts.UI.PauseMenuUI).GetField("onSettingClosed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(UnityEngine.Object.FindObjectOfType<MB_Scripts.UI.PauseMenuUI>())).AddListener(() => closed++);
             Type("<backspace>");
             Wait(1);
             Type("wiki");
@@ -127,6 +130,7 @@ namespace Tests
             Type("<backspace>");
             Wait(1);
             Assert.True(WaitUntil(() => !Shows("Basics") && !Shows("fullscreen"), 2));
+            Assert.Equal(1, closed);
             Assert.Equal(clock, G.timeElapsed.Value);
             Type("resume");
             Assert.True(WaitUntil(() => !Shows("paused") && G.timeElapsed.Value > clock, 3));

@@ -62,6 +62,8 @@ namespace MB_Scripts.UI
 		
 		public void CloseSetting()
 		{
+			// Already closed: the panel's own deactivation below reports it closed again.
+			if (!settingsMenu.gameObject.activeSelf) return;
 			// The close key is re-enabled at once, but word input returns only when the shrink
 			// tween completes.
 			closeKey.SetReceiveInput(true);
@@ -73,7 +75,7 @@ namespace MB_Scripts.UI
 				{
 					onSettingClosed?.Invoke();
 					// Deactivating triggers SettingsUI.OnDisable, which invokes OnClosed and so
-					// calls this method again.
+					// calls this method again, which then returns at once.
 					settingsMenu.gameObject.SetActive(false);
 					foreach (Core.Words.WordObject wordObject in _wordObjects)
 					{
