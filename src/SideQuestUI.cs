@@ -95,6 +95,7 @@ public class SideQuestUI : SingletonSceneMB<SideQuestUI>
         switch (sideQuest.status)
         {
             case SideQuest.Status.ACTIVE:
+                progressBar.gameObject.SetActive(true);
                 // An ACTIVE quest with no sprite shows no icon at all.
                 if (iconImage.sprite != null)    
                     iconImage.gameObject.SetActive(true);

@@ -95,6 +95,10 @@ namespace Tests
             // Each count and the completion pay their bonus into the sales.
             Assert.Equal(quest.maxBonusScore, G.totalSales.Value);
             Assert.Equal("QuestDone", SingletonMB<SideQuestUI>.I.statusIcon.image.sprite.name);
+            // An active quest given to the panel after a finished one shows its progress bar again.
+            SingletonMB<SideQuestUI>.I.sideQuest = Resources.Load<SideQuest>("SideQuests/RatRush");
+            Assert.True(SingletonMB<SideQuestUI>.I.progressBar.gameObject.activeSelf);
+            SingletonMB<SideQuestUI>.I.sideQuest = quest;
             DebugConsoleCommands.win();
             Assert.True(WaitUntil(() => Shows("skip"), 20));
             Type("skip");
