@@ -29,6 +29,7 @@ public class ScreenFXManager : SingletonMB<ScreenFXManager>
     Tween flashTween;
     Tween showImageTween;
     Tween narrationTween;
+    bool hidingImage;
     
     protected override void SingletonAwakened()
     {
@@ -97,10 +98,11 @@ public class ScreenFXManager : SingletonMB<ScreenFXManager>
     
     public async UniTask ShowImage(float duration)
     {
-        // Returns at once while the group is active, so a second call neither restarts the fade
-        // nor plays the open sound again, even though the callers have already swapped the sprite
-        // or prefab.
-        if (showImageGroup.gameObject.activeSelf) return;
+        // Returns at once while the group is active and not hiding, so a second call neither
+        // restarts the fade nor plays the open sound again, even though the callers have already
+        // swapped the sprite or prefab. A running hide is stopped and the image shown again.
+        if (showImageGroup.gameObject.activeSelf && !hidingImage) return;
+        hidingImage = false;
         
         showImageTween?.Kill();
         showImageGroup.gameObject.SetActive(true);
@@ -118,6 +120,7 @@ public class ScreenFXManager : SingletonMB<ScreenFXManager>
     public async UniTask HideImage(float duration)
     {
         if (!showImageGroup.gameObject.activeSelf) return;
+        hidingImage = true;
         
         showImageTween?.Kill();
         // The early return above ensures the group is already active here, and the fade starts
@@ -128,7 +131,8 @@ public class ScreenFXManager : SingletonMB<ScreenFXManager>
         SingletonSO<AudioManager2>.I.PlaySFX(SoundEvent.SFX.UI.CloseUI);
         await showImageTween;
         
-        showImageGroup.gameObject.SetActive(false);
+        // A ShowImage during the fade cleared hidingImage and keeps the group.
+        if (hidingImage) showImageGroup.gameObject.SetActive(false);
     }
     
     public UniTask FadeIn()

@@ -76,6 +76,14 @@ namespace Tests
             Assert.True(Vector2.Distance(guest.transform.position, GameObject.Find("ChefLocation").transform.position) < 0.5f);
             var fade = Run("FadeOut 0.5");
             Assert.True(WaitUntil(() => fade.Status == UniTaskStatus.Succeeded && ScreenFXManager.I.fadeGroup.alpha == 1));
+            // An image shown again while it fades out stays shown.
+            Run("ShowImage Happy");
+            Wait(1);
+            Run("HideImage");
+            Step(3);
+            Run("ShowImage Happy");
+            Wait(1);
+            Assert.True(ScreenFXManager.I.showImageGroup.gameObject.activeSelf && ScreenFXManager.I.showImageGroup.alpha == 1);
             Run("PlayBGM Playful");
             SingletonSO<AudioManager2>.I.bgmInstance.getDescription(out var bgm);
             bgm.getPath(out var path);
