@@ -30,6 +30,8 @@ public class ProgressionBookUI : MonoBehaviour
 
     public Image dimOverlay;
 
+    private Sequence _sequence;
+
     private void OnEnable()
     {
         UpdateDisplay();
@@ -72,8 +74,10 @@ public class ProgressionBookUI : MonoBehaviour
         // Books that are not highlighted get a half-transparent black overlay.
         var overlayColorTarget = isHighlighted == false ? overlayColor : clearColor; 
         var scaleTarget = isActive == false ? scaleHidden : isHighlighted ? scaleActive : scaleNormal;
+        // A running sequence is killed first, so its completion can no longer hide a book shown again.
+        _sequence?.Kill();
         // SetLink kills the sequence if the book is destroyed mid-animation.
-        var sequence = DOTween.Sequence().SetLink(gameObject);
+        var sequence = _sequence = DOTween.Sequence().SetLink(gameObject);
         sequence.Join(canvasGroup.DOFade(alphaTarget, animateDuration));
         sequence.Join(dimOverlay.DOColor(overlayColorTarget, animateDuration));
         sequence.Join(transform.DOScale(scaleTarget, animateDuration));

@@ -33,6 +33,13 @@ namespace Tests
         public void AnOpenBooksOpenLevelShowsItsDetailAndTheArrowsSetTheDifficulty()
         {
             FromStart("play", "LevelSelect");
+            // A book hidden and shown again before its hide has ended stays shown.
+            var book = UnityEngine.Object.FindObjectsOfType<ProgressionBookUI>().Single(b => b.transform.localPosition.x > 0);
+            book.Highlight(false, false, 630f);
+            Step(5);
+            book.Highlight(true, false, 420f);
+            Wait(0.5f);
+            Assert.True(book.gameObject.activeSelf);
             Type("<rightArrow>");
             Wait(0.5f);
             Type("<enter>");
