@@ -50,6 +50,11 @@ public class FloatOptionUI : MonoBehaviour
         floatVar.Changed.Register(RefreshUI);
     }
 
+    private void OnDestroy()
+    {
+        floatVar.Changed.Unregister(RefreshUI);
+    }
+
     private void OnEnable()
     {
         RefreshUI();

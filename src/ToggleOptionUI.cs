@@ -14,11 +14,16 @@ public class ToggleOptionUI : MonoBehaviour
     private void Awake()
     {
         triggerText.OnTriggered.AddListener(OnTextTriggered);
-        // Registered in Awake and never removed, so the listener stays on the shared variable for
-        // this object's lifetime.
+        // Registered in Awake and removed in OnDestroy, so the listener stays on the shared variable
+        // for this object's lifetime.
         variable.Changed.Register(OnVariableChanged);
         // Syncs the icon with the stored value at once, since Changed only fires on later changes.
         OnVariableChanged(variable.Value);
+    }
+
+    private void OnDestroy()
+    {
+        variable.Changed.Unregister(OnVariableChanged);
     }
 
     void OnVariableChanged(bool value)

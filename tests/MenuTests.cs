@@ -95,6 +95,13 @@ namespace Tests
             Type("<leftArrow>");
             Assert.Equal(!tutorial, SingletonSO<SettingManager>.I.enableTutorial.Value);
             Assert.Equal(music - 0.1f, SingletonSO<AudioManager2>.I.bgmVolume.Value, 3);
+            // A switch gone with its scene no longer follows its setting.
+            var icon = UnityEngine.Object.FindObjectsOfType<ToggleOptionUI>().First(t => t.variable == SingletonSO<SettingManager>.I.enableTutorial).spriteIcon;
+            UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+            Step();
+            SingletonSO<SettingManager>.I.enableTutorial.Value = tutorial;
+            Assert.Equal(tutorial ? 0 : 1, icon.State);
+            SingletonSO<SettingManager>.I.enableTutorial.Value = !tutorial;
 
             GameHost.Boot(DataDir);
             Step(2);

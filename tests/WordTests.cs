@@ -134,6 +134,13 @@ namespace Tests
             Wait(1.5f);
             Type("s");
             Assert.Empty(Object.FindObjectsOfType<KeyDisplayPopUp>());
+            // The indicator gone with its scene is left alone by a later caps-lock change.
+            var indicator = Object.FindObjectOfType<MB_Scripts.UI.CapslockIndicatorUI>(true);
+            UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+            Type("<capsLock>");
+            Assert.True(WaitUntil(() => Shows("Caps Lock is on")));
+            Assert.False(indicator.gameObject.activeSelf);
+            Type("<capsLock>");
         }
 
         [Fact]

@@ -19,10 +19,18 @@ namespace MB_Scripts.UI
 
 		public void TryAwake()
 		{
-			SingletonMB<CapsLockDetector>.I.OnCapsLockChange.AddListener((_) => CapsLockChangeHandler());
+			SingletonMB<CapsLockDetector>.I.OnCapsLockChange.AddListener(CapsLockChanged);
 			CapsLockChangeHandler();
-			SingletonSO<SettingManager>.I.enableCapslockIndicator.Changed.Register(_ => CapsLockChangeHandler());
+			SingletonSO<SettingManager>.I.enableCapslockIndicator.Changed.Register(CapsLockChanged);
 		}
+
+		private void OnDestroy()
+		{
+			SingletonMB<CapsLockDetector>.EI?.OnCapsLockChange.RemoveListener(CapsLockChanged);
+			SingletonSO<SettingManager>.I.enableCapslockIndicator.Changed.Unregister(CapsLockChanged);
+		}
+
+		private void CapsLockChanged(bool _) => CapsLockChangeHandler();
 
 		private void CapsLockChangeHandler()
 		{
