@@ -22,9 +22,9 @@ public class SpriteStateTransition : SpriteState
             // the same state.
             if (_state != value)
             {
+                _state = value;
                 onStageChanged?.Invoke();
             }
-            _state = value;
             Transition();
         }
     }
@@ -54,6 +54,8 @@ public class SpriteStateTransition : SpriteState
 
     void Update()
     {
+        if (transitionImage == null)
+            return;
         var origin = _fillOrigin;
         if (reverse)
         {

@@ -22,12 +22,12 @@ public abstract class UIState : MonoBehaviour
         set
         {
             // The change event fires only when the value differs, but RefreshUI runs on every set.
-            // The event fires before the new value is stored.
+            // The event fires after the new value is stored.
             if (_state != value)
             {
+                _state = value;
                 onStageChanged?.Invoke();
             }
-            _state = value;
             RefreshUI();
         }
     }
