@@ -3,6 +3,9 @@ using UnityEngine.UI;
 
 public class CutoutMaskUI : Image
 {
+    private Material _baseMaterial;
+    private Material _material;
+
     /// <summary>
     /// Forcing the stencil compare to NotEqual makes this image draw only outside the parent mask's
     /// shape, so the mask cuts holes.
@@ -11,8 +14,12 @@ public class CutoutMaskUI : Image
     {
         get
         {
+            // The copy is kept until the base material changes; only then is it replaced.
+            if (_material != null && _baseMaterial == base.materialForRendering) return _material;
+            Destroy(_material);
+            _baseMaterial = base.materialForRendering;
             // this is a copy of the material
-            Material material = new Material(base.materialForRendering);
+            Material material = _material = new Material(_baseMaterial);
             // in this case, we need to invert the mask
             material.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
             return material;
