@@ -5,12 +5,19 @@ public class DetectInput : MonoBehaviour
 {
     private void Start()
     {
-        // Logs each typed character; the lambda is never unsubscribed.
-        Keyboard.current.onTextInput += (char obj) =>
-        {
-            Debug.Log(obj);
-        };
+        // Logs each typed character; unsubscribed on destroy.
+        Keyboard.current.onTextInput += OnTextInput;
 
+    }
+
+    private void OnTextInput(char obj)
+    {
+        Debug.Log(obj);
+    }
+
+    private void OnDestroy()
+    {
+        Keyboard.current.onTextInput -= OnTextInput;
     }
 
 }

@@ -47,6 +47,7 @@ public class ScorebarSetScoreUI : MonoBehaviour
 
     private void OnValidate()
     {
+        scorebar = GetComponent<ScorebarUI>();
         RefreshUI();
     }
 

@@ -57,6 +57,7 @@ public class SpriteBlinkBlink : MonoBehaviour
     public void StopFlash()
     {
         _isFlashing = false;
+        _currentBlinkCount = 0;
         StopAllCoroutines();
         if (spriteRenderer)
         {

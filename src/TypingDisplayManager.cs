@@ -31,6 +31,7 @@ public class TypingDisplayManager : SingletonMB<TypingDisplayManager>
     {
         base.SingletonDestroyed();
         SceneManager.sceneLoaded -= SceneLoaded;
+        SettingManager.I.enableKeypressIndicator.Changed.Unregister(ToggleInputPreview);
     }
 
     private void Update()
