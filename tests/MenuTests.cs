@@ -33,6 +33,13 @@ namespace Tests
         public void AnOpenBooksOpenLevelShowsItsDetailAndTheArrowsSetTheDifficulty()
         {
             FromStart("play", "LevelSelect");
+            // A book hidden and shown again before its hide has ended stays shown.
+            var book = UnityEngine.Object.FindObjectsOfType<ProgressionBookUI>().Single(b => b.transform.localPosition.x > 0);
+            book.Highlight(false, false, 630f);
+            Step(5);
+            book.Highlight(true, false, 420f);
+            Wait(0.5f);
+            Assert.True(book.gameObject.activeSelf);
             Type("<rightArrow>");
             Wait(0.5f);
             Type("<enter>");
@@ -88,6 +95,13 @@ namespace Tests
             Type("<leftArrow>");
             Assert.Equal(!tutorial, SingletonSO<SettingManager>.I.enableTutorial.Value);
             Assert.Equal(music - 0.1f, SingletonSO<AudioManager2>.I.bgmVolume.Value, 3);
+            // A switch gone with its scene no longer follows its setting.
+            var icon = UnityEngine.Object.FindObjectsOfType<ToggleOptionUI>().First(t => t.variable == SingletonSO<SettingManager>.I.enableTutorial).spriteIcon;
+            UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+            Step();
+            SingletonSO<SettingManager>.I.enableTutorial.Value = tutorial;
+            Assert.Equal(tutorial ? 0 : 1, icon.State);
+            SingletonSO<SettingManager>.I.enableTutorial.Value = !tutorial;
 
             GameHost.Boot(DataDir);
             Step(2);
