@@ -371,7 +371,7 @@ public class CustomInkleParser {
             case Choice _:
                 return false;
             default:
-                if (obj.content != null) {
+                if (obj?.content != null) {
                     var isMultiline = false;
                     foreach (var child in obj.content) {
                         if (IsMultiline(child)) {
@@ -861,7 +861,9 @@ public class CustomInkleParser {
     
     void DumpReturn(Return returnObj) {
         AddString("return ");
-        DumpExpression(returnObj.returnedExpression);
+        if (returnObj.returnedExpression) {
+            DumpExpression(returnObj.returnedExpression);
+        }
     }
     
     /// <summary>

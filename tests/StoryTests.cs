@@ -4,6 +4,7 @@ using Command;
 using Cysharp.Threading.Tasks;
 using Host;
 using Ink;
+using Parsed = Ink.Parsed;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -133,6 +134,10 @@ namespace Tests
             Assert.Equal(Texts(french), Texts(Parse(translated.allText)));
             Assert.Contains("Chef: Prêt à cuisiner ?", Texts(Parse(translated.allText)));
             Assert.StartsWith("[\"Story\"", InkleParsedJSON.ToJson(new InkParser(translated.allText).Parse()));
+            // A weave that ends in a gather, and a function's return without a value.
+            Assert.Contains("Hello", Texts(Parse("Hello\n-")));
+            var function = new Parsed.Knot { identifier = new Parsed.Identifier { name = "f" }, isFunction = true, content = new() { new Parsed.Weave { content = new() { new Parsed.Return() } } } };
+            Assert.Contains("~ return", new CustomInkleParser(new Parsed.Story { content = new() { function } }).allText);
 
             I2.Loc.LocalizationManager.CurrentLanguage = "French";
             var json = Resources.Load<InkleTranslated>("Stories/Story1").GetCurrentJson();
