@@ -93,7 +93,7 @@ public class StoryManager : SingletonMB<StoryManager>
         {
             location = currentContext.transform.Find(value);
 
-            if (currentContext == rootContextRef)
+            if (currentContext == rootContextRef.transform)
             {
                 break;
             }
@@ -183,7 +183,7 @@ public class StoryManager : SingletonMB<StoryManager>
                 Debug.LogError(msg);
         };
 
-        currentContextRef = rootContextRef.transform;
+        currentContextRef = rootContextRef != null ? rootContextRef.transform : null;
     }
 
     public UniTask PlayStory(InkleTranslated inkAsset, string stringPath = "", CancellationToken ct = default(CancellationToken))

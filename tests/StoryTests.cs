@@ -83,6 +83,7 @@ namespace Tests
             Assert.Equal("event:/BGM/Narrative/Playful", path);
             Run("Disable Door");
             Assert.False(GameObject.Find("Door"));
+            Assert.Null(StoryManager.I.GetLocation("Nowhere"));
         }
 
         [Theory]
