@@ -6,9 +6,10 @@ public class Singleton<T> : StaticInstance<T> where T : MonoBehaviour
     {
         if (Instance != null)
         {
-            // Destroy is deferred to the end of the frame, and base.Awake still runs, so Instance
-            // ends up pointing at the duplicate.
+            // Destroy is deferred to the end of the frame, so the duplicate returns before
+            // base.Awake and Instance keeps pointing at the first one.
             Destroy(gameObject);
+            return;
         }
         base.Awake();
     }
