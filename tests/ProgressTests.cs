@@ -104,6 +104,22 @@ namespace Tests
             Assert.True(Level(1).BestSideQuestCompleted);
         }
 
+        // J15: a shift that ends while the quest's script waits for the tray gives the trash button its own input back.
+        [Fact]
+        public void AShiftEndingWhileTheSideQuestWaitsForTheTrayLeavesTheTrashButtonAsItWas()
+        {
+            OpenLunchRush(false);
+            Type("continue");
+            Assert.True(WaitUntil(() => Shows("skip"), 10));
+            Type("skip");
+            Assert.True(WaitUntil(() => Shows("Fill the tray three times") && G.timeElapsed.Value > 0, 10));
+            var trash = SingletonMB<TrayUI>.I.trashButton.receiveInputController;
+            Assert.Equal(BoolController.Behaviour.AlwaysTrue, trash.enableBehaviour);
+            DebugConsoleCommands.win();
+            Assert.True(WaitUntil(() => Shows("skip"), 20));
+            Assert.Equal(BoolController.Behaviour.Normal, trash.enableBehaviour);
+        }
+
         // J17
         [Fact]
         public void TheShiftAndUpgradeTutorialsGuideThePlayerWaitForThemAndAreRecordedAsDone()

@@ -1,3 +1,5 @@
+using System;
+using System.Threading;
 using Cysharp.Threading.Tasks;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
@@ -8,6 +10,7 @@ namespace NodeCanvas.Tasks.Actions {
 	public class WaitForTextWithWordObject : ActionTask {
 		public BBParameter<TextWithWordObject> wordObject;
 		public BBParameter<bool> enableWordObject = true;
+		private CancellationTokenSource cts;
 		
 		/// <summary>
 		/// Subscribes to the trigger before forcing input on, so a trigger fired right after
@@ -19,7 +22,8 @@ namespace NodeCanvas.Tasks.Actions {
 				return;
 			}
 
-			var onFinishTask = wordObject.value.OnTriggered.ToUniTask();
+			cts = new CancellationTokenSource();
+			var onFinishTask = wordObject.value.OnTriggered.ToUniTask(cts.Token);
 			if (enableWordObject.value)
 			{
 				wordObject.value.receiveInputController.enableBehaviour = BoolController.Behaviour.AlwaysTrue;
@@ -31,9 +35,14 @@ namespace NodeCanvas.Tasks.Actions {
 					await onFinishTask;
 				}
 			}
+			catch (OperationCanceledException)
+			{
+				// Stopped before the trigger.
+			}
 			finally
 			{
-				if (enableWordObject.value)
+				// OnUpdate stops the wait when the word object is gone, which has no input to give back.
+				if (enableWordObject.value && wordObject.value)
 				{
 					wordObject.value.receiveInputController.enableBehaviour = BoolController.Behaviour.Normal;
 				}
@@ -49,6 +58,10 @@ namespace NodeCanvas.Tasks.Actions {
 			{
 				EndAction(true);
 			}
+		}
+
+		protected override void OnStop() {
+			cts?.Cancel();
 		}
 	}
 }
