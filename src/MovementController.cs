@@ -136,6 +136,7 @@ public class MovementController : MonoBehaviour
         currentTarget = target;
         isWalking = true;
         this.walkType = walkType;
+        walkingCTS?.Dispose();
         walkingCTS = CancellationTokenSource.CreateLinkedTokenSource(ct, this.GetCancellationTokenOnDestroy());
         // Cancellation from the caller or from destroy also clears isWalking.
         walkingCTS.Token.Register(Stop);

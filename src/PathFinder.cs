@@ -46,6 +46,7 @@ public class PathFinder : MonoBehaviour
 
         path = SingletonMB<Pathfinding>.I.FindPath(transform.position, target);
         currentPathIndex = 0;
+        walkingCTS?.Dispose();
         walkingCTS = CancellationTokenSource.CreateLinkedTokenSource(ct, this.GetCancellationTokenOnDestroy());
         walkingCTS.Token.Register(Stop);
         // An empty path skips straight to the direct move below.
@@ -86,6 +87,7 @@ public class PathFinder : MonoBehaviour
             // cancelled and restarted toward the new position.
             var mode = await UniTask.WhenAny(movementComplete, moveComplete);
             homingCTS.Cancel();
+            homingCTS.Dispose();
             if (mode == 0)
             {
                 break;
