@@ -2,6 +2,7 @@ using Core.Words;
 using Cysharp.Threading.Tasks;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
+using System.Threading;
 using UnityEngine;
 
 namespace NodeCanvas.Tasks.Actions {
@@ -10,10 +11,11 @@ namespace NodeCanvas.Tasks.Actions {
 		public BBParameter<WordObject> wordObject;
 		public BBParameter<bool> enableWordObject = true;
 		public BBParameter<string> immediateEvent;
+		private CancellationTokenSource cts;
 		
 		/// <summary>
 		/// Both completion events are subscribed before input is enabled. The immediate event is
-		/// sent first, and the action ends only after full completion.
+		/// sent first, and the action ends only after full completion, or when it is stopped.
 		/// </summary>
 		async protected override void OnExecute() {
 			if (wordObject.value == null) {
@@ -21,8 +23,9 @@ namespace NodeCanvas.Tasks.Actions {
 				return;
 			}
 
-			var onImmediateFinishTask = wordObject.value.OnWordImmediateCompleted.ToUniTask();
-			var onFinishTask = wordObject.value.OnWordCompleted.ToUniTask();
+			cts = new CancellationTokenSource();
+			var onImmediateFinishTask = wordObject.value.OnWordImmediateCompleted.ToUniTask(cts.Token);
+			var onFinishTask = wordObject.value.OnWordCompleted.ToUniTask(cts.Token);
 			if (enableWordObject.value)
 			{
 				wordObject.value.receiveInputController.enableBehaviour = BoolController.Behaviour.AlwaysTrue;
@@ -31,13 +34,14 @@ namespace NodeCanvas.Tasks.Actions {
 			{
 				if (wordObject.value)
 				{
-					await onImmediateFinishTask;
+					if (await onImmediateFinishTask.SuppressCancellationThrow()) return;
 				}
 				SendEvent(immediateEvent.value);
 			}
 			finally
 			{
-				if (enableWordObject.value)
+				// OnUpdate stops the wait when the word object is gone, which has no input to give back.
+				if (enableWordObject.value && wordObject.value)
 				{
 					wordObject.value.receiveInputController.enableBehaviour = BoolController.Behaviour.Normal;
 				}
@@ -45,7 +49,7 @@ namespace NodeCanvas.Tasks.Actions {
 				{
 					if (wordObject.value)
 					{
-						await onFinishTask;
+						await onFinishTask.SuppressCancellationThrow();
 					}
 				}
 				finally
@@ -61,6 +65,10 @@ namespace NodeCanvas.Tasks.Actions {
 			{
 				EndAction(true);
 			}
+		}
+
+		protected override void OnStop() {
+			cts?.Cancel();
 		}
 	}
 }
