@@ -532,7 +532,8 @@ public abstract class AbstractWaveDurationTrigger : IWave
 
     /// <summary>
     /// Clears progress so a reused trigger starts again from its first firing. The first schedule
-    /// is computed here, before any Tick.
+    /// is computed here, before any Tick, and again at the first Tick for modes without a start
+    /// time.
     /// </summary>
     public virtual void Setup(int seed, Level level)
     {
@@ -599,23 +600,27 @@ public abstract class AbstractWaveDurationTrigger : IWave
 
     public void Tick(float currentTime)
     {
-        // The first tick fixes the reference time for modes without a start time.
+        // The first tick fixes the reference time for modes without a start time, and their first
+        // firing is scheduled from it.
         if (firstStartTime < 0)
         {
             firstStartTime = currentTime;
+            if (!hasStartTime()) CalculateNextTriggerTime();
         }
         
-        // Reversed stored fields are swapped, so startTime <= endTime holds from here on.
-        if (startTime > endTime)
+        // Reversed stored fields are swapped, so startTime <= endTime holds from here on. Modes
+        // that read only startTime (FiniteStart, Single, StartDuration) keep it as set.
+        if (startTime > endTime && durationType is not (DurationType.FiniteStart or DurationType.Single)
+                                && (durationType != DurationType.Finite || finiteType != FiniteType.StartDuration))
         {
             float temp = startTime;
             startTime = endTime;
             endTime = temp;
         }
 
-        if (durationType == DurationType.OnStart || durationType == DurationType.OnEnd 
-                                          || durationType == DurationType.OnFiniteStart
-                                          || durationType == DurationType.OnFiniteEnd)
+        if (durationType != DurationType.OnStart && durationType != DurationType.OnEnd 
+                                          && durationType != DurationType.OnFiniteStart
+                                          && durationType != DurationType.OnFiniteEnd)
         {
             if (!passStartTime)
             {

@@ -96,6 +96,16 @@ namespace Tests
             Assert.True(Global.totalSales.Value >= dishes.Sum(d => d.price));
         }
 
+        [Fact]
+        public void ALevelsOwnWaveSendsItsCustomersFromItsStartTime()
+        {
+            OpenKitchen("Level1_2"); // its own wave sends a group at 5 s and its last one 30 s later
+            var seen = new HashSet<CustomerGroup>();
+            var came = new List<float>();
+            WaitUntil(() => { came.AddRange(Object.FindObjectsOfType<CustomerGroup>().Where(seen.Add).Select(_ => Global.timeElapsed.Value)); return Global.timeElapsed.Value > 40; }, 120);
+            Assert.Contains(came, t => Mathf.Abs(t - 35) < 0.5f);
+        }
+
         // J13
         [Theory]
         [InlineData(true)]

@@ -182,6 +182,8 @@ namespace Tests
             G.totalCustomerAngry.Value = 0;
             TypeEach("<escape>", "endless", "open");
             Assert.Equal(angry, G.totalCustomerAngry.Value);
+            // The waves go on from the resumed clock: the customers due while away don't all come at once.
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<CustomerGroup>());
         }
 
         [Fact]
