@@ -25,6 +25,7 @@ public class EndlessSpawnCustomer : IWave, IDisposable
     public List<WaveData> waveData { get; private set; } = new();
     
     private bool _started;
+    private int _lastSpawnSecond;
     private System.Random _rng;
     private Level _level;
     private Door _door;
@@ -39,6 +40,7 @@ public class EndlessSpawnCustomer : IWave, IDisposable
         _started = false;
         waveData = new();
         _level = level;
+        _rng = new System.Random(seed);
         _allEndlessCustomer = 0;
 
         _door = RestaurantManager.I.door;
@@ -54,21 +56,22 @@ public class EndlessSpawnCustomer : IWave, IDisposable
                 Trigger();
 
                 _started = true;
+                _lastSpawnSecond = (int)currentTime;
             }
         }
-        else if ((int)currentTime % RepeatEvery == 0)
+        else if ((int)currentTime % RepeatEvery == 0 && (int)currentTime != _lastSpawnSecond)
         {
-            // This fires on every tick whose whole-second time is a multiple of RepeatEvery, which
-            // can be several ticks in one second. A RepeatEvery of 0 throws DivideByZeroException.
+            // This fires on the first tick of each whole second that is a multiple of RepeatEvery.
+            // A RepeatEvery of 0 throws DivideByZeroException.
+            _lastSpawnSecond = (int)currentTime;
             Trigger();
         }
     }
     
     private WaveData CreateWaveData()
     {
-        // A new unseeded generator is made on each call, and the seed given to Setup is not used.
-        // Min and Max throw when the level has no customer type weights.
-        _rng = new System.Random();
+        // The generator is seeded by Setup. Min and Max throw when the level has no customer type
+        // weights.
         float minFoodDifficulty = _level.customerTypeWeights.Min(t => t.value.foodDifficulty.x);
         float maxFoodDifficulty = _level.customerTypeWeights.Max(t => t.value.foodDifficulty.y);
         CustomerTypeSO customerType = _level.customerTypeWeights.GetWeightedRandom((item) => item.weight, _rng).value;
