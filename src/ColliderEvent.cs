@@ -35,7 +35,7 @@ public class ColliderEvent : MonoBehaviour
 
   public UnityEvent OnExistEvent = new UnityEvent();
   public UnityEvent OnEmptyEvent = new UnityEvent();
-  HashSet<Transform> allColliders = new HashSet<Transform>();
+  List<Transform> allColliders = new List<Transform>();
   public bool isEmpty { get; private set; } = true;
 
   private void OnEnable()
@@ -46,71 +46,72 @@ public class ColliderEvent : MonoBehaviour
   #region Collision
   private void OnCollisionEnter(Collision collision)
   {
-    // Entries are keyed by the rigidbody's transform, so all colliders of one body map to the same
-    // entry.
-    Enter(collision.rigidbody.transform);
+    // Entries are keyed by the rigidbody's transform (the collider's without one), so all colliders
+    // of one body map to the same entry.
+    Enter(collision.transform);
   }
 
   private void OnCollisionExit(Collision collision)
   {
-    Exit(collision.rigidbody.transform);
+    Exit(collision.transform);
   }
 
   private void OnCollisionStay(Collision collision)
   {
-    Stay(collision.rigidbody.transform);
+    Stay(collision.transform);
   }
 
   private void OnTriggerEnter(Collider collider)
   {
-    Enter(collider.attachedRigidbody.transform);
+    Enter(collider.attachedRigidbody ? collider.attachedRigidbody.transform : collider.transform);
   }
 
   private void OnTriggerExit(Collider collider)
   {
-    Exit(collider.attachedRigidbody.transform);
+    Exit(collider.attachedRigidbody ? collider.attachedRigidbody.transform : collider.transform);
   }
 
   private void OnTriggerStay(Collider collider)
   {
-    Stay(collider.attachedRigidbody.transform);
+    Stay(collider.attachedRigidbody ? collider.attachedRigidbody.transform : collider.transform);
   }
 
 
   private void OnCollisionEnter2D(Collision2D collision)
   {
-    Enter(collision.rigidbody.transform);
+    Enter(collision.transform);
   }
 
   private void OnCollisionExit2D(Collision2D collision)
   {
-    Exit(collision.rigidbody.transform);
+    Exit(collision.transform);
   }
 
   private void OnCollisionStay2D(Collision2D collision)
   {
-    Stay(collision.rigidbody.transform);
+    Stay(collision.transform);
   }
 
   private void OnTriggerEnter2D(Collider2D collider)
   {
-    Enter(collider.attachedRigidbody.transform);
+    Enter(collider.attachedRigidbody ? collider.attachedRigidbody.transform : collider.transform);
   }
 
   private void OnTriggerExit2D(Collider2D collider)
   {
-    Exit(collider.attachedRigidbody.transform);
+    Exit(collider.attachedRigidbody ? collider.attachedRigidbody.transform : collider.transform);
   }
 
   private void OnTriggerStay2D(Collider2D collider)
   {
-    Stay(collider.attachedRigidbody.transform);
+    Stay(collider.attachedRigidbody ? collider.attachedRigidbody.transform : collider.transform);
   }
   #endregion
 
   private void Enter(Transform tr)
   {
-    // The set holds each body once, but the enter event fires for every collider that enters.
+    // The list holds a body once per collider inside, and the enter event fires for every collider
+    // that enters.
     allColliders.Add(tr);
     Run(tr, OnEnterEvent);
     CheckEmpty();

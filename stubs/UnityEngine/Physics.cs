@@ -38,6 +38,6 @@ namespace UnityEngine
         public Vector2 size = Vector2.one;
         public override Bounds bounds => new Bounds(transform.position, Vector3.Scale(size, transform.lossyScale));
     }
-    public class Collision { public Rigidbody rigidbody { get; internal set; } }
-    public class Collision2D { public Rigidbody2D rigidbody { get; internal set; } }
+    public class Collision { public Rigidbody rigidbody { get; internal set; } public Collider collider { get; internal set; } public Transform transform => rigidbody ? rigidbody.transform : collider.transform; }
+    public class Collision2D { public Rigidbody2D rigidbody { get; internal set; } public Collider2D collider { get; internal set; } public Transform transform => rigidbody ? rigidbody.transform : collider.transform; }
 }
