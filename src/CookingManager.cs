@@ -250,7 +250,9 @@ public class CookingManager : SingletonSceneMB<CookingManager>
                     // mode; otherwise the next connection is tried.
                     if (!isPreview && activeCombiner != combiner || isPreview &&  activeCombinerPreview != combiner) break;
                     var outputPort = combiner.GetOutputP(conn.GetIndex());
-                    if (!onlyChecking)
+                    // The state changes only once the combined output is known to have somewhere
+                    // to go, checked without side effects.
+                    if (!onlyChecking && TryProcessItem(outputPort, isPreview, true))
                     {
                         combinerCancelled = false;
                         Tray.I.previewCurrentItem = null;
@@ -563,8 +565,11 @@ public class CookingManager : SingletonSceneMB<CookingManager>
         activeCombinerPreview = null;
 
         // Failing the running mini-game fires its stop handler, which clears activeMiniGame and
-        // may cancel or retry its input.
+        // cancels its input; retryMiniGame is off meanwhile, so no new mini-game is spawned.
+        bool retry = retryMiniGame;
+        retryMiniGame = false;
         activeMiniGame?.InvokeFailure();
+        retryMiniGame = retry;
         activeMiniGameNode = null;
 
         OnStateChanged.Invoke();
