@@ -377,20 +377,27 @@ public class GlobalRef : SingletonSO<GlobalRef>
             return;
         }
 
-        // Completes on the first unpause. The handler stays registered afterwards, and a later
-        // unpause only fails TrySetResult.
+        // Completes on the first unpause. The handler is unregistered when the wait ends.
         var cs = new UniTaskCompletionSource();
 
-        this.isPaused.Changed.Register((bool isPaused) =>
+        Action<bool> onChanged = (bool isPaused) =>
         {
             if (!isPaused)
             {
                 cs.TrySetResult(); // unpaused
             }
-        });
+        };
+        this.isPaused.Changed.Register(onChanged);
 
-        // Cancellation ends the wait but does not unregister the handler.
-        await cs.Task.AttachExternalCancellation(ct);
+        // Cancellation ends the wait and unregisters the handler too.
+        try
+        {
+            await cs.Task.AttachExternalCancellation(ct);
+        }
+        finally
+        {
+            this.isPaused.Changed.Unregister(onChanged);
+        }
     }
 
     public CharacterSO GetCharacterByName(string name)

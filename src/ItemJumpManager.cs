@@ -25,7 +25,7 @@ public class ItemJumpManager : SingletonSceneMB<ItemJumpManager>
         // collectionCheck is off, so releasing the same item twice is not caught.
         _pool = new ObjectPool<SimpleTrayItemUI>(
             createFunc: () => Instantiate(simpleItemUIPrefab),
-            actionOnGet: itemUI => itemUI.gameObject.SetActive(true),
+            actionOnGet: itemUI => { itemUI.gameObject.SetActive(true); itemUI.transform.DOKill(); itemUI.transform.localRotation = Quaternion.identity; },
             actionOnRelease: itemUI => itemUI.gameObject.SetActive(false),
             actionOnDestroy: itemUI => Destroy(itemUI.gameObject),
             collectionCheck: false,
@@ -84,7 +84,8 @@ public class ItemJumpManager : SingletonSceneMB<ItemJumpManager>
             onComplete?.Invoke();
         });
         // Spin lasts a fixed 1 s, independent of the jump duration, so it may still be running
-        // when the item is released.
+        // when the item is released; the pool stops it and resets the rotation when it hands the
+        // item out again.
         if(rotated) itemUI.transform.DOLocalRotate(new Vector3(0, 360, 0), 1, RotateMode.FastBeyond360).SetLink(itemUI.gameObject);
     }
 

@@ -29,13 +29,14 @@ public class ItemNodeModifierEffect : AbstractUpgradeEffect
 
     public override void ResetEffect()
     {
+		if (itemNode == null) return;
 		itemNode.ResetMod();
 		UpdateItemPickers();
     }
 	public override void ApplyEffect()
 	{
-		// A negative shifted stage leaves the node untouched.
-		if (ShiftedStage < 0) return;
+		// A negative shifted stage, or no node, leaves the node untouched.
+		if (ShiftedStage < 0 || itemNode == null) return;
 
 		// A stage past a list's end skips that modifier instead of failing. Each modifier is
 		// combined onto the node's current one, so repeated applies stack.
