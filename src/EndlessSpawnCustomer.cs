@@ -96,7 +96,7 @@ public class EndlessSpawnCustomer : IWave, IDisposable
             amount: customerCount,
             minDifficultyNormalized: customerWaveDifficultyMin,
             maxDifficultyNormalized: customerWaveDifficultyMax,
-            null
+            _rng
         );
         
         return new WaveData.Builder()
