@@ -608,10 +608,9 @@ public abstract class AbstractWaveDurationTrigger : IWave
             if (!hasStartTime()) CalculateNextTriggerTime();
         }
         
-        // Reversed stored fields are swapped, so startTime <= endTime holds from here on. Modes
-        // that read only startTime (FiniteStart, Single, StartDuration) keep it as set.
-        if (startTime > endTime && durationType is not (DurationType.FiniteStart or DurationType.Single)
-                                && (durationType != DurationType.Finite || finiteType != FiniteType.StartDuration))
+        // Reversed stored fields are swapped, so startTime <= endTime holds from here on. Only
+        // StartEnd reads both; the other modes keep the one they read as set.
+        if (startTime > endTime && durationType == DurationType.Finite && finiteType == FiniteType.StartEnd)
         {
             float temp = startTime;
             startTime = endTime;

@@ -149,7 +149,7 @@ public class DefaultUpdater : RestaurantUpdater
         if (!_sideQuest) return;
         var behaviourTree = _sideQuest.customScript;
         if (!behaviourTree) return; //Custom script is optional
-        // The owner object is created once and reused by later side quests.
+        // The owner object is created for the side quest and destroyed at its teardown.
         if (_behaviourTreeOwner == null)
             _behaviourTreeOwner = new GameObject("CustomScript").AddComponent<NodeCanvas.BehaviourTrees.BehaviourTreeOwner>();
         _behaviourTreeOwner.StartBehaviour(behaviourTree);
@@ -174,6 +174,7 @@ public class DefaultUpdater : RestaurantUpdater
         if (_behaviourTreeOwner != null)
         {
             _behaviourTreeOwner.StopBehaviour(true);
+            UnityEngine.Object.Destroy(_behaviourTreeOwner.gameObject);
             _behaviourTreeOwner = null;
         }
     }
