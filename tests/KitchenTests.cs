@@ -71,10 +71,20 @@ namespace Tests
             Assert.True(WaitUntil(() => grill.processed) && !grill.wordObject.receiveInputController.value);
             Assert.True(WaitUntil(() => grill.itemIndex == -1) && burned == 1);
             EventBus<DishBurnedEvent>.Deregister(binding);
+            // F2 calls the chef off while the freezer prepares its second unit: the unit reserved for it is given back.
+            Global.HasDebugConsole.Value = true;
+            Pick("Freezer");
+            Assert.True(WaitUntil(() => meat.currentStack == 2));
+            Type("<f2>");
+            Assert.True(!Station("Freezer").isPreparing && meat.currentStackPreview == 2);
             Pick("Freezer");
             Assert.True(WaitUntil(() => meat.currentStack == meat.stackSize && !Station("Freezer").wordObject.receiveInputController.value));
             Cook("Burger");
             Assert.Equal(("Burger", meat.stackSize - 1), (string.Join(",", TrayDishes), meat.currentStack));
+            // A bun typed as the burger lands starts the next one while the recipe visual shrinks away: it shows again.
+            Pick("Bun");
+            Wait(3);
+            Assert.True(Chef.I.recipeVisualizer.gameObject.activeSelf);
             Type("<digit1>");
             Assert.True(WaitUntil(() => Tray.I.IsEmpty));
         }

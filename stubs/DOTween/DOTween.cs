@@ -225,6 +225,11 @@ namespace DG.Tweening
         }
     }
 
+    public static class TweenExtensions
+    {
+        public static bool IsActive(this Tween t) => t != null && t.active;
+    }
+
     public static class TweenSettingsExtensions
     {
         public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween { t.link = gameObject; return t; }

@@ -291,7 +291,17 @@ namespace Core.Dish
                     if (TryAction(true))
                     {
                         prepareTask = SingletonMB<Chef>.I.WaitForSeconds(prepareDuration, ct);
-                        await prepareTask;
+                        try
+                        {
+                            await prepareTask;
+                        }
+                        catch
+                        {
+                            // Cancelled while waiting: released and stopped as on the walk above.
+                            TryUndoPreview();
+                            StopPreparing();
+                            throw;
+                        }
                         TryAction();
                     }
                     else

@@ -22,6 +22,7 @@ namespace Core.Dish
         Color originalLeftColor;
         Vector3 originalRightPos;
         Color originalRightColor;
+        Tween hideTween;
 
         void Awake()
         {
@@ -39,9 +40,11 @@ namespace Core.Dish
 
         public void Show()
         {
-            // Already visible: returning early avoids replaying the pop-in scale tween.
-            if (gameObject.activeSelf)
+            // Already visible: returning early avoids replaying the pop-in scale tween. A shrink
+            // still running from Hide is stopped instead, or its end would deactivate the object.
+            if (gameObject.activeSelf && !hideTween.IsActive())
                 return;
+            hideTween?.Kill();
             leftImage.enabled = false;
             rightImage.enabled = false;
             gameObject.SetActive(true);
@@ -56,7 +59,7 @@ namespace Core.Dish
             rightImage.enabled = false;
             // Deactivation waits for the shrink to finish; scale is restored afterwards so the
             // next Show starts from a normal size.
-            transform.DOScale(0, 0.3f).From(1).SetLink(gameObject)
+            hideTween = transform.DOScale(0, 0.3f).From(1).SetLink(gameObject)
                 .OnComplete(() =>
                 {
                     gameObject.SetActive(false);
