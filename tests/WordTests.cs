@@ -62,6 +62,8 @@ namespace Tests
         public void EachGeneratorKindFollowsItsRule()
         {
             Assert.Matches("^[a-z]{3}[0-9]$", Gen("Gen_Rat").Generate().primaryText);
+            // A group of single characters leaves out each character it excludes.
+            Assert.Matches("^a+$", string.Concat(Enumerable.Range(0, 5).Select(_ => Gen("Gen_Letters").Generate().primaryText)));
 
             var special = Gen("Gen_Special");
             Assert.Same(special.Generate(), CacheManager.I.GetCache("special"));

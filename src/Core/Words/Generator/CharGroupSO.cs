@@ -51,7 +51,9 @@ namespace Core.Words.Generator
                 {
                     string separator = byLine ? "\n" : "";
 
-                    _cachedExcludeWords = excludeChars.Split(separator).Select(slashedWord => WordMatchUtil.FromSlashedToWordMatch(slashedWord));
+                    // Without byLine every character is its own word, as in includeWords.
+                    _cachedExcludeWords = byLine ? excludeChars.Split(separator).Select(slashedWord => WordMatchUtil.FromSlashedToWordMatch(slashedWord))
+                        : excludeChars.Select(ch => new WordMatchSimple(ch.ToString()));
                 }
                 return _cachedExcludeWords;
             }
