@@ -16,11 +16,13 @@ namespace Core.Dish
         public Image image;
 
         /// <summary>
-        /// A slot reactivated with a null dish turns itself off again here.
+        /// A slot reactivated with a null dish hides its image here: the engine refuses SetActive
+        /// while the object is being activated.
         /// </summary>
         void OnEnable()
         {
-            RefreshUI();
+            if (dish != null) RefreshUI();
+            else if (image) image.enabled = false;
         }
 
         public void SetAnyDish(FinalNode dish, bool highlight = false)
@@ -73,6 +75,7 @@ namespace Core.Dish
 
             if (image)
             {
+                image.enabled = true;
                 // Forget mode wins over any-dish mode. Only a plain slot shows the dish's own
                 // sprite.
                 image.sprite = isForgetDish ? SingletonSO<GlobalRef>.I.forgetDishSprite
