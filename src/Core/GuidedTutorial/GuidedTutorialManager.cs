@@ -317,7 +317,7 @@ namespace Core.GuidedTutorial
         public void GetItemPickers(List<ItemPicker> itemPickers, XNode.NodePort nodePort)
         {
             // Stops the walk at a port with nothing connected.
-            if (nodePort.Connection.node == null) return;
+            if (nodePort.Connection?.node == null) return;
 
             switch (nodePort.Connection.node)
             {
@@ -418,10 +418,10 @@ namespace Core.GuidedTutorial
                 }
             });
 
-            behaviourTreeOwner.BindExposedParameters();
-            initFunc?.Invoke();
             try
             {
+                behaviourTreeOwner.BindExposedParameters();
+                initFunc?.Invoke();
                 await source.Task;
                 MarkTutorialDone(behaviourTree);
                 SingletonSO<SavingManager>.I.Save();
