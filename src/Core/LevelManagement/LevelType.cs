@@ -146,7 +146,7 @@ namespace Core.LevelManagement
                         return true; 
                     }
                     
-                    return PortIsAvailable(itemNode.GetInputP(index).Connection, items);
+                    return PortIsAvailable(itemNode.GetInputP(index)?.Connection, items);
                 case CombinerNode combinerNode:
                     // A combiner requires both its init chain and its indexed input chain to be
                     // available.
@@ -155,7 +155,7 @@ namespace Core.LevelManagement
                         return false;
                     }
 
-                    return PortIsAvailable(combinerNode.GetInputP(index).Connection, items);
+                    return PortIsAvailable(combinerNode.GetInputP(index)?.Connection, items);
                 case FinalNode finalNode:
                     return PortIsAvailable(finalNode.GetInputP().Connection, items);
                 case MiniGameNode miniGameNode:
