@@ -34,11 +34,11 @@ public class TestLatin : SerializedMonoBehaviour {
 
     public string CustomUpperCase(string s) {
         // Invariant upper-casing leaves ß as it is, so it is mapped to capital ẞ explicitly.
-        return this.inputText.ToUpperInvariant().Replace('ß', 'ẞ');
+        return s.ToUpperInvariant().Replace('ß', 'ẞ');
     }
 
     public string CustomLowerCase(string s) {
         // Maps capital ẞ to ß, mirroring CustomUpperCase.
-        return this.inputText.ToLowerInvariant().Replace('ẞ', 'ß');
+        return s.ToLowerInvariant().Replace('ẞ', 'ß');
     }
 }
