@@ -41,8 +41,8 @@ namespace Core.Words.Generator
 				}
 				else
 				{
-					// The integer Random.Range excludes its upper bound, so this always returns 2.
-					type = Random.Range(2, 3);
+					// The integer Random.Range excludes its upper bound: an open (2) or closed (3) syllable.
+					type = Random.Range(2, 4);
 				}
 
 				if (type == 2)
