@@ -339,9 +339,9 @@ namespace Language
 
         public static bool IsKatakana(char c)
         {
-            // The range includes U+30A0 and the final block characters, which have no hiragana
-            // counterpart; ConvertKatakanaToHiragana only shifts them by the fixed offset.
-            return '\u30A0' <= c && c <= 'ヿ';
+            // Only the kana with a hiragana counterpart (ァ..ヶ, the iteration marks ヽヾ) and the
+            // long-vowel mark; the block's symbols such as the middle dot are left out.
+            return '\u30A1' <= c && c <= '\u30F6' || '\u30FC' <= c && c <= '\u30FE';
         }
 
         public static bool IsKatakanaExcludeChoonpu(char c)
