@@ -94,6 +94,7 @@ namespace Core.Dish
                 else
                     slot.SetState(TraySlotUI.State.Mid);
             }
+            UpdateDisplay();
         }
     }
 }
