@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
+using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using UnityAtoms.BaseAtoms;
@@ -118,7 +120,7 @@ public class SavingManager : SingletonSO<SavingManager>
             {
                 using (FileStream fileStream = File.Open(saveFilePath, FileMode.Open))
                 {
-                    BinaryFormatter binaryFormatter = new BinaryFormatter();
+                    BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new SaveBinder() };
 
                     _saveData = (SaveData)binaryFormatter.Deserialize(fileStream);
                     return;
@@ -127,8 +129,9 @@ public class SavingManager : SingletonSO<SavingManager>
 
             #endregion
         }
-        catch
+        catch (System.Exception e)
         {
+            Debug.LogWarning($"[SavingManager] {saveFilePath} could not be read: {e.Message}");
         }
 
         try
@@ -139,7 +142,7 @@ public class SavingManager : SingletonSO<SavingManager>
             {
                 using (FileStream fileStream = File.Open(saveFilePathBackup, FileMode.Open))
                 {
-                    BinaryFormatter binaryFormatter = new BinaryFormatter();
+                    BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new SaveBinder() };
 
                     _saveData = (SaveData)binaryFormatter.Deserialize(fileStream);
                     return;
@@ -148,8 +151,9 @@ public class SavingManager : SingletonSO<SavingManager>
 
             #endregion
         }
-        catch
+        catch (System.Exception e)
         {
+            Debug.LogWarning($"[SavingManager] {saveFilePathBackup} could not be read: {e.Message}");
         }
 
         #region Stage 3: If both stage 1 & 2 failed, create a new fresh save file to override it (very risky)
@@ -173,5 +177,30 @@ public class SavingManager : SingletonSO<SavingManager>
 
             binaryFormatter.Serialize(fileStream, saveData);
         }
+    }
+
+    /// <summary>
+    /// Lets a save file make only the types a save holds (SaveData, what it keeps and the framework
+    /// collections and values they use); any other type fails the read as a damaged file does.
+    /// </summary>
+    private sealed class SaveBinder : SerializationBinder
+    {
+        static readonly HashSet<System.Type> allowed = new HashSet<System.Type>
+        {
+            typeof(SaveData), typeof(Core.LevelManagement.Level.LevelData), typeof(AbstractUpgradeEffect.UpgradeData),
+            typeof(EndlessSettings.EndlessData), typeof(Steamworks.SteamLeaderboard_t), typeof(LeaderboardData), typeof(ApiCodeTokenResponse),
+            typeof(Dictionary<,>), typeof(List<>), typeof(HashSet<>), typeof(KeyValuePair<,>), typeof(System.Tuple<,>), typeof(System.Tuple<,,>),
+            EqualityComparer<int>.Default.GetType().GetGenericTypeDefinition(), EqualityComparer<LeaderboardData>.Default.GetType().GetGenericTypeDefinition(),
+            typeof(object), typeof(string), typeof(bool), typeof(int), typeof(float),
+        };
+
+        public override System.Type BindToType(string assemblyName, string typeName)
+        {
+            var type = System.Type.GetType($"{typeName}, {assemblyName}");
+            return Allowed(type) ? type : throw new SerializationException($"{typeName} is not kept in a save");
+        }
+
+        static bool Allowed(System.Type type) => type != null && (type.IsArray ? Allowed(type.GetElementType())
+            : type.IsGenericType ? allowed.Contains(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(Allowed) : allowed.Contains(type));
     }
 }

@@ -187,6 +187,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ASaveHoldingATypeThatNoSaveKeepsIsRefusedAndTheBackupStandsIn()
+        {
+            WinFirstLevel();
+            Saving.saveData.SaveState("shared", new System.Version(1, 0));
+            Saving.Save();
+            GameHost.Boot(DataDir);
+            Step(2);
+            Assert.Equal(4, Saving.saveData.TotalStars);
+            Assert.Null(Saving.saveData.LoadState("shared"));
+        }
+
+        [Fact]
         public void AnExpoBuildWipesTheSaveWhenTheMainMenuStarts()
         {
             WinFirstLevel();
