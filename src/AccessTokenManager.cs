@@ -38,7 +38,8 @@ public class AccessTokenManager : MonoBehaviour
         //3. Poll the /oauth2/token endpoint at the interval returned
         //4. Get your token, yay!
         AccessTokenResponse atslResponse;
-        // The only way out of this loop is a response whose status reads as 0.
+        // The loop ends on a response whose status reads as 0, or on an error other than a pending
+        // authorization (the user denied it or the device code expired).
         while (true)
         {
             // Waits a fixed 5 seconds before every poll, including the first one.
@@ -65,6 +66,8 @@ public class AccessTokenManager : MonoBehaviour
 
             //If not successful, watch for user authoriztaion status
             Debug.Log(atslResponse.message);
+            if (atslResponse.message != "authorization_pending")
+                return;
         }
 
 
