@@ -134,8 +134,11 @@ public partial class GlobalLeaderboard : SingletonMB<GlobalLeaderboard>
         // The whole queue goes in one bulk mutation.
         newQuery.SetArgs(new { datas = savedEntries });
         using var newDelegate = await newLeaderboardApi.Post(newQuery);
-        // The queue is cleared once Post returns, and the check date is then stamped so the next
-        // send waits a full interval.
+        // A failed post keeps the queue for the next send.
+        if (newDelegate.result != UnityWebRequest.Result.Success)
+            return;
+        // The queue is cleared once the post has gone through, and the check date is then stamped so
+        // the next send waits a full interval.
         SingletonSO<SavingManager>.I.saveData.SavedEntries.Clear();
         SingletonSO<SavingManager>.I.Save();
         
@@ -189,8 +192,9 @@ public partial class GlobalLeaderboard : SingletonMB<GlobalLeaderboard>
     #region Retrieving Leaderboard Entry
     
     /// <summary>
-    /// Reads only the cached previous-month data and filters by restaurant and level; returns an
-    /// empty array when that month is not cached or the type matches neither branch.
+    /// Reads only the cached previous-month data and filters by restaurant, level, language and
+    /// difficulty; returns an empty array when that month is not cached or the type matches neither
+    /// branch.
     /// </summary>
     public int[] GetGlobalScore(SteamLeaderboard.LeaderboardType type)
     {
@@ -205,7 +209,7 @@ public partial class GlobalLeaderboard : SingletonMB<GlobalLeaderboard>
             var levelIndex = currentProgression.progressions.IndexOf(currentLevel);
             var currentLanguage = SingletonSO<GlobalRef>.I.currentLanguage.language;
             var difficulty = SingletonSO<GameBalance>.I.difficulty.Value.ToString();
-            var possibleData = data.Where(x => x.level == levelIndex && x.restaurant == progressionIndex);
+            var possibleData = data.Where(x => x.level == levelIndex && x.restaurant == progressionIndex && x.language == currentLanguage && x.difficulty == difficulty);
             if(type == SteamLeaderboard.LeaderboardType.Time)
                 return possibleData.Select(x => x.completeTime)?.ToArray();
             if(type == SteamLeaderboard.LeaderboardType.WPM)
@@ -240,9 +244,8 @@ public partial class GlobalLeaderboard : SingletonMB<GlobalLeaderboard>
         try
         {
             var responseData = JsonConvert.DeserializeObject<List<LeaderboardData>>(RemoveData(result.downloadHandler.text, newQuery.queryString));
-            // A response with no more rows than the view limit is not cached, so the fetch is
-            // tried again on the next config apply.
-            if(responseData == null || responseData.Count <= viewLimit)
+            // An empty response is not cached, so the fetch is tried again on the next config apply.
+            if(responseData == null || responseData.Count == 0)
                 return;
             SingletonSO<SavingManager>.I.saveData.MonthlyLeaderboardData[startMonth] = new (responseData);
             SingletonSO<SavingManager>.I.Save();

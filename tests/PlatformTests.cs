@@ -106,9 +106,11 @@ namespace Tests
         {
             var lastMonth = DateTime.Parse(GlobalLeaderboard.GetCurrentMonthRange().start).AddDays(3).ToString("o");
             var board = Path.Combine(DataDir, "board.json");
-            File.WriteAllText(board, Json(Enumerable.Range(0, 100).Select(i => new { completeTime = 20000 + 100 * i, wpm = 10 + i, restaurant = 0, level = 0, createdAt = lastMonth })));
+            // The level's entries at another difficulty draw no bars on this one's boards.
+            File.WriteAllText(board, Json(Enumerable.Range(0, 200).Select(i => new { completeTime = 20000 + 100 * i, wpm = 10 + i, restaurant = 0, level = 0,
+                language = "English", difficulty = i < 100 ? "Normal" : "Hard", createdAt = lastMonth })));
             StartOnline(new { LEADERBOARD_SECRET = "s3", LEADERBOARD_VIEW = true, LEADERBOARD_VIEW_COUNT = 0, LEADERBOARD_SEND_INTERVAL = 0 }, "s3", board);
-            Assert.True(WaitForServer(() => Save.MonthlyLeaderboardData.Values.Any(m => m.Count == 100)));
+            Assert.True(WaitForServer(() => Save.MonthlyLeaderboardData.Values.Any(m => m.Count == 200)));
             PlayFirstLevel();
             CookOnceAndWin();
 
@@ -147,6 +149,30 @@ namespace Tests
             PlayFirstLevel();
             Until(() => SteamUserStats.GetAchievement(nameof(Achievement.FirstPerfect), out var got) && got);
             Until(() => typed.Value >= 1000);
+        }
+
+        [Fact]
+        public void ARefusedSendStaysQueuedForTheNextStartAndAMonthFetchedWithAViewLimitIsKept()
+        {
+            var board = Path.Combine(DataDir, "board.json");
+            File.WriteAllText(board, Json(new[] { 10, 11 }.Select(wpm => new { completeTime = 9000, wpm, restaurant = 0, level = 0, createdAt = DateTime.Parse(GlobalLeaderboard.GetCurrentMonthRange().start).ToString("o") })));
+            Save.AddEntry(new LeaderboardData { uuid = "queued", wpm = 7 });
+            SingletonSO<SavingManager>.I.Save();
+            var refused = false;
+            Application.LogCallback log = (c, _, _) => refused |= c.Contains("InsertBulk");
+            Application.logMessageReceived += log;
+            try
+            {
+                StartOnline(new { LEADERBOARD_SECRET = "wrong", LEADERBOARD_VIEW = true, LEADERBOARD_VIEW_COUNT = 1, LEADERBOARD_SEND_INTERVAL = 0 }, "s3", board);
+                Assert.True(WaitForServer(() => refused));
+            }
+            finally { Application.logMessageReceived -= log; }
+            Step(2);
+            Assert.Single(Save.SavedEntries);
+
+            File.WriteAllText(Path.Combine(DataDir, "config.json"), Json(new { LEADERBOARD_SECRET = "s3", LEADERBOARD_VIEW = true, LEADERBOARD_VIEW_COUNT = 1, LEADERBOARD_SEND_INTERVAL = 0 }));
+            Restart();
+            Assert.True(WaitForServer(() => File.ReadAllText(board).Contains("queued") && Save.MonthlyLeaderboardData.Values.Any(m => m.Count == 1)));
         }
 
         [Fact]
