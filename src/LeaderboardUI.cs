@@ -83,9 +83,11 @@ public class LeaderboardUI : MonoBehaviour
 		ct.ThrowIfCancellationRequested();
 		nowText.SetText($"NOW {variable.Value:F1}");
 		nowText.transform.parent.gameObject.SetActive(variable.Value != 0f);
-		// A best of zero means no stored score, and a current value above the stored best replaces
-		// it, so the label shows the current value in both cases.
-		if (bestScore == 0 || (float)bestScore < variable.Value)
+		// A best of zero means no stored score, and a current value better than the stored best
+		// (compared in the shown unit, lower when the board sorts ascending) replaces it, so the
+		// label shows the current value in both cases.
+		float shownBest = displayType == Steamworks.ELeaderboardDisplayType.k_ELeaderboardDisplayTypeTimeMilliSeconds ? (float)bestScore / 1000f : bestScore;
+		if (bestScore == 0 || (variable.Value != 0f && (sort == Steamworks.ELeaderboardSortMethod.k_ELeaderboardSortMethodAscending ? variable.Value < shownBest : shownBest < variable.Value)))
 		{
 			bestText.SetText($"BEST {variable.Value:F1}");
 		}

@@ -212,6 +212,20 @@ namespace Tests
             Assert.True(SteamUserStats.GetStat(nameof(SteamStats.WordTyped), out var typed) && typed > 0);
         }
 
+        [Fact]
+        public void TheTimeBoardsBestIsTheShiftsTimeWhenItBeatsTheStoredBest()
+        {
+            PlayFirstLevel();
+            // Won when the time in seconds and in whole milliseconds show different tenths (e.g. 11.8496 s and 11850 ms).
+            var time = SingletonSO<GlobalRef>.I.timeElapsedNormal;
+            Until(() => $"{time.Value:F1}" != $"{Mathf.RoundToInt(time.Value * 1000) / 1000f:F1}");
+            DebugConsoleCommands.win();
+            Until(() => Shows("skip"));
+            Type("skip");
+            Until(() => Shows($"NOW {time.Value:F1}"));
+            Assert.True(Shows($"BEST {time.Value:F1}"));
+        }
+
         static int Playing(string path)
         {
             RuntimeManager.GetEventDescription(RuntimeManager.PathToEventReference(path)).getInstanceCount(out var n);
