@@ -126,8 +126,13 @@ public class TwitchIntegrationManager : SingletonMB<TwitchIntegrationManager>
     {
         ConnectionCredentials credentials = new ConnectionCredentials("examplegamebot", TwitchSecret.botToken);
 
-        // A new client is created on each call, so the message handler is attached only to the
-        // newest one.
+        // A new client is created on each call, so the previous one is let go and the message
+        // handler is attached only to the newest one.
+        if (_client != null)
+        {
+            _client.OnMessageReceived -= ClientOnOnMessageReceived;
+            _client.Disconnect();
+        }
         _client = new TwitchLib.Unity.Client();
         _client.Initialize(credentials, channelName);
 
@@ -253,6 +258,12 @@ public class TwitchIntegrationManager : SingletonMB<TwitchIntegrationManager>
         
         twitchApiCallHelper.Clear();
         oauth.Clear();
+        if (_client != null)
+        {
+            _client.OnMessageReceived -= ClientOnOnMessageReceived;
+            _client.Disconnect();
+            _client = null;
+        }
 
         _loginSuccess = false;
         _oauthInitiated = false;

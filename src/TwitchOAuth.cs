@@ -33,6 +33,7 @@ public class TwitchOAuth : MonoBehaviour
 
     private HttpListener _listener;
     private Thread _listenerThread;
+    private SynchronizationContext _mainThread;
     private string _twitchAuthStateVerify;
     private string _authToken;
     
@@ -58,6 +59,8 @@ public class TwitchOAuth : MonoBehaviour
 
     public void InitiateTwitchAuth()
     {
+        // The redirect arrives on the listener's thread; its work is handed back to this one.
+        _mainThread = SynchronizationContext.Current;
         string[] scopes = new[]
         {
             "user:read:email",
@@ -91,6 +94,8 @@ public class TwitchOAuth : MonoBehaviour
     #region Local OAuth Server
         void StartLocalWebserver()
         {
+            // A listener left by an unfinished sign-in is closed, which also ends its thread.
+            _listener?.Close();
             _listener = new HttpListener();
             // Removing first keeps the prefix from being added twice.
             _listener.Prefixes.Remove(twitchRedirectUrl);
@@ -105,11 +110,12 @@ public class TwitchOAuth : MonoBehaviour
 
         void StartListener()
         {
-            // Waits on each request in turn until a token is set; a request without a valid code
-            // lets the loop wait for the next one.
-            while (_authToken == "")
+            // Waits on each request in turn until a token is set or this thread's listener is
+            // closed; a request without a valid code lets the loop wait for the next one.
+            var listener = _listener;
+            while (_authToken == "" && listener.IsListening)
             {
-                _listener.BeginGetContext(IncomingHttpRequest, _listener).AsyncWaitHandle.WaitOne();
+                listener.BeginGetContext(IncomingHttpRequest, listener).AsyncWaitHandle.WaitOne();
             }
         }
 
@@ -139,10 +145,10 @@ public class TwitchOAuth : MonoBehaviour
             // from other requests are ignored.
             if (!string.IsNullOrEmpty(code) && returnedState==_twitchAuthStateVerify)
             {
-                GetTokenFromCode(code, () =>
+                _mainThread.Post(_ => GetTokenFromCode(code, () =>
                 {
                     _listener.Stop();
-                });
+                }), null);
             }
 
             // Every request gets the finished page, whether or not it carried a valid code.

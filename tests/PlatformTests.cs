@@ -61,10 +61,10 @@ namespace Tests
         }
 
         /// Steps frames while a reply from the server is awaited (in the menus, where game time does not matter).
-        static bool WaitForServer(Func<bool> condition)
+        static bool WaitForServer(Func<bool> condition, double seconds = 20)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition() && clock.Elapsed.TotalSeconds < 20) { Step(); System.Threading.Thread.Sleep(1); }
+            while (!condition() && clock.Elapsed.TotalSeconds < seconds) { Step(); System.Threading.Thread.Sleep(1); }
             return condition();
         }
 
@@ -192,6 +192,27 @@ namespace Tests
             server.Say("Viewer", "!rat cheese");
             Assert.True(WaitForServer(() => O.FindObjectsOfType<Rat>().Any(r => r.wordObject.Word?.primaryText == "cheese")));
             Assert.True(Shows("cheese"));
+        }
+
+        [Fact]
+        public void ConnectingAgainAfterAnUnfinishedSignInSignsInAndLoggingOutStopsChatCommands()
+        {
+            StartOnline(new { TWITCH_SECRET = "bot-token", LEADERBOARD_VIEW = false });
+            Menu("start", "settings");
+            Type("stream");
+            Type("chat mice");
+            // The first sign-in page is left unfinished: the browser does not reach the stand-in server.
+            var hosts = Environment.GetEnvironmentVariable("STANDIN_HTTP_HOSTS");
+            Environment.SetEnvironmentVariable("STANDIN_HTTP_HOSTS", null);
+            Type("connect");
+            Environment.SetEnvironmentVariable("STANDIN_HTTP_HOSTS", hosts);
+            Type("connect");
+            var bot = typeof(TwitchIntegrationManager).GetField("_client", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.True(WaitForServer(() => Shows("streamer") && bot.GetValue(SingletonMB<TwitchIntegrationManager>.I) is TwitchLib.Unity.Client { JoinedChannels.Count: 1 }));
+            Type("logout");
+            PlayFirstLevel();
+            server.Say("Viewer", "!rat cheese");
+            Assert.False(WaitForServer(() => O.FindObjectsOfType<Rat>().Any(r => r.wordObject.Word?.primaryText == "cheese"), 2));
         }
 
         [Theory, InlineData(false, true), InlineData(true, false)]

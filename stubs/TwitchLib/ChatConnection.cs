@@ -15,6 +15,7 @@ namespace TwitchLib.Client
         readonly List<string> outgoing = new List<string>();
         readonly Action<string, string, string, string> onLine;
         StreamWriter writer;
+        bool closed;
 
         public ChatConnection(string nick, string pass, string channel, Action<string, string, string, string> onLine)
         {
@@ -36,6 +37,7 @@ namespace TwitchLib.Client
                 var stream = tcp.GetStream();
                 lock (outgoing)
                 {
+                    if (closed) return;
                     writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\r\n" };
                     outgoing.ForEach(writer.WriteLine);
                     outgoing.Clear();
@@ -57,6 +59,12 @@ namespace TwitchLib.Client
             lock (outgoing)
                 if (writer == null) outgoing.Add(line);
                 else writer.WriteLine(line);
+        }
+
+        public void Close()
+        {
+            EngineLoop.OnUpdate -= Pump;
+            lock (outgoing) { closed = true; writer?.BaseStream.Close(); }
         }
 
         void Pump()

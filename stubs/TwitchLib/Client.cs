@@ -26,6 +26,8 @@ namespace TwitchLib.Unity
 
         public void Connect() => connection = new ChatConnection(credentials.username, credentials.oauth, channel, OnLine);
 
+        public void Disconnect() => connection?.Close();
+
         public void SendMessage(JoinedChannel channel, string message) => connection.Send($"PRIVMSG #{channel.channel} :{message}");
 
         void OnLine(string nick, string command, string target, string text)
