@@ -61,10 +61,10 @@ namespace Tests
         }
 
         /// Steps frames while a reply from the server is awaited (in the menus, where game time does not matter).
-        static bool WaitForServer(Func<bool> condition)
+        static bool WaitForServer(Func<bool> condition, double seconds = 20)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition() && clock.Elapsed.TotalSeconds < 20) { Step(); System.Threading.Thread.Sleep(1); }
+            while (!condition() && clock.Elapsed.TotalSeconds < seconds) { Step(); System.Threading.Thread.Sleep(1); }
             return condition();
         }
 
@@ -106,9 +106,11 @@ namespace Tests
         {
             var lastMonth = DateTime.Parse(GlobalLeaderboard.GetCurrentMonthRange().start).AddDays(3).ToString("o");
             var board = Path.Combine(DataDir, "board.json");
-            File.WriteAllText(board, Json(Enumerable.Range(0, 100).Select(i => new { completeTime = 20000 + 100 * i, wpm = 10 + i, restaurant = 0, level = 0, createdAt = lastMonth })));
+            // The level's entries at another difficulty draw no bars on this one's boards.
+            File.WriteAllText(board, Json(Enumerable.Range(0, 200).Select(i => new { completeTime = 20000 + 100 * i, wpm = 10 + i, restaurant = 0, level = 0,
+                language = "English", difficulty = i < 100 ? "Normal" : "Hard", createdAt = lastMonth })));
             StartOnline(new { LEADERBOARD_SECRET = "s3", LEADERBOARD_VIEW = true, LEADERBOARD_VIEW_COUNT = 0, LEADERBOARD_SEND_INTERVAL = 0 }, "s3", board);
-            Assert.True(WaitForServer(() => Save.MonthlyLeaderboardData.Values.Any(m => m.Count == 100)));
+            Assert.True(WaitForServer(() => Save.MonthlyLeaderboardData.Values.Any(m => m.Count == 200)));
             PlayFirstLevel();
             CookOnceAndWin();
 
@@ -150,6 +152,30 @@ namespace Tests
         }
 
         [Fact]
+        public void ARefusedSendStaysQueuedForTheNextStartAndAMonthFetchedWithAViewLimitIsKept()
+        {
+            var board = Path.Combine(DataDir, "board.json");
+            File.WriteAllText(board, Json(new[] { 10, 11 }.Select(wpm => new { completeTime = 9000, wpm, restaurant = 0, level = 0, createdAt = DateTime.Parse(GlobalLeaderboard.GetCurrentMonthRange().start).ToString("o") })));
+            Save.AddEntry(new LeaderboardData { uuid = "queued", wpm = 7 });
+            SingletonSO<SavingManager>.I.Save();
+            var refused = false;
+            Application.LogCallback log = (c, _, _) => refused |= c.Contains("InsertBulk");
+            Application.logMessageReceived += log;
+            try
+            {
+                StartOnline(new { LEADERBOARD_SECRET = "wrong", LEADERBOARD_VIEW = true, LEADERBOARD_VIEW_COUNT = 1, LEADERBOARD_SEND_INTERVAL = 0 }, "s3", board);
+                Assert.True(WaitForServer(() => refused));
+            }
+            finally { Application.logMessageReceived -= log; }
+            Step(2);
+            Assert.Single(Save.SavedEntries);
+
+            File.WriteAllText(Path.Combine(DataDir, "config.json"), Json(new { LEADERBOARD_SECRET = "s3", LEADERBOARD_VIEW = true, LEADERBOARD_VIEW_COUNT = 1, LEADERBOARD_SEND_INTERVAL = 0 }));
+            Restart();
+            Assert.True(WaitForServer(() => File.ReadAllText(board).Contains("queued") && Save.MonthlyLeaderboardData.Values.Any(m => m.Count == 1)));
+        }
+
+        [Fact]
         public void J27_AfterTwitchSignInViewersSendRatsAndTheBotAnnouncesTheLevel()
         {
             StartOnline(new { TWITCH_SECRET = "bot-token", LEADERBOARD_VIEW = false });
@@ -168,6 +194,27 @@ namespace Tests
             Assert.True(Shows("cheese"));
         }
 
+        [Fact]
+        public void ConnectingAgainAfterAnUnfinishedSignInSignsInAndLoggingOutStopsChatCommands()
+        {
+            StartOnline(new { TWITCH_SECRET = "bot-token", LEADERBOARD_VIEW = false });
+            Menu("start", "settings");
+            Type("stream");
+            Type("chat mice");
+            // The first sign-in page is left unfinished: the browser does not reach the stand-in server.
+            var hosts = Environment.GetEnvironmentVariable("STANDIN_HTTP_HOSTS");
+            Environment.SetEnvironmentVariable("STANDIN_HTTP_HOSTS", null);
+            Type("connect");
+            Environment.SetEnvironmentVariable("STANDIN_HTTP_HOSTS", hosts);
+            Type("connect");
+            var bot = typeof(TwitchIntegrationManager).GetField("_client", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.True(WaitForServer(() => Shows("streamer") && bot.GetValue(SingletonMB<TwitchIntegrationManager>.I) is TwitchLib.Unity.Client { JoinedChannels.Count: 1 }));
+            Type("logout");
+            PlayFirstLevel();
+            server.Say("Viewer", "!rat cheese");
+            Assert.False(WaitForServer(() => O.FindObjectsOfType<Rat>().Any(r => r.wordObject.Word?.primaryText == "cheese"), 2));
+        }
+
         [Theory, InlineData(false, true), InlineData(true, false)]
         public void AChatCommandIsRefusedOutsideARestaurantOrWithChatMiceOff(bool chatMice, bool inRestaurant)
         {
@@ -184,6 +231,20 @@ namespace Tests
             CookOnceAndWin();
             Until(() => SteamUserStats.GetAchievement(nameof(Achievement.FirstPerfect), out var got) && got);
             Assert.True(SteamUserStats.GetStat(nameof(SteamStats.WordTyped), out var typed) && typed > 0);
+        }
+
+        [Fact]
+        public void TheTimeBoardsBestIsTheShiftsTimeWhenItBeatsTheStoredBest()
+        {
+            PlayFirstLevel();
+            // Won when the time in seconds and in whole milliseconds show different tenths (e.g. 11.8496 s and 11850 ms).
+            var time = SingletonSO<GlobalRef>.I.timeElapsedNormal;
+            Until(() => $"{time.Value:F1}" != $"{Mathf.RoundToInt(time.Value * 1000) / 1000f:F1}");
+            DebugConsoleCommands.win();
+            Until(() => Shows("skip"));
+            Type("skip");
+            Until(() => Shows($"NOW {time.Value:F1}"));
+            Assert.True(Shows($"BEST {time.Value:F1}"));
         }
 
         static int Playing(string path)
