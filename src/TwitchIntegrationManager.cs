@@ -128,17 +128,21 @@ public class TwitchIntegrationManager : SingletonMB<TwitchIntegrationManager>
 
         // A new client is created on each call, so the previous one is let go and the message
         // handler is attached only to the newest one.
-        if (_client != null)
-        {
-            _client.OnMessageReceived -= ClientOnOnMessageReceived;
-            _client.Disconnect();
-        }
+        DisconnectClient();
         _client = new TwitchLib.Unity.Client();
         _client.Initialize(credentials, channelName);
 
         _client.Connect();
         
         _client.OnMessageReceived += ClientOnOnMessageReceived;
+    }
+
+    void DisconnectClient()
+    {
+        if (_client == null) return;
+        _client.OnMessageReceived -= ClientOnOnMessageReceived;
+        _client.Disconnect();
+        _client = null;
     }
     
     private void ApplicationOnfocusChanged(bool obj)
@@ -258,12 +262,7 @@ public class TwitchIntegrationManager : SingletonMB<TwitchIntegrationManager>
         
         twitchApiCallHelper.Clear();
         oauth.Clear();
-        if (_client != null)
-        {
-            _client.OnMessageReceived -= ClientOnOnMessageReceived;
-            _client.Disconnect();
-            _client = null;
-        }
+        DisconnectClient();
 
         _loginSuccess = false;
         _oauthInitiated = false;
