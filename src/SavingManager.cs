@@ -156,7 +156,13 @@ public class SavingManager : SingletonSO<SavingManager>
             Debug.LogWarning($"[SavingManager] {saveFilePathBackup} could not be read: {e.Message}");
         }
 
-        #region Stage 3: If both stage 1 & 2 failed, create a new fresh save file to override it (very risky)
+        #region Stage 3: If both stage 1 & 2 failed, keep the unread files aside (the next save overrides both) and start a fresh save
+
+        foreach (string path in new[] { saveFilePath, saveFilePathBackup }.Where(File.Exists))
+        {
+            try { File.Copy(path, path + ".unread", overwrite: true); }
+            catch (System.Exception e) { Debug.LogWarning($"[SavingManager] {path} could not be kept aside: {e.Message}"); }
+        }
 
         _saveData = new SaveData();
 
