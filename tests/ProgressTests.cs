@@ -36,6 +36,15 @@ namespace Tests
             Assert.True(WaitUntil(() => SingletonMB<UpgradeUI>.EI?.gameObject.activeInHierarchy == true, 10));
         }
 
+        static void StartLunchRushWithItsSideQuest()
+        {
+            OpenLunchRush(false);
+            Type("continue");
+            Assert.True(WaitUntil(() => Shows("skip"), 10));
+            Type("skip");
+            Assert.True(WaitUntil(() => Shows("Fill the tray three times") && G.timeElapsed.Value > 0, 10));
+        }
+
         // J14
         [Fact]
         public void UpgradesBoughtWithStarsBeforeTheShiftSpeedTheGrillAddATableAndAreSaved()
@@ -76,11 +85,7 @@ namespace Tests
         [Fact]
         public void TheSideQuestRunsDuringTheShiftAndItsCompletionGivesTheQuestStar()
         {
-            OpenLunchRush(false);
-            Type("continue");
-            Assert.True(WaitUntil(() => Shows("skip"), 10));
-            Type("skip");
-            Assert.True(WaitUntil(() => Shows("Fill the tray three times") && G.timeElapsed.Value > 0, 10));
+            StartLunchRushWithItsSideQuest();
             var quest = G.CurrentLevel.sideQuest;
             var pickers = Object.FindObjectsOfType<ItemPicker>();
             void Pick(string station) => TypeWord(pickers.First(p => p.name == station).wordObject);
@@ -112,11 +117,7 @@ namespace Tests
         [Fact]
         public void AShiftEndingWhileTheSideQuestWaitsForTheTrayLeavesTheTrashButtonAsItWas()
         {
-            OpenLunchRush(false);
-            Type("continue");
-            Assert.True(WaitUntil(() => Shows("skip"), 10));
-            Type("skip");
-            Assert.True(WaitUntil(() => Shows("Fill the tray three times") && G.timeElapsed.Value > 0, 10));
+            StartLunchRushWithItsSideQuest();
             var trash = SingletonMB<TrayUI>.I.trashButton.receiveInputController;
             Assert.Equal(BoolController.Behaviour.AlwaysTrue, trash.enableBehaviour);
             DebugConsoleCommands.win();
