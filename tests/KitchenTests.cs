@@ -15,7 +15,7 @@ using Image = UnityEngine.UI.Image;
 
 namespace Tests
 {
-    /// The kitchen: cooking at the stations (J10), customers (J11), the dish steps' minigames (J12) and rats (J13).
+    /// The kitchen: cooking at the stations, customers, the dish steps' minigames and rats.
     public class KitchenTests : GameTest
     {
         static GlobalRef Global => SingletonSO<GlobalRef>.I;
@@ -57,7 +57,6 @@ namespace Tests
             Assert.True(WaitUntil(() => TrayDishes.Count(d => d == dish) > before));
         }
 
-        // J10
         [Fact]
         public void StationWordsCookOntoTheTrayItemsBurnWhenLeftAndADigitKeyTrashesADish()
         {
@@ -89,7 +88,6 @@ namespace Tests
             Assert.True(WaitUntil(() => Tray.I.IsEmpty));
         }
 
-        // J11
         [Fact]
         public void ACustomerIsServedFromTheTrayByItsWordAndPaysAtTheCashRegister()
         {
@@ -116,7 +114,6 @@ namespace Tests
             Assert.Contains(came, t => Mathf.Abs(t - 35) < 0.5f);
         }
 
-        // J13
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -141,7 +138,6 @@ namespace Tests
             Assert.True(dish ? TrayDishes.Contains("Tamale") : Global.totalSales.Value == 25);
         }
 
-        // J12
         [Theory]
         [InlineData("Level1_2 Corn Atole 1")]
         [InlineData("Level1_2 Tap Beer 0")]

@@ -13,7 +13,6 @@ namespace Tests
 {
     public class MenuTests : GameTest
     {
-        // J2
         [Fact]
         public void TypingTheMenuWordsAndEscapeSwitchTheMenuScreens()
         {
@@ -28,7 +27,6 @@ namespace Tests
             Open("<escape>", "Start");
         }
 
-        // J3
         [Fact]
         public void AnOpenBooksOpenLevelShowsItsDetailAndTheArrowsSetTheDifficulty()
         {
@@ -82,7 +80,6 @@ namespace Tests
             Assert.Equal(open, UnityEngine.Object.FindObjectsOfType<LevelUI2>().Single(l => l.number == 2).isUnlocked);
         }
 
-        // J4
         [Fact]
         public void SettingsChangedByTypingAreBackAfterARestart()
         {
@@ -128,7 +125,6 @@ namespace Tests
             Assert.False(File.Exists(Path.Combine(DataDir, "tcsSave.sav")));
         }
 
-        // J5
         [Fact]
         public void ChoosingFrenchMakesTheNextScreensAndTheFoodWordsFrench()
         {
@@ -145,7 +141,6 @@ namespace Tests
             Assert.DoesNotContain("pepper", food);
         }
 
-        // J8
         [Fact]
         public void WinningTheLastLevelRollsTheCreditsThenReturnsToTheBooks()
         {

@@ -102,7 +102,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J18_AWonShiftShowsStatsAndBoardsAndSendsItsEntryAtTheNextStart()
+        public void AWonShiftShowsStatsAndBoardsAndSendsItsEntryAtTheNextStart()
         {
             var lastMonth = DateTime.Parse(GlobalLeaderboard.GetCurrentMonthRange().start).AddDays(3).ToString("o");
             var board = Path.Combine(DataDir, "board.json");
@@ -176,7 +176,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J27_AfterTwitchSignInViewersSendRatsAndTheBotAnnouncesTheLevel()
+        public void AfterTwitchSignInViewersSendRatsAndTheBotAnnouncesTheLevel()
         {
             StartOnline(new { TWITCH_SECRET = "bot-token", LEADERBOARD_VIEW = false });
             Menu("start", "settings");
@@ -224,7 +224,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J28_SteamGetsWordsTypedAndFirstPerfect()
+        public void SteamGetsWordsTypedAndFirstPerfect()
         {
             SteamUserStats.ResetAllStats(true);
             PlayFirstLevel();
@@ -254,7 +254,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J29_MenuMusicPlaysTheMusicRowTurnsItDownAndCommandsPlaySounds()
+        public void MenuMusicPlaysTheMusicRowTurnsItDownAndCommandsPlaySounds()
         {
             Until(() => Playing("event:/BGM/UI/MainMenu") == 1);
             RuntimeManager.GetBus("bus:/BGM").getVolume(out var before);
@@ -298,7 +298,6 @@ namespace Tests
     /// The developers' test behaviours, each added to an object (its fields set first, as in a scene).
     public class DeveloperBehaviourTests : GameTest
     {
-        // J30
         [Theory]
         [InlineData("UnidecodeTest", "Ri |Yue |906 lines, 2130 syllables")]
         [InlineData("LifeCycleDebug", "dev: AwakeMainMenu|dev: OnEnableMainMenu|dev: StartMainMenu|dev: OnDisableMainMenu|dev: OnDestroyMainMenu")]

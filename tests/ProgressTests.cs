@@ -45,7 +45,6 @@ namespace Tests
             Assert.True(WaitUntil(() => Shows("Fill the tray three times") && G.timeElapsed.Value > 0, 10));
         }
 
-        // J14
         [Fact]
         public void UpgradesBoughtWithStarsBeforeTheShiftSpeedTheGrillAddATableAndAreSaved()
         {
@@ -81,7 +80,6 @@ namespace Tests
             Assert.Equal(3, Saving.saveData.AvailableStars);
         }
 
-        // J15
         [Fact]
         public void TheSideQuestRunsDuringTheShiftAndItsCompletionGivesTheQuestStar()
         {
@@ -113,7 +111,7 @@ namespace Tests
             Assert.True(Level(1).BestSideQuestCompleted);
         }
 
-        // J15: a shift that ends while the quest's script waits for the tray gives the trash button its own input back.
+        // A shift that ends while the quest's script waits for the tray gives the trash button its own input back.
         [Fact]
         public void AShiftEndingWhileTheSideQuestWaitsForTheTrayLeavesTheTrashButtonAsItWas()
         {
@@ -125,7 +123,6 @@ namespace Tests
             Assert.Equal(BoolController.Behaviour.Normal, trash.enableBehaviour);
         }
 
-        // J17
         [Fact]
         public void TheShiftAndUpgradeTutorialsGuideThePlayerWaitForThemAndAreRecordedAsDone()
         {
@@ -182,7 +179,6 @@ namespace Tests
             Assert.True(Saving.saveData.TutorialIsDones.ContainsKey("UpgradeScene"));
         }
 
-        // J19
         [Fact]
         public void ProgressIsReadBackOnTheNextStartAndTheBackupStandsInForADamagedSave()
         {

@@ -64,7 +64,6 @@ namespace Tests
             }
         }
 
-        // J9
         [Fact]
         public void AStoryLevelPlaysFromIntroThroughShiftAndResultToTheNextLevel()
         {
@@ -96,7 +95,6 @@ namespace Tests
             Assert.True(WaitUntil(() => Shows("skip"), 10));
         }
 
-        // J6
         [Fact]
         public void ThePauseMenuStopsTheShiftClockOpensSettingsAndWikiAndQuitsToTheMenu()
         {
@@ -139,7 +137,6 @@ namespace Tests
             QuitToMenu();
         }
 
-        // J7
         [Fact]
         public void TheWikiListsOnlyTheEntriesUnlockedInTheSave()
         {
@@ -163,7 +160,6 @@ namespace Tests
             Assert.False(Shows("Hungry") || Shows("???"));
         }
 
-        // J16
         [Fact]
         public void EndlessModePlaysWithTheChosenOptionsAndResumesItsSavedState()
         {

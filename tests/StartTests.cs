@@ -7,7 +7,6 @@ namespace Tests
 {
     public class StartTests : EngineTest
     {
-        // J1
         [Fact]
         public void BootRunsTheHooksLoadsTheSaveAndPrintsTheTitleScreen()
         {

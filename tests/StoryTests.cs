@@ -38,7 +38,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J23_TheIntroAndOutroShowTheirLinesRunTheirCommandsAndTheIntroTakesTheTypedChoice()
+        public void TheIntroAndOutroShowTheirLinesRunTheirCommandsAndTheIntroTakesTheTypedChoice()
         {
             OpenFirstLevel();
             Assert.True(WaitUntil(() => Shows("The sun rises over a small restaurant.")));
@@ -67,7 +67,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J24_ActorStageAudioAndGameplayCommandsRunWithTheirArguments()
+        public void ActorStageAudioAndGameplayCommandsRunWithTheirArguments()
         {
             OpenFirstLevel(skip: true);
             Run("Init NPC_Guest Door Left");
@@ -105,7 +105,7 @@ namespace Tests
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void J25_DebugCommandsAndShortcutsWorkOnlyWithTheConsoleOn(bool on)
+        public void DebugCommandsAndShortcutsWorkOnlyWithTheConsoleOn(bool on)
         {
             if (on)
             {
@@ -129,7 +129,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J26_AStorysLinesAreExtractedAndTranslatedBack()
+        public void AStorysLinesAreExtractedAndTranslatedBack()
         {
             static string Ink(string name) => Resources.Load<TextAsset>("Stories/" + name).text;
             static CustomInkleParser Parse(string ink, Func<CustomInkleParser.Line, CustomInkleParser.Line> translate = null) =>

@@ -21,7 +21,7 @@ namespace Tests
         static double MeanLength(ITextGenerator g) => Enumerable.Range(0, 300).Average(_ => g.Generate().secondaryText.Length);
 
         [Fact]
-        public void J20_ALevelsWordsComeFromItsBanksLongerWhenHarder()
+        public void ALevelsWordsComeFromItsBanksLongerWhenHarder()
         {
             SingletonSO<SettingManager>.I.enableTutorial.Value = false;
             Assert.True(WaitUntil(() => Shows("start")));
@@ -78,7 +78,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J21_RomajiTypedOnAJapaneseWordIsHighlighted()
+        public void RomajiTypedOnAJapaneseWordIsHighlighted()
         {
             Assert.True(WaitUntil(() => Shows("start")));
             Type("start");
@@ -114,7 +114,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J22_TypedKeysPopUpAndCapsLockShowsItsIndicator()
+        public void TypedKeysPopUpAndCapsLockShowsItsIndicator()
         {
             Assert.True(WaitUntil(() => Shows("start")));
             SingletonSO<SettingManager>.I.enableKeypressIndicator.Value = true;
