@@ -17,7 +17,7 @@ namespace Tests
         protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         /// What game code threw into the frame's input and event calls: the engine logs it and goes on, as Unity does; the test fails on it unless it takes it out.
         protected readonly List<string> Thrown = new List<string>();
-        readonly Application.LogCallback thrown;
+        readonly Application.LogCallback recordThrown;
 
         protected EngineTest()
         {
@@ -25,13 +25,13 @@ namespace Tests
             Resources.ClearCache();
             Directory.CreateDirectory(DataDir);
             Application.SetPersistentDataPath(DataDir);
-            Application.logMessageReceived += thrown = (c, _, t) => { if (t == LogType.Exception && c.Contains("EngineLoop.Raise")) Thrown.Add(c); };
+            Application.logMessageReceived += recordThrown = (c, _, t) => { if (t == LogType.Exception && c.Contains("EngineLoop.Raise")) Thrown.Add(c); };
         }
 
         public virtual void Dispose()
         {
             EngineLoop.Reset();
-            Application.logMessageReceived -= thrown;
+            Application.logMessageReceived -= recordThrown;
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
             Assert.Empty(Thrown);
         }
