@@ -78,8 +78,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            var copy = (T)InstantiateCore(original, parent, false, position, rotation);
-            return copy;
+            return (T)InstantiateCore(original, parent, false, position, rotation);
         }
 
         static Object InstantiateCore(Object original, Transform parent, bool worldSpace, Vector3? position = null, Quaternion? rotation = null)
@@ -108,10 +107,9 @@ namespace UnityEngine
         {
             map = new Dictionary<object, Object>(ReferenceEqualityComparer.Instance);
             var copy = CopyObjects(src, null, map);
-            var m = map;
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component c && !(c is Transform))
-                    CopyFields(c, (Component)pair.Value, m);
+                    CopyFields(c, (Component)pair.Value, map);
             foreach (var pair in map.ToArray())
                 if (pair.Key is Transform st) CopyTransform(st, (Transform)pair.Value);
             return copy;
