@@ -16,12 +16,12 @@ namespace Ink.Runtime
         public List<string> currentTags { get; } = new List<string>();
         public List<Choice> currentChoices { get; } = new List<Choice>();
         public Container mainContentContainer { get; }
-        public bool canContinue => P != null;
+        public bool canContinue => container != null;
 
         sealed class TagV { public string t; }
 
-        Container P;
-        int I;
+        Container container;
+        int index;
         readonly List<object> stack = new List<object>();
         readonly Stack<StringBuilder> caps = new Stack<StringBuilder>();
         readonly Stack<(Container c, int i, bool ev)> calls = new Stack<(Container, int, bool)>();
@@ -55,7 +55,7 @@ namespace Ink.Runtime
             fallback = null;
             inEval = inTag = false;
             if (t == null) Error("No content at path: " + path);
-            else if (p.parts.Length == 0) P = null;
+            else if (p.parts.Length == 0) container = null;
             else Go(t);
         }
 
@@ -70,7 +70,7 @@ namespace Ink.Runtime
 
         public string Continue()
         {
-            if (P == null)
+            if (container == null)
             {
                 Error("Can't continue: no more content");
                 return "";
@@ -80,7 +80,7 @@ namespace Ink.Runtime
             carry.Clear();
             nl = glue = stopAfter = false;
             Run();
-            while (P == null && currentChoices.Count == 0 && fallback != null)
+            while (container == null && currentChoices.Count == 0 && fallback != null)
             {
                 Go(fallback.target);
                 fallback = null;
@@ -93,7 +93,7 @@ namespace Ink.Runtime
         void Error(string msg)
         {
             if (onError == null) throw new Exception(msg);
-            P = null;
+            container = null;
             onError(msg, ErrorType.Error);
         }
 
@@ -119,35 +119,35 @@ namespace Ink.Runtime
             if (t is Container c) Enter(c);
             else
             {
-                P = t.parent;
-                I = P.content.IndexOf(t);
+                container = t.parent;
+                index = container.content.IndexOf(t);
             }
         }
 
         void Enter(Container c)
         {
-            P = c;
-            I = 0;
+            container = c;
+            index = 0;
             visits[c] = visits.GetValueOrDefault(c) + 1;
         }
 
         // Moves the pointer onto the next plain object: out of finished containers, into nested ones.
         void Normalize()
         {
-            while (P != null)
+            while (container != null)
             {
-                if (I >= P.content.Count)
+                if (index >= container.content.Count)
                 {
-                    int k = P.parent?.content.IndexOf(P) ?? -1;
+                    int k = container.parent?.content.IndexOf(container) ?? -1;
                     if (k >= 0)
                     {
-                        P = P.parent;
-                        I = k + 1;
+                        container = container.parent;
+                        index = k + 1;
                     }
                     else if (calls.Count > 0) Return();
-                    else P = null;
+                    else container = null;
                 }
-                else if (P.content[I] is Container c) Enter(c);
+                else if (container.content[index] is Container c) Enter(c);
                 else break;
             }
         }
@@ -155,12 +155,12 @@ namespace Ink.Runtime
         // Runs until a finished line is followed by new text (which is left for the next Continue) or the flow stops.
         void Run()
         {
-            for (Normalize(); P != null && !stopAfter; Normalize())
+            for (Normalize(); container != null && !stopAfter; Normalize())
             {
-                var o = P.content[I];
+                var o = container.content[index];
                 if (nl && !glue && !inEval && !inTag && caps.Count == 0 && (o is Value { v: string } || o is Op { k: "#" or "tag" })) break;
-                state.previousPointer = new Pointer { container = P };
-                I++;
+                state.previousPointer = new Pointer { container = container };
+                index++;
                 Exec(o);
             }
         }
@@ -168,8 +168,8 @@ namespace Ink.Runtime
         void Return()
         {
             var r = calls.Pop();
-            P = r.c;
-            I = r.i;
+            container = r.c;
+            index = r.i;
             inEval = r.ev;
         }
 
@@ -251,9 +251,9 @@ namespace Ink.Runtime
                     else currentTags.Add(Clean(tag.ToString()));
                     break;
                 case "tag": currentTags.Add(op.s); break;
-                case "done": P = null; break;
-                case "end": P = null; calls.Clear(); break;
-                case "visit": stack.Add(visits.GetValueOrDefault(P) - 1); break;
+                case "done": container = null; break;
+                case "end": container = null; calls.Clear(); break;
+                case "visit": stack.Add(visits.GetValueOrDefault(container) - 1); break;
                 case "seq":
                     int n = Convert.ToInt32(Pop()), count = Convert.ToInt32(Pop());
                     var rnd = new Random(count / n);
@@ -266,7 +266,7 @@ namespace Ink.Runtime
                     break;
                 case "f()":
                 case "->t->":
-                    calls.Push((P, I, inEval));
+                    calls.Push((container, index, inEval));
                     inEval = false;
                     Divert(op);
                     break;
