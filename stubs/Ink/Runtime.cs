@@ -44,40 +44,40 @@ namespace Ink.Runtime
                     return c;
                 case JTokenType.String:
                     var s = (string)t;
-                    if (s == "\n") return new Value { v = s };
-                    return s.StartsWith("^") ? new Value { v = s.Substring(1) } : new Op { k = s };
-                case JTokenType.Integer: return new Value { v = (int)t };
-                case JTokenType.Float: return new Value { v = (float)t };
-                case JTokenType.Boolean: return new Value { v = (bool)t };
-                case JTokenType.Null: return new Op { k = "void" };
+                    if (s == "\n") return new Value { value = s };
+                    return s.StartsWith("^") ? new Value { value = s.Substring(1) } : new Op { kind = s };
+                case JTokenType.Integer: return new Value { value = (int)t };
+                case JTokenType.Float: return new Value { value = (float)t };
+                case JTokenType.Boolean: return new Value { value = (bool)t };
+                case JTokenType.Null: return new Op { kind = "void" };
             }
             var j = (JObject)t;
             var f = j.Properties().First();
-            if (f.Name == "^->") return new Value { v = new Path((string)f.Value) };
+            if (f.Name == "^->") return new Value { value = new Path((string)f.Value) };
             return new Op
             {
-                k = f.Name == "#" ? "tag" : f.Name,
-                s = f.Value.Type == JTokenType.String ? (string)f.Value : null,
-                n = (int?)j["flg"] ?? 0,
-                v = (bool?)j["var"] ?? false,
-                c = (bool?)j["c"] ?? false
+                kind = f.Name == "#" ? "tag" : f.Name,
+                argument = f.Value.Type == JTokenType.String ? (string)f.Value : null,
+                flags = (int?)j["flg"] ?? 0,
+                targetInVariable = (bool?)j["var"] ?? false,
+                conditional = (bool?)j["c"] ?? false
             };
         }
     }
 
     public class Value : Object
     {
-        internal object v;
-        public override string ToString() => v?.ToString() ?? "";
+        internal object value;
+        public override string ToString() => value?.ToString() ?? "";
     }
 
     // Every other content object (commands, diverts, choice points, variable reads/writes, native functions).
     internal class Op : Object
     {
-        internal string k, s;
-        internal int n;
-        internal bool v, c;
-        public override string ToString() => s == null ? k : k + " " + s;
+        internal string kind, argument;
+        internal int flags;
+        internal bool targetInVariable, conditional;
+        public override string ToString() => argument == null ? kind : kind + " " + argument;
     }
 
     public class Container : Object

@@ -18,7 +18,7 @@ namespace Ink.Runtime
         public Container mainContentContainer { get; }
         public bool canContinue => container != null;
 
-        sealed class TagV { public string t; }
+        sealed class TagV { public string text; }
 
         Container container;
         int index;
@@ -158,7 +158,7 @@ namespace Ink.Runtime
             for (Normalize(); container != null && !stopAfter; Normalize())
             {
                 var o = container.content[index];
-                if (nl && !glue && !inEval && !inTag && caps.Count == 0 && (o is Value { v: string } || o is Op { k: "#" or "tag" })) break;
+                if (nl && !glue && !inEval && !inTag && caps.Count == 0 && (o is Value { value: string } || o is Op { kind: "#" or "tag" })) break;
                 state.previousPointer = new Pointer { container = container };
                 index++;
                 Exec(o);
@@ -218,8 +218,8 @@ namespace Ink.Runtime
 
         void Divert(Op op)
         {
-            var t = Resolve(op, op.v ? (Path)Var(op.s) : new Path(op.s));
-            if (t == null) Error("Divert target not found: " + op.s);
+            var t = Resolve(op, op.targetInVariable ? (Path)Var(op.argument) : new Path(op.argument));
+            if (t == null) Error("Divert target not found: " + op.argument);
             else Go(t);
         }
 
@@ -227,12 +227,12 @@ namespace Ink.Runtime
         {
             if (o is Value val)
             {
-                if (inEval) stack.Add(val.v);
-                else Out(Str(val.v));
+                if (inEval) stack.Add(val.value);
+                else Out(Str(val.value));
                 return;
             }
             var op = (Op)o;
-            switch (op.k)
+            switch (op.kind)
             {
                 case "ev": inEval = true; break;
                 case "/ev": inEval = false; break;
@@ -247,10 +247,10 @@ namespace Ink.Runtime
                 case "#": inTag = true; tag.Clear(); break;
                 case "/#":
                     inTag = false;
-                    if (caps.Count > 0) stack.Add(new TagV { t = Clean(tag.ToString()) });
+                    if (caps.Count > 0) stack.Add(new TagV { text = Clean(tag.ToString()) });
                     else currentTags.Add(Clean(tag.ToString()));
                     break;
-                case "tag": currentTags.Add(op.s); break;
+                case "tag": currentTags.Add(op.argument); break;
                 case "done": container = null; break;
                 case "end": container = null; calls.Clear(); break;
                 case "visit": stack.Add(visits.GetValueOrDefault(container) - 1); break;
@@ -262,7 +262,7 @@ namespace Ink.Runtime
                 case "choiceCnt": stack.Add(currentChoices.Count); break;
                 case "turns": stack.Add(turn); break;
                 case "->":
-                    if (!op.c || Truth(Pop())) Divert(op);
+                    if (!op.conditional || Truth(Pop())) Divert(op);
                     break;
                 case "f()":
                 case "->t->":
@@ -276,12 +276,12 @@ namespace Ink.Runtime
                     else Return();
                     break;
                 case "*": MakeChoice(op); break;
-                case "VAR?": stack.Add(Var(op.s)); break;
-                case "CNT?": stack.Add(visits.GetValueOrDefault(Resolve(op, new Path(op.s)) as Container)); break;
-                case "VAR=": vars[op.s] = Pop(); break;
-                case "temp=": temps[op.s] = Pop(); break;
+                case "VAR?": stack.Add(Var(op.argument)); break;
+                case "CNT?": stack.Add(visits.GetValueOrDefault(Resolve(op, new Path(op.argument)) as Container)); break;
+                case "VAR=": vars[op.argument] = Pop(); break;
+                case "temp=": temps[op.argument] = Pop(); break;
                 default:
-                    if (!Native(op.k)) Error("Unsupported ink content: " + op);
+                    if (!Native(op.kind)) Error("Unsupported ink content: " + op);
                     break;
             }
         }
@@ -323,20 +323,20 @@ namespace Ink.Runtime
         string PopText(List<string> tags)
         {
             object x;
-            while ((x = Pop()) is TagV t) tags.Insert(0, t.t);
+            while ((x = Pop()) is TagV t) tags.Insert(0, t.text);
             return Str(x);
         }
 
         void MakeChoice(Op op)
         {
             var tags = new List<string>();
-            bool show = (op.n & 1) == 0 || Truth(Pop());
-            string only = (op.n & 4) != 0 ? PopText(tags) : "", start = (op.n & 2) != 0 ? PopText(tags) : "";
-            while (stack.Count > 0 && stack[^1] is TagV) tags.Insert(0, ((TagV)Pop()).t);
-            var target = (Container)Resolve(op, new Path(op.s));
-            if (!show || (op.n & 16) != 0 && visits.GetValueOrDefault(target) > 0) return;
+            bool show = (op.flags & 1) == 0 || Truth(Pop());
+            string only = (op.flags & 4) != 0 ? PopText(tags) : "", start = (op.flags & 2) != 0 ? PopText(tags) : "";
+            while (stack.Count > 0 && stack[^1] is TagV) tags.Insert(0, ((TagV)Pop()).text);
+            var target = (Container)Resolve(op, new Path(op.argument));
+            if (!show || (op.flags & 16) != 0 && visits.GetValueOrDefault(target) > 0) return;
             var c = new Choice { text = Clean(start + only), tags = tags, target = target };
-            if ((op.n & 8) != 0) fallback ??= c;
+            if ((op.flags & 8) != 0) fallback ??= c;
             else currentChoices.Add(c);
         }
     }
