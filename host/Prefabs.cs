@@ -222,19 +222,19 @@ namespace Host
             return go;
         }
 
-        static GameObject LevelUI2(Transform go)
+        static GameObject LevelUI2(Transform slot)
         {
-            var high = Go("best", go);
+            var high = Go("best", slot);
             var stars = new SpriteState[3];
             for (int i = 0; i < 3; i++) stars[i] = Go("star", high.transform).Add<SpriteState>();
-            go.gameObject.Add<LevelUI2>("headerUI", Words(go, "level", ""), "descUI", Text(go, "description"),
+            slot.gameObject.Add<LevelUI2>("headerUI", Words(slot, "level", ""), "descUI", Text(slot, "description"),
                 "levelHighScoreUI", high.Add<LevelHighscoreUI>("highscoreUI", Text(high.transform, "best"), "starsIcon", stars, "sidequestStarIcon", Go("quest star", high.transform).Add<SpriteState>()),
-                "image", Img(go, "image"), "image2", Img(go, "image2"), "_isUnlocked", true);
+                "image", Img(slot, "image"), "image2", Img(slot, "image2"), "_isUnlocked", true);
             // As wired in the editor: a locked level's title takes no input.
-            var level = go.GetComponent<LevelUI2>();
+            var level = slot.GetComponent<LevelUI2>();
             level.OnLocked.AddPersistentListener(level.headerUI, nameof(TextWithWordObject.SetReceiveInput), false);
             level.OnUnlocked.AddPersistentListener(level.headerUI, nameof(TextWithWordObject.SetReceiveInput), true);
-            return go.gameObject;
+            return slot.gameObject;
         }
 
         /// One book page with its level slots.
