@@ -97,7 +97,7 @@ namespace Host
         /// Links that are on only while the shift plays: off while a minigame plays (only its words take input), under the pause
         /// menu, in a cutscene and in the upgrade shop, and while a forced pause (the result screen) holds, unless a tutorial step waits for typing.
         /// (Their variables are set in Link.)
-        static BoolController.BoolControllerLink[] NoMiniGame(GameObject go) => new[] { go.Add<AtomsBoolController>(), go.AddComponent<AtomsBoolController>().Set("_combiner", BoolController.Combiner.Or) }
+        static BoolController.BoolControllerLink[] WhileShiftPlays(GameObject go) => new[] { go.Add<AtomsBoolController>(), go.AddComponent<AtomsBoolController>().Set("_combiner", BoolController.Combiner.Or) }
             .Select(c => new BoolController.BoolControllerLink { reference = c }).ToArray();
 
         static GameObject Actor()
@@ -139,7 +139,7 @@ namespace Host
             }
             var word = WordObject("customer", go.transform);
             word.GetComponent<WordObjectHighlighter>().textObject.name = "customer";
-            word.Add<BoolController>("_links", NoMiniGame(word));
+            word.Add<BoolController>("_links", WhileShiftPlays(word));
             go.Add<CustomerUI>("dishRequester", requester, "patienceIndicator", patience.Add<PatienceIndicatorUI>("spriteStates", hearts), "wordObject", word);
             return go;
         }
@@ -257,7 +257,7 @@ namespace Host
             var stack = Go("stack", go.transform);
             var bar = Go("bar", stack.transform);
             Go("line", bar.transform).Add<geniikw.DataRenderer2D.UILine>();
-            go.Add<ItemPicker>("chefPosition", spot.transform, "wordStack", go.Add<WordStack>("wordObject", WordObject("word", go.transform), "receiveInputController", go.Add<BoolController>("_links", NoMiniGame(go))),
+            go.Add<ItemPicker>("chefPosition", spot.transform, "wordStack", go.Add<WordStack>("wordObject", WordObject("word", go.transform), "receiveInputController", go.Add<BoolController>("_links", WhileShiftPlays(go))),
                 "sfxFoodPicked", Sfx(SoundEvent.SFX.Gameplay.FoodPicked), "sfxFoodWarning", Sfx(SoundEvent.SFX.Gameplay.FoodWarning),
                 "sfxFoodDone", Sfx(SoundEvent.SFX.Gameplay.FoodDone), "sfxFoodBurnt", Sfx(SoundEvent.SFX.Gameplay.FoodBurnt));
             go.Add<TrayItemUI2>("image", Go("item", go.transform).Add<SpriteRenderer>(),
