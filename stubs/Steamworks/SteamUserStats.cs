@@ -38,7 +38,7 @@ namespace Steamworks
         static bool received;
         static string keptPath;
         static Kept kept;
-        static Kept K
+        static Kept Saved
         {
             get
             {
@@ -47,10 +47,10 @@ namespace Steamworks
                 return kept;
             }
         }
-        static void Keep() { var json = JsonConvert.SerializeObject(K); File.WriteAllText(keptPath, json); }
-        static Dictionary<string, bool> achievements => K.achievements;
-        static Dictionary<string, int> stats => K.stats;
-        static List<Board> boards => K.boards;
+        static void Keep() { var json = JsonConvert.SerializeObject(Saved); File.WriteAllText(keptPath, json); }
+        static Dictionary<string, bool> achievements => Saved.achievements;
+        static Dictionary<string, int> stats => Saved.stats;
+        static List<Board> boards => Saved.boards;
         static readonly List<LeaderboardEntry_t[]> downloads = new List<LeaderboardEntry_t[]>();
 
         /// The session ends: the next one asks for the stats again, and what Steam kept is read back.
