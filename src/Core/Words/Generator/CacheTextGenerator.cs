@@ -22,7 +22,7 @@ namespace Core.Words.Generator
             {
                 SingletonMB<CacheManager>.I.SetCache(cacheKey, generator.Generate());
             }
-            return (WordMatchBase) SingletonMB<CacheManager>.I.GetCache(cacheKey);
+            return SingletonMB<CacheManager>.I.GetCache(cacheKey);
         }
 
         public void ResetCache()
