@@ -95,13 +95,13 @@ namespace MB_Scripts
         {
             if (receiveInputController.value)
             {
-                var upPressed = getAllKeys().Any(key => Keyboard.current[key].wasPressedThisFrame);
-                var downPressed = getAllKeys().Any(key => Keyboard.current[key].wasReleasedThisFrame);
-                if (upPressed)
+                var pressed = getAllKeys().Any(key => Keyboard.current[key].wasPressedThisFrame);
+                var released = getAllKeys().Any(key => Keyboard.current[key].wasReleasedThisFrame);
+                if (pressed)
                 {
                     KeyPressed();
                 }
-                if (downPressed)
+                if (released)
                 {
                     KeyReleased();
                 }
