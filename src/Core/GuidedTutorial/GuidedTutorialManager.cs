@@ -476,18 +476,18 @@ namespace Core.GuidedTutorial
             var popUpTask = ShowPopUp(content, showContinue);
             // The screen centre in world space serves as the reference point. The pop-up is pushed
             // from the target toward it so it stays on screen.
-            var mouseWorldPos = (Vector2) ComponentUtil.ScreenToWorldPoint(new Vector2(Screen.width / 2, Screen.height / 2));
+            var screenCenterWorldPos = (Vector2) ComponentUtil.ScreenToWorldPoint(new Vector2(Screen.width / 2, Screen.height / 2));
             var focusRect = GetGameObjectsRect(objs);
             // Without a valid target, the pop-up is placed at the screen centre.
             if (!focusRect.IsValid())
             {
-                focusRect = new Rect(mouseWorldPos, Vector2.zero);
+                focusRect = new Rect(screenCenterWorldPos, Vector2.zero);
             }
 
             var popUpTransform = TutorialPopUp.I.GetComponent<RectTransform>();
             var popUpRect = popUpTransform.GetRect(false);
 
-            var direction = (mouseWorldPos - focusRect.center);
+            var direction = (screenCenterWorldPos - focusRect.center);
             direction.Normalize();
             // A target centred on the screen gives a zero vector, so the default falls back to the
             // right.
