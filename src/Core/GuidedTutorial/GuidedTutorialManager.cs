@@ -492,27 +492,27 @@ namespace Core.GuidedTutorial
             // A target centred on the screen gives a zero vector, so the default falls back to the
             // right.
             if (direction == Vector2.zero) direction = Vector2.right;
-            var t = new Vector2();
+            var offset = new Vector2();
             // With a zero-size target the pop-up sits on the target's centre.
             if (focusRect.size.x == 0 || focusRect.size.y == 0)
             {
-                t.x = 0;
-                t.y = 0;
+                offset.x = 0;
+                offset.y = 0;
             }
             else if (Mathf.Abs(direction.x * (focusRect.size.y + popUpRect.size.y)) >= Mathf.Abs((focusRect.size.x + popUpRect.size.x) * direction.y))
             {
-                t.x = focusRect.size.x / 2 + popUpRect.size.x / 2;
-                if (direction.x < 0) t.x *= -1;
-                t.y = t.x * direction.y / direction.x;
+                offset.x = focusRect.size.x / 2 + popUpRect.size.x / 2;
+                if (direction.x < 0) offset.x *= -1;
+                offset.y = offset.x * direction.y / direction.x;
             }
             else
             {
-                t.y = focusRect.size.y / 2 + popUpRect.size.y / 2;
-                if (direction.y < 0) t.y *= -1;
-                t.x = t.y * direction.x / direction.y;
+                offset.y = focusRect.size.y / 2 + popUpRect.size.y / 2;
+                if (direction.y < 0) offset.y *= -1;
+                offset.x = offset.y * direction.x / direction.y;
             }
 
-            var position = focusRect.center + t;
+            var position = focusRect.center + offset;
 
             popUpTransform.anchoredPosition = (Vector2)
                 ComponentUtil.WorldPointToLocal(position, popUpTransform.parent.GetComponent<RectTransform>() ?? popUpTransform);
