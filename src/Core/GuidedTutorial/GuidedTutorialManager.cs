@@ -152,17 +152,17 @@ namespace Core.GuidedTutorial
             await PlayTutorial(SingletonSO<TutorialRef>.I.CustomerSpawn, () => SetBlackboard(cg), () => cg != null);
         }
 
-        async void OnCustomerRequestDish(CustomerRequestEvent obj)
+        async void OnCustomerRequestDish(CustomerRequestEvent customerRequestEvent)
         {
             await WaitMiniGame();
-            var cg = obj.CustomerGroup;
+            var cg = customerRequestEvent.CustomerGroup;
             await PlayTutorial(SingletonSO<TutorialRef>.I.FindCustomerTutorial(cg.customerType), () => SetBlackboard(cg), () => cg != null);
         }
 
-        async void OnDishRequested(CustomerDishRequestEvent obj)
+        async void OnDishRequested(CustomerDishRequestEvent customerDishRequestEvent)
         {
             await WaitMiniGame();
-            var customerUI = obj.CustomerUI;
+            var customerUI = customerDishRequestEvent.CustomerUI;
             var ui = customerUI.dishRequester.GetComponent<DishRequesterUI>();
             await PlayTutorial(SingletonSO<TutorialRef>.I.CustomerOrder, () => SetBlackboard(customerUI), () => customerUI != null);
 
@@ -224,13 +224,13 @@ namespace Core.GuidedTutorial
             }, () => rat != null);
         }
 
-        async void OnCustomerCanBeServed(CustomerCanBeServedEvent obj)
+        async void OnCustomerCanBeServed(CustomerCanBeServedEvent customerCanBeServedEvent)
         {
             await WaitMiniGame();
-            await PlayTutorial(SingletonSO<TutorialRef>.I.CustomerCanBeServed, () => SetBlackboard(obj.CustomerUI), () => obj.CustomerUI != null);
+            await PlayTutorial(SingletonSO<TutorialRef>.I.CustomerCanBeServed, () => SetBlackboard(customerCanBeServedEvent.CustomerUI), () => customerCanBeServedEvent.CustomerUI != null);
         }
 
-        async void OnUpgradeScene(UpgradeSceneEvent obj)
+        async void OnUpgradeScene(UpgradeSceneEvent upgradeSceneEvent)
         {
             await WaitMiniGame();
             // A Unity object compares equal to null once destroyed. The checks before and after
@@ -263,15 +263,15 @@ namespace Core.GuidedTutorial
 
             await PlayTutorial(SingletonSO<TutorialRef>.I.UpgradeScene, () =>
             {
-                behaviourTreeOwner.SetExposedParameterValue("StarObject", obj.UpgradeUI.starCountText.transform.parent.gameObject);
+                behaviourTreeOwner.SetExposedParameterValue("StarObject", upgradeSceneEvent.UpgradeUI.starCountText.transform.parent.gameObject);
                 behaviourTreeOwner.SetExposedParameterValue("TrayWordObject", trayUpgrade.WordObject);
-                behaviourTreeOwner.SetExposedParameterValue("BuyWordObject", obj.UpgradeUI.popup.BuyButton);
-                behaviourTreeOwner.SetExposedParameterValue("BuyGameObject", obj.UpgradeUI.popup.BuyButton.transform.parent.gameObject);
+                behaviourTreeOwner.SetExposedParameterValue("BuyWordObject", upgradeSceneEvent.UpgradeUI.popup.BuyButton);
+                behaviourTreeOwner.SetExposedParameterValue("BuyGameObject", upgradeSceneEvent.UpgradeUI.popup.BuyButton.transform.parent.gameObject);
                 behaviourTreeOwner.SetExposedParameterValue("DoneGameObject", doneUpgradeObj);
             });
         }
 
-        async void OnSideQuestStarted(SideQuestStartedEvent obj)
+        async void OnSideQuestStarted(SideQuestStartedEvent sideQuestStartedEvent)
         {
             await WaitMiniGame();
             await PlayTutorial(SingletonSO<TutorialRef>.I.SideQuest, () =>
