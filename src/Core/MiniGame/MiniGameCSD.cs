@@ -124,19 +124,19 @@ namespace Core.MiniGame
                 return;
             }
 
-            var boolean = true;
+            var allMatch = true;
             for (int i = 0; i < fillings.Count; i++)
             {
                 // Fillings are only compared as far as they go, so a correct partial stack just
                 // waits for more input.
                 if (fillings[i].icon != recipes[i].icon)
                 {
-                    boolean = false;
+                    allMatch = false;
                     break;
                 }
             }
 
-            if (!boolean)
+            if (!allMatch)
                 InvokeFailure();
             else if (fillings.Count == recipes.Count)
                 DelayInvokeSuccess(inputIndex, 0.3f);
