@@ -566,12 +566,12 @@ namespace Core.Dish
 
         public bool TryAddStack(int value = 1, bool isPreview = false, bool onlyChecking = false)
         {
-            int index = !isPreview ? _currentStack : _currentStackPreview;
+            int stack = !isPreview ? _currentStack : _currentStackPreview;
             if (type != ItemNode.ItemType.Stack)
                 return false;
             // Refused only when already full; otherwise the result is clamped. With stackSize 5,
             // count 4 and value 3, the count becomes 5.
-            if (value <= 0 || index >= stackSize)
+            if (value <= 0 || stack >= stackSize)
                 return false;
 
             bool canPut = true;
