@@ -619,8 +619,7 @@ namespace Core.LevelManagement
 
         public float GetGroupWeight(DishGroup group)
         {
-            var temp = groupWeights.Find((groupWeight) => groupWeight.group == group);
-            return temp?.weight ?? 0;
+            return groupWeights.Find((groupWeight) => groupWeight.group == group)?.weight ?? 0;
         }
 
         public float GetGroupTotalWeight(DishGroup group)
@@ -643,8 +642,7 @@ namespace Core.LevelManagement
 
         public float GetDishWeight(FinalNode dish)
         {
-            var temp = dishWeights.Find((dishWeight) => dishWeight.dish == dish);
-            return temp?.weight ?? 0;
+            return dishWeights.Find((dishWeight) => dishWeight.dish == dish)?.weight ?? 0;
         }
 
         public float GetDishWeightWithGroup(FinalNode dish)
