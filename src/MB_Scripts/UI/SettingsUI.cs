@@ -31,10 +31,10 @@ namespace MB_Scripts.UI
 			{
 				// Copies the loop variable so each listener keeps its own index.
 				var index = i;
-				activeOptions[i].onHighlighted.AddListener(b =>
+				activeOptions[i].onHighlighted.AddListener(highlighted =>
 				{
 					// Only gaining a highlight rebinds keys; losing one is ignored.
-					if (b == false) return;
+					if (highlighted == false) return;
 					// Disables every option's key, then gives Up to the option above and Down to
 					// the one below, so the arrows move one step from the current option.
 					foreach (SettingOptionUI option in activeOptions)
@@ -91,7 +91,7 @@ namespace MB_Scripts.UI
 			SingletonMB<TwitchIntegrationManager>.I.Logout();
 		}
 
-		private void OnResetTutorialTriggered(int arg0)
+		private void OnResetTutorialTriggered(int index)
 		{
 			try
 			{
