@@ -52,11 +52,11 @@ namespace Core.MiniGame
             
             // Generate Order Tempuras
             
-            foreach (var t in _tempurasToBeOrdered)
+            foreach (var tempura in _tempurasToBeOrdered)
             {
-                GameObject o = Instantiate(orderTempuraTemplate, orderTempurasParent);
-                Image i = o.GetComponentInChildren<Image>();
-                i.sprite = tempuraSprites[t];
+                GameObject orderTempura = Instantiate(orderTempuraTemplate, orderTempurasParent);
+                Image image = orderTempura.GetComponentInChildren<Image>();
+                image.sprite = tempuraSprites[tempura];
             }
             
             // Generate Available Tempuras
