@@ -73,8 +73,8 @@ namespace Core.MiniGame
                     
                     RectTransform cpRect = (RectTransform)cp.transform;
                 
-                    float t1 = cpRect.localPosition.x - conveyorItemSpacing;
-                    var moveTween = cpRect.DOLocalMoveX(t1, speed, true);
+                    float targetX = cpRect.localPosition.x - conveyorItemSpacing;
+                    var moveTween = cpRect.DOLocalMoveX(targetX, speed, true);
                     moveTween.OnComplete(() =>
                     {
                         // Items that reach x <= -128 count as lost and may end the round.
@@ -126,9 +126,9 @@ namespace Core.MiniGame
             for (var index = 0; index < _conveyorItems.Length; index++)
             {
                 var item = _conveyorItems[index];
-                RectTransform r = (RectTransform)item.transform;
+                RectTransform itemRect = (RectTransform)item.transform;
                 item.Image.enabled = true;
-                float width = r.sizeDelta.x;
+                float width = itemRect.sizeDelta.x;
 
                 // The int overload of Random.Range excludes the max, so the extra gap is 0, 1 or 2
                 // spacings.
@@ -136,7 +136,7 @@ namespace Core.MiniGame
                 
                 // Item i sits at the running distance plus i widths, e.g. start 100, width 50,
                 // gaps 1 then 0: items at 100, 150+s, 200+s.
-                r.localPosition = new Vector3(distance + width * index, 0);
+                itemRect.localPosition = new Vector3(distance + width * index, 0);
                 
                 distance += randomOffset * conveyorItemSpacing;
             }
