@@ -62,14 +62,14 @@ namespace Core.MiniGame
             set
             {
                 _horizontalStickPosition = value;
-                float v = value switch
+                float targetX = value switch
                 {
                     0 => -90,
                     1 => 85,
                     _ => -90
                 };
 
-                stickServe.DOLocalMoveX(v, 0.1f).SetLink(stickServe.gameObject).OnComplete(CheckWinCondition);
+                stickServe.DOLocalMoveX(targetX, 0.1f).SetLink(stickServe.gameObject).OnComplete(CheckWinCondition);
 
             }
         }
