@@ -101,23 +101,23 @@ namespace WordMatch {
         /// </summary>
         public static MixedTextGroup ParseMixedText(this string text) {
             var result = new MixedTextGroup();
-            (var outputed, var arr) = text.GetWordsSurroundedBy("`");
-            string t = "";
+            (var outputed, var words) = text.GetWordsSurroundedBy("`");
+            string plainText = "";
             int offset = 0;
-            foreach ((var match, int i, int length) in arr) {
+            foreach ((var match, int i, int length) in words) {
                 var wordMatch = match.FromSlashedToWordMatch();
                 // i and length index into outputed, not into the original text.
-                t = outputed.Substring(offset, i - offset);
-                if (!string.IsNullOrEmpty(t)) {
-                    result.list.Add(new MixedTextSimple(t));
+                plainText = outputed.Substring(offset, i - offset);
+                if (!string.IsNullOrEmpty(plainText)) {
+                    result.list.Add(new MixedTextSimple(plainText));
                 }
                 result.list.Add(new MixedTextWordMatch(match.FromSlashedToWordMatch()));
                 offset = i + length;
             }
             // This is the remainder after the last segment, or the whole text when there is none.
-            t = outputed.Substring(offset);
-            if (!string.IsNullOrEmpty(t)) {
-                result.list.Add(new MixedTextSimple(t));
+            plainText = outputed.Substring(offset);
+            if (!string.IsNullOrEmpty(plainText)) {
+                result.list.Add(new MixedTextSimple(plainText));
             }
             return result;
         }
