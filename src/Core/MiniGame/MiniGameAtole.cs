@@ -46,9 +46,9 @@ namespace Core.MiniGame
             steps[_currentStep].gameObject.SetActive(true);
 
             // The fill bar's width is anchorMax.x: 0 is empty, and going above 1 wins.
-            Vector2 p = bashFill.anchorMax;
-            p.x = 0;
-            bashFill.anchorMax = p;
+            Vector2 anchorMax = bashFill.anchorMax;
+            anchorMax.x = 0;
+            bashFill.anchorMax = anchorMax;
 
             for (int i = 0; i < flavorChoices.Count; i++)
             {
@@ -109,9 +109,9 @@ namespace Core.MiniGame
             // With progressStep 0.2 and progressDecay 5, one stir drains in 0.04 seconds, so stirs
             // must add faster than decay removes.
             _bashFillAmount += progressStep;
-            Vector2 p = bashFill.anchorMax;
-            p.x = _bashFillAmount;
-            bashFill.anchorMax = p;
+            Vector2 anchorMax = bashFill.anchorMax;
+            anchorMax.x = _bashFillAmount;
+            bashFill.anchorMax = anchorMax;
             SingletonSO<AudioManager2>.I.PlaySFX(SoundEvent.SFX.Gameplay.Stir);
         }
         public void ChangeAtoleSprite(int index)
@@ -150,9 +150,9 @@ namespace Core.MiniGame
                 // below 0.
                 if (_bashFillAmount <= 0) { return; }
                 _bashFillAmount -= Time.deltaTime * progressDecay;
-                Vector2 p = bashFill.anchorMax;
-                p.x = _bashFillAmount;
-                bashFill.anchorMax = p;
+                Vector2 anchorMax = bashFill.anchorMax;
+                anchorMax.x = _bashFillAmount;
+                bashFill.anchorMax = anchorMax;
                 // This is checked after decay, so the fill must stay above 1 for the whole frame.
                 if (_bashFillAmount > 1)
                 {
