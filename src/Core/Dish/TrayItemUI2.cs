@@ -45,18 +45,18 @@ namespace Core.Dish
                 return;
             if (progressFill)
             {
-                var temp = progressFill.anchorMax;
+                var anchorMax = progressFill.anchorMax;
                 // Before cooking is done the fill tracks progress; once done it stays full and the
                 // burn bar uses progressProcess instead.
-                temp.x = _itemPicker.processed ? 1 : _itemPicker.progressProcess;
-                progressFill.anchorMax = temp;
+                anchorMax.x = _itemPicker.processed ? 1 : _itemPicker.progressProcess;
+                progressFill.anchorMax = anchorMax;
             }
 
             if (progressBurn)
             {
-                var temp = progressBurn.anchorMax;
-                temp.x = _itemPicker.processed ? _itemPicker.progressProcess : 0;
-                progressBurn.anchorMax = temp;
+                var anchorMax = progressBurn.anchorMax;
+                anchorMax.x = _itemPicker.processed ? _itemPicker.progressProcess : 0;
+                progressBurn.anchorMax = anchorMax;
             }
 
             if (progressWarning)
