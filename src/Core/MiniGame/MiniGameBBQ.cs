@@ -115,20 +115,20 @@ namespace Core.MiniGame
             }
         }
 
-        private void Move(Image sprite, int from, int to)
+        private void Move(Image image, int from, int to)
         {
-            sprite.gameObject.SetActive(true);
-            RectTransform rt = (RectTransform)sprite.transform;
+            image.gameObject.SetActive(true);
+            RectTransform rt = (RectTransform)image.transform;
             // Each offset step is 225 units on X, so offset 2 sits at 450.
             float defaultPosX = 225;
             rt.DOLocalMoveX(defaultPosX * to, 0.2f).From(defaultPosX * from).OnStart(() =>
             {
-                sprite.name = $"{from} -> {to}";
+                image.name = $"{from} -> {to}";
                 // Offsets update when the tween starts, so UpdateDisplay already sees the new
                 // layout.
-                _displayOrder[sprite] = to;
+                _displayOrder[image] = to;
                 UpdateDisplay();
-            }).SetLink(sprite.gameObject);
+            }).SetLink(image.gameObject);
         }
         private void PutItem()
         {
