@@ -9,12 +9,12 @@ namespace WordMatch
         public override WordMatchDatabase ReadJson(JsonReader reader, System.Type objectType, WordMatchDatabase existingValue, bool hasExistingValue, JsonSerializer serializer)
         {
             JObject jObject = JObject.Load(reader);
-            WordMatchDatabase newObj = new WordMatchDatabase();
-            // The resolver captures newObj and looks keys up only when called, so it sees entries
+            WordMatchDatabase database = new WordMatchDatabase();
+            // The resolver captures database and looks keys up only when called, so it sees entries
             // only after dict has been assigned below. It is added to the caller's serializer.
-            serializer.Converters.Add(new WordMatchJsonConverter(key => newObj.GetWordMatch(key)));
-            newObj.dict = jObject.ToObject<Dictionary<string, WordMatchBase>>(serializer);
-            return newObj;
+            serializer.Converters.Add(new WordMatchJsonConverter(key => database.GetWordMatch(key)));
+            database.dict = jObject.ToObject<Dictionary<string, WordMatchBase>>(serializer);
+            return database;
         }
 
         public override void WriteJson(JsonWriter writer, WordMatchDatabase value, JsonSerializer serializer)
