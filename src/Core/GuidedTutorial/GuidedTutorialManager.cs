@@ -152,17 +152,17 @@ namespace Core.GuidedTutorial
             await PlayTutorial(SingletonSO<TutorialRef>.I.CustomerSpawn, () => SetBlackboard(cg), () => cg != null);
         }
 
-        async void OnCustomerRequestDish(CustomerRequestEvent obj)
+        async void OnCustomerRequestDish(CustomerRequestEvent customerRequestEvent)
         {
             await WaitMiniGame();
-            var cg = obj.CustomerGroup;
+            var cg = customerRequestEvent.CustomerGroup;
             await PlayTutorial(SingletonSO<TutorialRef>.I.FindCustomerTutorial(cg.customerType), () => SetBlackboard(cg), () => cg != null);
         }
 
-        async void OnDishRequested(CustomerDishRequestEvent obj)
+        async void OnDishRequested(CustomerDishRequestEvent customerDishRequestEvent)
         {
             await WaitMiniGame();
-            var customerUI = obj.CustomerUI;
+            var customerUI = customerDishRequestEvent.CustomerUI;
             var ui = customerUI.dishRequester.GetComponent<DishRequesterUI>();
             await PlayTutorial(SingletonSO<TutorialRef>.I.CustomerOrder, () => SetBlackboard(customerUI), () => customerUI != null);
 
@@ -224,13 +224,13 @@ namespace Core.GuidedTutorial
             }, () => rat != null);
         }
 
-        async void OnCustomerCanBeServed(CustomerCanBeServedEvent obj)
+        async void OnCustomerCanBeServed(CustomerCanBeServedEvent customerCanBeServedEvent)
         {
             await WaitMiniGame();
-            await PlayTutorial(SingletonSO<TutorialRef>.I.CustomerCanBeServed, () => SetBlackboard(obj.CustomerUI), () => obj.CustomerUI != null);
+            await PlayTutorial(SingletonSO<TutorialRef>.I.CustomerCanBeServed, () => SetBlackboard(customerCanBeServedEvent.CustomerUI), () => customerCanBeServedEvent.CustomerUI != null);
         }
 
-        async void OnUpgradeScene(UpgradeSceneEvent obj)
+        async void OnUpgradeScene(UpgradeSceneEvent upgradeSceneEvent)
         {
             await WaitMiniGame();
             // A Unity object compares equal to null once destroyed. The checks before and after
@@ -263,15 +263,15 @@ namespace Core.GuidedTutorial
 
             await PlayTutorial(SingletonSO<TutorialRef>.I.UpgradeScene, () =>
             {
-                behaviourTreeOwner.SetExposedParameterValue("StarObject", obj.UpgradeUI.starCountText.transform.parent.gameObject);
+                behaviourTreeOwner.SetExposedParameterValue("StarObject", upgradeSceneEvent.UpgradeUI.starCountText.transform.parent.gameObject);
                 behaviourTreeOwner.SetExposedParameterValue("TrayWordObject", trayUpgrade.WordObject);
-                behaviourTreeOwner.SetExposedParameterValue("BuyWordObject", obj.UpgradeUI.popup.BuyButton);
-                behaviourTreeOwner.SetExposedParameterValue("BuyGameObject", obj.UpgradeUI.popup.BuyButton.transform.parent.gameObject);
+                behaviourTreeOwner.SetExposedParameterValue("BuyWordObject", upgradeSceneEvent.UpgradeUI.popup.BuyButton);
+                behaviourTreeOwner.SetExposedParameterValue("BuyGameObject", upgradeSceneEvent.UpgradeUI.popup.BuyButton.transform.parent.gameObject);
                 behaviourTreeOwner.SetExposedParameterValue("DoneGameObject", doneUpgradeObj);
             });
         }
 
-        async void OnSideQuestStarted(SideQuestStartedEvent obj)
+        async void OnSideQuestStarted(SideQuestStartedEvent sideQuestStartedEvent)
         {
             await WaitMiniGame();
             await PlayTutorial(SingletonSO<TutorialRef>.I.SideQuest, () =>
@@ -476,43 +476,43 @@ namespace Core.GuidedTutorial
             var popUpTask = ShowPopUp(content, showContinue);
             // The screen centre in world space serves as the reference point. The pop-up is pushed
             // from the target toward it so it stays on screen.
-            var mouseWorldPos = (Vector2) ComponentUtil.ScreenToWorldPoint(new Vector2(Screen.width / 2, Screen.height / 2));
+            var screenCenterWorldPos = (Vector2) ComponentUtil.ScreenToWorldPoint(new Vector2(Screen.width / 2, Screen.height / 2));
             var focusRect = GetGameObjectsRect(objs);
             // Without a valid target, the pop-up is placed at the screen centre.
             if (!focusRect.IsValid())
             {
-                focusRect = new Rect(mouseWorldPos, Vector2.zero);
+                focusRect = new Rect(screenCenterWorldPos, Vector2.zero);
             }
 
             var popUpTransform = TutorialPopUp.I.GetComponent<RectTransform>();
             var popUpRect = popUpTransform.GetRect(false);
 
-            var direction = (mouseWorldPos - focusRect.center);
+            var direction = (screenCenterWorldPos - focusRect.center);
             direction.Normalize();
             // A target centred on the screen gives a zero vector, so the default falls back to the
             // right.
             if (direction == Vector2.zero) direction = Vector2.right;
-            var t = new Vector2();
+            var offset = new Vector2();
             // With a zero-size target the pop-up sits on the target's centre.
             if (focusRect.size.x == 0 || focusRect.size.y == 0)
             {
-                t.x = 0;
-                t.y = 0;
+                offset.x = 0;
+                offset.y = 0;
             }
             else if (Mathf.Abs(direction.x * (focusRect.size.y + popUpRect.size.y)) >= Mathf.Abs((focusRect.size.x + popUpRect.size.x) * direction.y))
             {
-                t.x = focusRect.size.x / 2 + popUpRect.size.x / 2;
-                if (direction.x < 0) t.x *= -1;
-                t.y = t.x * direction.y / direction.x;
+                offset.x = focusRect.size.x / 2 + popUpRect.size.x / 2;
+                if (direction.x < 0) offset.x *= -1;
+                offset.y = offset.x * direction.y / direction.x;
             }
             else
             {
-                t.y = focusRect.size.y / 2 + popUpRect.size.y / 2;
-                if (direction.y < 0) t.y *= -1;
-                t.x = t.y * direction.x / direction.y;
+                offset.y = focusRect.size.y / 2 + popUpRect.size.y / 2;
+                if (direction.y < 0) offset.y *= -1;
+                offset.x = offset.y * direction.x / direction.y;
             }
 
-            var position = focusRect.center + t;
+            var position = focusRect.center + offset;
 
             popUpTransform.anchoredPosition = (Vector2)
                 ComponentUtil.WorldPointToLocal(position, popUpTransform.parent.GetComponent<RectTransform>() ?? popUpTransform);
