@@ -10,7 +10,7 @@ namespace Core.MiniGame
 {
     /// <summary>
     /// Two phases: pick a topping, then clear each chopping part in order; the chosen topping is
-    /// passed as the success delay.
+    /// passed as the success index.
     /// </summary>
     public class MiniGameTerangBulan : MiniGame
     {
@@ -75,7 +75,7 @@ namespace Core.MiniGame
 
         public void ChooseTopping(int index)
         {
-            // The index becomes the dish's sprite state and later the success delay argument.
+            // The index becomes the dish's sprite state and later the success index argument.
             terangBulan.State = index;
             _onToppingSelected?.Invoke();
         }
