@@ -21,10 +21,10 @@ public class EndlessScorebarUI : MonoBehaviour
 
 	private void TimeElapsedNormalChanged(float value)
 	{
-		// Fractions are floored despite the name: 125.9 s shows "02:05".
-		int ceilValue = Mathf.FloorToInt(value);
-		int minutes = Mathf.FloorToInt(ceilValue / 60f);
-		int seconds = ceilValue % 60;
+		// Fractions are floored: 125.9 s shows "02:05".
+		int wholeSeconds = Mathf.FloorToInt(value);
+		int minutes = Mathf.FloorToInt(wholeSeconds / 60f);
+		int seconds = wholeSeconds % 60;
 		// Minutes are not capped, so 6000 s shows "100:00".
 		this.timerText.SetText($"{minutes:00}:{seconds:00}");
 	}
