@@ -266,13 +266,10 @@ public abstract class AbstractWaveDurationTrigger : IWave
     {
         get
         {
-            DurationType type = durationType;
-            switch (type)
+            switch (durationType)
             {
                 case DurationType.Finite:
-                    FiniteType fType = finiteType;
-
-                    switch (fType)
+                    switch (finiteType)
                     {
                         case FiniteType.StartEnd:
                         case FiniteType.EndDuration:
