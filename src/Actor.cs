@@ -315,9 +315,9 @@ public class Actor : MonoBehaviour
         // Flash with overshoot count*2 always gets an even value, so the tilt ends back at the
         // initial angle. For example, count 3 with the default duration runs 0.6 s, and amount 0.1
         // tilts up to -9°.
-        leanTween = leaning.DOLocalRotate(initial + (Vector3.forward * amount * -90), duration * (float)count)
+        leanTween = leaning.DOLocalRotate(initial + (Vector3.forward * amount * -90), duration * count)
                             .From(initial)
-                            .SetEase(Ease.Flash, overshoot: (float)count * 2)
+                            .SetEase(Ease.Flash, overshoot: count * 2)
                             .SetLink(leaning.gameObject);
         await leanTween;
     }
