@@ -128,32 +128,32 @@ public static class ComponentUtil
                     // Reuses the outer variable t. This is valid only because the ancestor walk
                     // above has already finished.
                     t = comp.transform;
-                    Transform it = null;
+                    Transform matchTop = null;
                     foreach (string path in paths)
                     {
                         // A negative count marks a non-match, which the Where below filters out.
                         if (t == null) return (comp, count: -1, ancestorCount: -1);
                         if (t.name != path) return (comp, count: -1, ancestorCount: -1);
-                        it = t;
+                        matchTop = t;
                         t = t.parent;
                     }
-                    List<Transform> tolist = new List<Transform>();
-                    // it is the topmost transform of the matched path, and its chain to the root
-                    // is compared with relativeTo's chain.
-                    t = it;
+                    List<Transform> matchAncestors = new List<Transform>();
+                    // matchTop is the topmost transform of the matched path, and its chain to the
+                    // root is compared with relativeTo's chain.
+                    t = matchTop;
                     while (t != null)
                     {
-                        tolist.Add(t);
+                        matchAncestors.Add(t);
                         t = t.parent;
                     }
-                    tolist.Reverse();
-                    int ancestorsCount = tolist.Count();
+                    matchAncestors.Reverse();
+                    int ancestorsCount = matchAncestors.Count();
                     int count = 0;
                     // Counts positions where the two root-down chains hold the same transform, so
                     // a larger count means a shared subtree.
-                    for (int i = 0; i < Mathf.Min(ancestors.Count(), tolist.Count()); i++)
+                    for (int i = 0; i < Mathf.Min(ancestors.Count(), matchAncestors.Count()); i++)
                     {
-                        if (tolist[i] == ancestors[i]) count++;
+                        if (matchAncestors[i] == ancestors[i]) count++;
                     }
                     // Sorts by most shared ancestors first, then by shallower hierarchy depth.
                     return (comp, count, ancestorCount: ancestorsCount);
