@@ -238,8 +238,7 @@ public static class ComponentUtil
     
     public static Vector3 WorldPointToLocal(Vector3 point, RectTransform rectTransform)
     {
-        var localpoint = rectTransform.worldToLocalMatrix.MultiplyPoint(point);
-        return localpoint;
+        return rectTransform.worldToLocalMatrix.MultiplyPoint(point);
     }
     
     public static Vector3 ScreenToWorldPoint(Vector2 point)
