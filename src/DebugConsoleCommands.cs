@@ -44,12 +44,12 @@ public class DebugConsoleCommands : MonoBehaviour {
     [ConsoleMethod("changeItemWord", "")]
     public static void ChangeItemWord(string name, string word) {
         name = name.ToLower();
-        ItemPicker wordStack = FindObjectsOfType<ItemPicker>().FirstOrDefault(itemPicker => itemPicker.name.ToLower().Contains(name));
-        if (wordStack == null) {
+        ItemPicker itemPicker = FindObjectsOfType<ItemPicker>().FirstOrDefault(itemPicker => itemPicker.name.ToLower().Contains(name));
+        if (itemPicker == null) {
             Debug.LogWarning(name + " doesn't exist");
             return;
         }
-        wordStack.wordObject.SetConstantText(word);
+        itemPicker.wordObject.SetConstantText(word);
     }
 
     [ConsoleMethod("changeCustomerWord", "")]
