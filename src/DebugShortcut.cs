@@ -40,7 +40,7 @@ public class DebugShortcut : MonoBehaviour
         if (defaultUpdater == null) return;
 
         // Setting sales to the level's top goal before closing makes the close count as a win.
-        SingletonSO<GlobalRef>.I.totalSales.Value = (int)SingletonSO<GlobalRef>.I.CurrentLevel.MaxGoal;
+        SingletonSO<GlobalRef>.I.totalSales.Value = SingletonSO<GlobalRef>.I.CurrentLevel.MaxGoal;
         defaultUpdater.ForceCloseRestaurant();
     }
 
