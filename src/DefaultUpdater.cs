@@ -117,8 +117,8 @@ public class DefaultUpdater : RestaurantUpdater
             SingletonSO<SavingManager>.I.saveData.UnlockContent(dish.group);
         }
 
-        foreach (var c in currentLevel.GetAllPossibleCustomersFromWave())
-            SingletonSO<SavingManager>.I.saveData.UnlockContent(c);
+        foreach (var customerType in currentLevel.GetAllPossibleCustomersFromWave())
+            SingletonSO<SavingManager>.I.saveData.UnlockContent(customerType);
     }
 
     public override void Dispose()
@@ -276,8 +276,8 @@ public class DefaultUpdater : RestaurantUpdater
         CookingManager.EI?.DropEverything();
         Chef.EI.recipeVisualizer.Hide();
         Chef.EI.SetChef(null);
-        foreach (var x in GameObject.FindObjectsOfType<Core.Dish.ItemPicker>())
-            x.ClearItem();
+        foreach (var itemPicker in GameObject.FindObjectsOfType<Core.Dish.ItemPicker>())
+            itemPicker.ClearItem();
 
         SingletonMB<Core.Words.WordTracker>.I.EnableAccuracyTracking = false;
         TeardownSideQuest();
@@ -309,9 +309,9 @@ public class DefaultUpdater : RestaurantUpdater
 
         await UniTask.WaitUntil(() =>
         {
-            bool z = !SingletonMB<RestaurantManager>.I.HasCustomerGroup;
-            bool y = !SingletonMB<StoryManager>.I.isPlayingStory;
-            return z && y;
+            bool noCustomerGroup = !SingletonMB<RestaurantManager>.I.HasCustomerGroup;
+            bool noStoryPlaying = !SingletonMB<StoryManager>.I.isPlayingStory;
+            return noCustomerGroup && noStoryPlaying;
         }, PlayerLoopTiming.LastUpdate, SingletonMB<RestaurantManager>.I.GetCancellationTokenOnDestroy());
 
         // The timer stops only once customers have left and no story is playing. Until then, waves
