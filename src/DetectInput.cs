@@ -10,9 +10,9 @@ public class DetectInput : MonoBehaviour
 
     }
 
-    private void OnTextInput(char obj)
+    private void OnTextInput(char character)
     {
-        Debug.Log(obj);
+        Debug.Log(character);
     }
 
     private void OnDestroy()
