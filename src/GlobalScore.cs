@@ -133,9 +133,9 @@ public partial class GlobalLeaderboard : SingletonMB<GlobalLeaderboard>
         
         // The whole queue goes in one bulk mutation.
         newQuery.SetArgs(new { datas = savedEntries });
-        using var newDelegate = await newLeaderboardApi.Post(newQuery);
+        using var request = await newLeaderboardApi.Post(newQuery);
         // A failed post keeps the queue for the next send.
-        if (newDelegate.result != UnityWebRequest.Result.Success)
+        if (request.result != UnityWebRequest.Result.Success)
             return;
         // The queue is cleared once the post has gone through, and the check date is then stamped so
         // the next send waits a full interval.
@@ -155,7 +155,7 @@ public partial class GlobalLeaderboard : SingletonMB<GlobalLeaderboard>
 
         int progressionIndex = SingletonSO<GlobalRef>.I.levelProgressions.levelProgressions.IndexOf(currentProgression);
         int levelIndex = currentProgression.progressions.IndexOf(currentLevel);
-        int wp = Mathf.RoundToInt(SingletonSO<GlobalRef>.I.timeElapsedNormal.Value * 1000);
+        int completeTime = Mathf.RoundToInt(SingletonSO<GlobalRef>.I.timeElapsedNormal.Value * 1000);
         int wpm = Mathf.RoundToInt(SingletonSO<GlobalRef>.I.wpm.Value);
         var language = SingletonSO<GlobalRef>.I.currentLanguage.language;
         var difficulty = SingletonSO<GameBalance>.I.difficulty.Value.ToString();
@@ -178,7 +178,7 @@ public partial class GlobalLeaderboard : SingletonMB<GlobalLeaderboard>
             playerId = playerId,
             playerName = steamName,
             wpm = wpm,
-            completeTime = wp,
+            completeTime = completeTime,
             uuid = profileIdString,
             restaurant = progressionIndex,
             level = levelIndex,
