@@ -72,11 +72,11 @@ public class ItemJumpManager : SingletonSceneMB<ItemJumpManager>
         itemUI.transform.position = sourcePosition;
         
         SingletonSO<AudioManager2>.I.PlaySFX(SoundEvent.SFX.Gameplay.FoodJump);
-        var d = Vector3.Distance(itemUI.transform.position, receivePosition);
+        var distance = Vector3.Distance(itemUI.transform.position, receivePosition);
         // Duration grows slowly with distance: with duration 0.3 and a distance of 15, time is 0.3
         // * 16^0.2, about 0.52 s. SetLink kills the tween if the item is destroyed, in which case
         // OnComplete never fires.
-        itemUI.transform.DOJump(receivePosition, jumpPower, 1, duration * Mathf.Pow(1+d, 0.2f)).SetLink(itemUI.gameObject).OnComplete(() =>
+        itemUI.transform.DOJump(receivePosition, jumpPower, 1, duration * Mathf.Pow(1+distance, 0.2f)).SetLink(itemUI.gameObject).OnComplete(() =>
         {
             // Release before the callback so the item is back in the pool even if onComplete
             // throws.
