@@ -28,19 +28,19 @@ public class EnvironmentDoorState : MonoBehaviour
 
     void OpenDoor()
     {
-        float d = 0.25f;
+        float duration = 0.25f;
 
         // Local X: open is left -1 and right 2, closed is 0 and 1. Each door slides 1 unit over
         // 0.25 s.
-        leftDoor.DOLocalMoveX(-1f, d);
-        rightDoor.DOLocalMoveX(2f, d);
+        leftDoor.DOLocalMoveX(-1f, duration);
+        rightDoor.DOLocalMoveX(2f, duration);
     }
 
     void CloseDoor()
     {
-        float d = 0.25f;
+        float duration = 0.25f;
         
-        leftDoor.DOLocalMoveX(0f, d);
-        rightDoor.DOLocalMoveX(1f, d);
+        leftDoor.DOLocalMoveX(0f, duration);
+        rightDoor.DOLocalMoveX(1f, duration);
     }
 }
