@@ -205,12 +205,12 @@ public class BoolController : AbstractBoolController
         if (!reference)
             return true;
 
-        var refField = new Stack<AbstractBoolController>();
-        refField.Push(reference);
+        var toVisit = new Stack<AbstractBoolController>();
+        toVisit.Push(reference);
 
-        while (refField.Count > 0)
+        while (toVisit.Count > 0)
         {
-            var current = refField.Pop();
+            var current = toVisit.Pop();
             if(current == this)
                 return false;
 
@@ -219,7 +219,7 @@ public class BoolController : AbstractBoolController
                 foreach (var link in cController._links)
                 {
                     if(link.reference)
-                        refField.Push(link.reference);
+                        toVisit.Push(link.reference);
                 }
             }
         }
