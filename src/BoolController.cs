@@ -214,7 +214,7 @@ public class BoolController : AbstractBoolController
             if(current == this)
                 return false;
 
-            if((current as BoolController) is BoolController cController)
+            if(current is BoolController cController)
             {
                 foreach (var link in cController._links)
                 {
