@@ -29,7 +29,7 @@ public class ActionLine : BaseStoryLine
 
         // commandLine keeps the unsplit text after the prefix. The command executor and ToString
         // both use it, so "@!shake 2" round-trips exactly.
-        ActionLine line = new ActionLine()
+        return new ActionLine()
         {
             rawText = rawText,
             isWaitToComplete = isWaitToComplete,
@@ -37,8 +37,6 @@ public class ActionLine : BaseStoryLine
             parameters = split.Skip(1).ToList(),
             commandLine = workText,
         };
-
-        return line;
     }
 
     public override string ToString()
