@@ -16,13 +16,12 @@ public class DialogueLine : BaseStoryLine
         var split = rawText.Split(":").ToList();
         if (split.Count < 2) split.Insert(0, "");
 
-        DialogueLine line = new DialogueLine()
+        return new DialogueLine()
         {
             rawText = rawText,
             actor = split[0].Trim(),
             dialogue = string.Join(":", split.Skip(1)).Trim(),
         };
-        return line;
     }
 
     public override string ToString()
