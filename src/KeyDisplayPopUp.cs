@@ -45,20 +45,20 @@ public class KeyDisplayPopUp : MonoBehaviour
 
     public static KeyDisplayPopUp Spawn(string text, Transform parent)
     {
-        var obj = Instantiate(SingletonSO<GlobalRef>.I.KeyDisplayPopUpPrefab, parent);
-        obj.Setup(text);
+        var popUp = Instantiate(SingletonSO<GlobalRef>.I.KeyDisplayPopUpPrefab, parent);
+        popUp.Setup(text);
         // Set after Setup so the pop-up starts centred on the parent.
-        obj.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
+        popUp.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        return obj;
+        return popUp;
     }
     
     public static KeyDisplayPopUp Spawn(Key key, Transform parent)
     {
-        var obj = Instantiate(SingletonSO<GlobalRef>.I.KeyDisplayPopUpPrefab, parent);
-        obj.Setup(key);
-        obj.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
+        var popUp = Instantiate(SingletonSO<GlobalRef>.I.KeyDisplayPopUpPrefab, parent);
+        popUp.Setup(key);
+        popUp.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
         
-        return obj;
+        return popUp;
     }
 }
