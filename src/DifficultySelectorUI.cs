@@ -46,12 +46,12 @@ public class DifficultySelectorUI : MonoBehaviour
 	private void PrevDifficulty()
 	{
 		// Clamped to 1..5, so pressing Prev at level 1 sets 1 again rather than 0.
-		SingletonSO<GameBalance>.I.SetDifficulty(Mathf.Clamp((int)SingletonSO<GameBalance>.I.difficulty.Value - 1, 1, 5));
+		SingletonSO<GameBalance>.I.SetDifficulty(Mathf.Clamp((int)SingletonSO<GameBalance>.I.difficulty.Value - 1, (int)LevelDifficulty.VeryEasy, (int)LevelDifficulty.VeryHard));
 	}
 
 	private void NextDifficulty()
 	{
-		SingletonSO<GameBalance>.I.SetDifficulty(Mathf.Clamp((int)SingletonSO<GameBalance>.I.difficulty.Value + 1, 1, 5));
+		SingletonSO<GameBalance>.I.SetDifficulty(Mathf.Clamp((int)SingletonSO<GameBalance>.I.difficulty.Value + 1, (int)LevelDifficulty.VeryEasy, (int)LevelDifficulty.VeryHard));
 	}
 
 	private void UpdateDisplay()
@@ -60,8 +60,8 @@ public class DifficultySelectorUI : MonoBehaviour
 		int diff = (int)difficulty;
 		// The button limits here must match the clamp bounds 1 and 5, or a button stays active
 		// with nothing to change.
-		this.nextDifficultyButton.SetReceiveInput(diff != 5);
-		this.prevDifficultyButton.SetReceiveInput(diff != 1);
+		this.nextDifficultyButton.SetReceiveInput(diff != (int)LevelDifficulty.VeryHard);
+		this.prevDifficultyButton.SetReceiveInput(diff != (int)LevelDifficulty.VeryEasy);
 		this.difficultyText.SetText(difficulty.ToLocalizedString());
 	}
 	#endregion
