@@ -22,8 +22,8 @@ public class BuildPresetMenu : MonoBehaviour {
     }
 
     private void SetSymbolsFromLists(List<List<string>> lists) {
-        foreach (List<string> l in lists) {
-            foreach (string symbol in l) {
+        foreach (List<string> symbolList in lists) {
+            foreach (string symbol in symbolList) {
                 // Symbols are joined with a trailing semicolon each, e.g. A and B give "A;B;".
                 _symbols += symbol + ";";
             }
