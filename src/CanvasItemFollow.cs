@@ -11,15 +11,15 @@ public class CanvasItemFollow : MonoBehaviour
     {
         var rt = GetComponent<RectTransform>();
         var canvas = GetComponentInParent<Canvas>();
-        var sp = RectTransformUtility.WorldToScreenPoint(GetCamera(follow.gameObject), follow.transform.position);
+        var screenPoint = RectTransformUtility.WorldToScreenPoint(GetCamera(follow.gameObject), follow.transform.position);
 
-        Vector3 po;
+        Vector3 worldPoint;
 
         // Converting back through this element's own canvas camera lets follow sit under a
         // different canvas or none.
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(rt, sp, GetCamera(gameObject), out po);
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(rt, screenPoint, GetCamera(gameObject), out worldPoint);
 
-        transform.position = po;
+        transform.position = worldPoint;
     }
 
     /// <summary>
