@@ -35,9 +35,9 @@ public static class InkleParsedJSON
         WriteObject(obj);
         if (obj.content != null)
         {
-            foreach (var c in obj.content)
+            foreach (var child in obj.content)
             {
-                WriteObjectAll(c);
+                WriteObjectAll(child);
             }
         }
         writer.WriteArrayEnd();
