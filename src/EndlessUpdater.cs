@@ -31,9 +31,9 @@ public class EndlessUpdater : RestaurantUpdater
     {
         // Maps the 0..1 speed setting onto -1..1, so 0.5 gives 0, and Mathf.Lerp clamps
         // out-of-range settings to the ends.
-        var t = Mathf.Lerp(-1, 1, SingletonSO<EndlessSettings>.I.globalSpeed.Value);
+        var speedScale = Mathf.Lerp(-1, 1, SingletonSO<EndlessSettings>.I.globalSpeed.Value);
         return SingletonSO<GameBalance>.I.timescaleSpan
-            .Scale(t)
+            .Scale(speedScale)
             .Apply(1);
     }
 
