@@ -86,7 +86,7 @@ public class LeaderboardUI : MonoBehaviour
 		// A best of zero means no stored score, and a current value better than the stored best
 		// (compared in the shown unit, lower when the board sorts ascending) replaces it, so the
 		// label shows the current value in both cases.
-		float shownBest = displayType == Steamworks.ELeaderboardDisplayType.k_ELeaderboardDisplayTypeTimeMilliSeconds ? (float)bestScore / 1000f : bestScore;
+		float shownBest = displayType == Steamworks.ELeaderboardDisplayType.k_ELeaderboardDisplayTypeTimeMilliSeconds ? bestScore / 1000f : bestScore;
 		if (bestScore == 0 || (variable.Value != 0f && (sort == Steamworks.ELeaderboardSortMethod.k_ELeaderboardSortMethodAscending ? variable.Value < shownBest : shownBest < variable.Value)))
 		{
 			bestText.SetText($"BEST {variable.Value:F1}");
@@ -94,8 +94,7 @@ public class LeaderboardUI : MonoBehaviour
 		else if (displayType == Steamworks.ELeaderboardDisplayType.k_ELeaderboardDisplayTypeTimeMilliSeconds)
 		{
 			// Millisecond scores are shown in seconds, e.g. 12345 becomes "BEST 12.3".
-			float num = (float)bestScore / 1000f;
-			bestText.SetText($"BEST {num:F1}");
+			bestText.SetText($"BEST {bestScore / 1000f:F1}");
 		}
 		else
 		{
@@ -112,9 +111,9 @@ public class LeaderboardUI : MonoBehaviour
 		{
 			graphParent.GetComponent<HorizontalLayoutGroup>().reverseArrangement = true;
 		}
-		int[] array = data;
+		int[] scores = data;
 		// Fewer than 100 global scores hides both pins and draws no bars.
-		if (array.Length < 100)
+		if (scores.Length < 100)
 		{
 			nowPin.gameObject.SetActive(value: false);
 			bestPin.gameObject.SetActive(value: false);
@@ -124,67 +123,66 @@ public class LeaderboardUI : MonoBehaviour
 		{
 			// Time boards are bucketed in whole seconds, so best is scaled the same way while
 			// current is used as is.
-			array = data.Select((int x) => Mathf.RoundToInt((float)x / 1000f)).ToArray();
+			scores = data.Select((int x) => Mathf.RoundToInt(x / 1000f)).ToArray();
 			best /= 1000f;
 		}
-		int num = ((array.Length != 0) ? array.Min() : 0);
-		int num2 = ((array.Length != 0) ? array.Max() : 0);
+		int min = ((scores.Length != 0) ? scores.Min() : 0);
+		int max = ((scores.Length != 0) ? scores.Max() : 0);
 		// Equal min and max would give a zero range and a division by zero when bucketing.
-		if (num == num2)
+		if (min == max)
 		{
-			num2++;
+			max++;
 		}
 		// The bucket width is a tenth of the spread rounded up to a multiple of 5, and min is
 		// floored to a multiple of 5. Example: min 37, max 158 gives width ceil(12.1/5)*5 = 15,
 		// min 35, max 185.
-		int num3 = Mathf.CeilToInt(((float)num2 - (float)num) / 10f / 5f) * 5;
-		num = Mathf.FloorToInt((float)num / 5f) * 5;
-		num2 = num + num3 * 10;
-		print($"Max: {num2} Min: {num} Range: {num3}");
-		Dictionary<int, List<int>> dictionary = new Dictionary<int, List<int>>();
+		int bucketWidth = Mathf.CeilToInt(((float)max - min) / 10f / 5f) * 5;
+		min = Mathf.FloorToInt(min / 5f) * 5;
+		max = min + bucketWidth * 10;
+		print($"Max: {max} Min: {min} Range: {bucketWidth}");
+		Dictionary<int, List<int>> buckets = new Dictionary<int, List<int>>();
 		for (int i = 0; i < 10; i++)
 		{
-			dictionary[i] = new List<int>();
+			buckets[i] = new List<int>();
 		}
-		foreach (int item2 in array)
+		foreach (int score in scores)
 		{
 			// The integer division floors before the cast, and the clamp keeps values at or past
 			// the top edge in the last bucket.
-			int key = Mathf.Clamp(Mathf.FloorToInt((float)((item2 - num) / num3)), 0, 9);
-			dictionary[key].Add(item2);
+			int key = Mathf.Clamp(Mathf.FloorToInt((float)((score - min) / bucketWidth)), 0, 9);
+			buckets[key].Add(score);
 		}
 		// The fullest bucket sets the scale, so its bar fills completely and others fill in
 		// proportion.
-		int num4 = dictionary.Max((KeyValuePair<int, List<int>> x) => x.Value.Count);
+		int largestBucketCount = buckets.Max((KeyValuePair<int, List<int>> x) => x.Value.Count);
 		// Bars are created once and reused on later calls.
 		while (_graphBars.Count < 10)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(graphBarTemplate, graphParent);
-			_graphBars.Add(gameObject);
+			_graphBars.Add(UnityEngine.Object.Instantiate(graphBarTemplate, graphParent));
 		}
 		for (int k = 0; k < 10; k++)
 		{
-			GameObject gameObject2 = _graphBars[k];
-			gameObject2.SetActive(value: true);
-			Image component = gameObject2.GetComponent<Image>();
+			GameObject bar = _graphBars[k];
+			bar.SetActive(value: true);
+			Image barImage = bar.GetComponent<Image>();
 			// Only every other bar is labelled with its lower edge.
-			string text = ((k % 2 == 0) ? string.Format("{0:F0}", num + k * num3) : "");
-			gameObject2.GetComponentInChildren<TextMeshProUGUI>().SetText(text);
-			component.DOFillAmount((num4 > 0) ? ((float)dictionary[k].Count / (float)num4) : 0f, 0.5f).SetLink(base.gameObject);
+			string label = ((k % 2 == 0) ? string.Format("{0:F0}", min + k * bucketWidth) : "");
+			bar.GetComponentInChildren<TextMeshProUGUI>().SetText(label);
+			barImage.DOFillAmount((largestBucketCount > 0) ? ((float)buckets[k].Count / largestBucketCount) : 0f, 0.5f).SetLink(base.gameObject);
 		}
 		if (sort == Steamworks.ELeaderboardSortMethod.k_ELeaderboardSortMethodAscending)
 		{
 			nowPin.direction = Scrollbar.Direction.RightToLeft;
 			bestPin.direction = Scrollbar.Direction.RightToLeft;
 		}
-		float b = Mathf.InverseLerp(num, num2, current);
+		float nowPinValue = Mathf.InverseLerp(min, max, current);
 		// The best pin never sits below the current pin.
-		float value = Mathf.InverseLerp(num, num2, Mathf.Max(best, current));
-		DOVirtual.Float(0f, b, 1f, delegate(float x)
+		float bestPinValue = Mathf.InverseLerp(min, max, Mathf.Max(best, current));
+		DOVirtual.Float(0f, nowPinValue, 1f, delegate(float x)
 		{
 			nowPin.value = x;
 		}).SetLink(base.gameObject);
-		DOVirtual.Float(0f, value, 1f, delegate(float x)
+		DOVirtual.Float(0f, bestPinValue, 1f, delegate(float x)
 		{
 			bestPin.value = x;
 		}).SetLink(base.gameObject);
@@ -210,25 +208,25 @@ public class LeaderboardUI : MonoBehaviour
 				continue;
 			}
 			string friendPersonaName = Steamworks.SteamFriends.GetFriendPersonaName(entries[i].m_steamIDUser);
-			int num = entries[i].m_nScore;
-			string item = "";
-			bool flag = entries[i].m_steamIDUser == Steamworks.SteamUser.GetSteamID();
+			int score = entries[i].m_nScore;
+			string scoreText = "";
+			bool isMine = entries[i].m_steamIDUser == Steamworks.SteamUser.GetSteamID();
 			// The player's own zero score means no upload yet, so the local current value is
 			// shown.
-			if (flag && num == 0)
+			if (isMine && score == 0)
 			{
-				item = $"{variable.Value:F1}";
+				scoreText = $"{variable.Value:F1}";
 			}
 			else if (displayType == Steamworks.ELeaderboardDisplayType.k_ELeaderboardDisplayTypeTimeMilliSeconds)
 			{
-				item = $"{(float)entries[i].m_nScore / 1000f:F1}";
+				scoreText = $"{entries[i].m_nScore / 1000f:F1}";
 			}
 			else
 			{
-				item = $"{entries[i].m_nScore}";
+				scoreText = $"{entries[i].m_nScore}";
 			}
 			// Rank is the position in the downloaded array, starting at 1.
-			playerList[i].Setup(i + 1, friendPersonaName, item, flag);
+			playerList[i].Setup(i + 1, friendPersonaName, scoreText, isMine);
 		}
 	}
 
