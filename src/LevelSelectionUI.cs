@@ -92,28 +92,28 @@ public class LevelSelectionUI : MonoBehaviour
 			}
 		}
 		// Levels on earlier pages are counted to get the first level index of the left page.
-		int num = 0;
+		int levelsBefore = 0;
 		for (int i = 0; i < _currentPage; i++)
 		{
-			num += levelType.levelLayout[i].levelUIs.Count;
+			levelsBefore += levelType.levelLayout[i].levelUIs.Count;
 		}
 		// Old pages are destroyed before new copies are made; Destroy runs at frame end, so both
 		// sets exist for that frame.
 		CleanGameObject();
-		BaseLevelSelectionGroup baseLevelSelectionGroup = UnityEngine.Object.Instantiate(levelType.levelLayout[_currentPage], groupPositionLeft);
+		BaseLevelSelectionGroup leftGroup = UnityEngine.Object.Instantiate(levelType.levelLayout[_currentPage], groupPositionLeft);
 		// DontSave keeps the runtime copies out of saved scenes.
-		baseLevelSelectionGroup.hideFlags = HideFlags.DontSave;
-		for (int j = 0; j < baseLevelSelectionGroup.levelUIs.Count; j++)
+		leftGroup.hideFlags = HideFlags.DontSave;
+		for (int j = 0; j < leftGroup.levelUIs.Count; j++)
 		{
-			LevelUI2 levelUI = baseLevelSelectionGroup.levelUIs[j];
+			LevelUI2 levelUI = leftGroup.levelUIs[j];
 			// Slots past the last level of the progression are hidden.
-			if (num + j < levelProgression.progressions.Count)
+			if (levelsBefore + j < levelProgression.progressions.Count)
 			{
-				levelUI.number = num + j + 1;
-				levelUI.level = levelProgression.progressions[num + j];
+				levelUI.number = levelsBefore + j + 1;
+				levelUI.level = levelProgression.progressions[levelsBefore + j];
 				// A level is open when unlock-all is on, or when the progression is available and
 				// the level is not past its current level.
-				levelUI.isUnlocked = SingletonSO<GlobalRef>.I.UnlockAll.Value || (levelProgression.IsAvailable() && num + j <= levelProgression.GetCurrentLevel());
+				levelUI.isUnlocked = SingletonSO<GlobalRef>.I.UnlockAll.Value || (levelProgression.IsAvailable() && levelsBefore + j <= levelProgression.GetCurrentLevel());
 				levelUI.gameObject.SetActive(value: true);
 			}
 			else
@@ -121,28 +121,28 @@ public class LevelSelectionUI : MonoBehaviour
 				levelUI.gameObject.SetActive(value: false);
 			}
 		}
-		num += baseLevelSelectionGroup.levelUIs.Count;
+		levelsBefore += leftGroup.levelUIs.Count;
 		// An odd layout count leaves the right page empty on the last spread.
 		if (_currentPage + 1 < count)
 		{
-			BaseLevelSelectionGroup baseLevelSelectionGroup2 = UnityEngine.Object.Instantiate(levelType.levelLayout[_currentPage + 1], groupPositionRight);
-			baseLevelSelectionGroup2.hideFlags = HideFlags.DontSave;
-			for (int k = 0; k < baseLevelSelectionGroup2.levelUIs.Count; k++)
+			BaseLevelSelectionGroup rightGroup = UnityEngine.Object.Instantiate(levelType.levelLayout[_currentPage + 1], groupPositionRight);
+			rightGroup.hideFlags = HideFlags.DontSave;
+			for (int k = 0; k < rightGroup.levelUIs.Count; k++)
 			{
-				LevelUI2 levelUI2 = baseLevelSelectionGroup2.levelUIs[k];
-				if (num + k < levelProgression.progressions.Count)
+				LevelUI2 levelUI = rightGroup.levelUIs[k];
+				if (levelsBefore + k < levelProgression.progressions.Count)
 				{
-					levelUI2.number = num + k + 1;
-					levelUI2.level = levelProgression.progressions[num + k];
-					levelUI2.isUnlocked = SingletonSO<GlobalRef>.I.UnlockAll.Value || (levelProgression.IsAvailable() && num + k <= levelProgression.GetCurrentLevel());
-					levelUI2.gameObject.SetActive(value: true);
+					levelUI.number = levelsBefore + k + 1;
+					levelUI.level = levelProgression.progressions[levelsBefore + k];
+					levelUI.isUnlocked = SingletonSO<GlobalRef>.I.UnlockAll.Value || (levelProgression.IsAvailable() && levelsBefore + k <= levelProgression.GetCurrentLevel());
+					levelUI.gameObject.SetActive(value: true);
 				}
 				else
 				{
-					levelUI2.gameObject.SetActive(value: false);
+					levelUI.gameObject.SetActive(value: false);
 				}
 			}
-			num += baseLevelSelectionGroup2.levelUIs.Count;
+			levelsBefore += rightGroup.levelUIs.Count;
 		}
 		prevButton.SetReceiveInput(currentPage >= 2);
 		nextButton.SetReceiveInput(currentPage < levelType.levelLayout.Count - 2);
@@ -150,13 +150,13 @@ public class LevelSelectionUI : MonoBehaviour
 
 	private void CleanGameObject()
 	{
-		foreach (Transform item in groupPositionLeft)
+		foreach (Transform child in groupPositionLeft)
 		{
-			UnityEngine.Object.Destroy(item.gameObject);
+			UnityEngine.Object.Destroy(child.gameObject);
 		}
-		foreach (Transform item2 in groupPositionRight)
+		foreach (Transform child in groupPositionRight)
 		{
-			UnityEngine.Object.Destroy(item2.gameObject);
+			UnityEngine.Object.Destroy(child.gameObject);
 		}
 	}
 
