@@ -74,8 +74,7 @@ public class LevelDetailUI : MonoBehaviour
 		}
 		// Example: book index 0 and level index 2 show "<label> 1-3".
 		levelText.SetText($"{levelLocalizedString} {levelProgressionIndex + 1}-{levelIndex + 1}");
-		string text = WordMatchUtil.ParseMixedText(_level.title.ToString()).ToString();
-		levelTitleText.SetText(StringUtils.CapitalizeFirst(text) ?? "");
+		levelTitleText.SetText(StringUtils.CapitalizeFirst(WordMatchUtil.ParseMixedText(_level.title.ToString()).ToString()) ?? "");
 		levelDescriptionText.SetText($"{_level.description}");
 		highScoreValueText.SetText($"{_level.CurrentBestSaleReached}");
 		questStar.State = (_level.CurrentBestSideQuestCompleted ? 1 : 0);
