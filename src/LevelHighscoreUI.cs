@@ -29,11 +29,11 @@ public class LevelHighscoreUI : MonoBehaviour
 		bool currentBestSideQuestCompleted = level.CurrentBestSideQuestCompleted;
 		int bestStarObtained = level.BestStarObtained;
 		int currentBestStarObtained = level.CurrentBestStarObtained;
-		int num = level.CurrentBestSaleReached;
+		int currentBestSale = level.CurrentBestSaleReached;
 		if ((bool)highscoreUI)
 		{
 			// A best of zero or less shows an empty label instead of "0".
-			highscoreUI.text = ((num > 0) ? num.ToString() : "");
+			highscoreUI.text = ((currentBestSale > 0) ? currentBestSale.ToString() : "");
 		}
 		for (int i = 0; i < starsIcon.Count; i++)
 		{
