@@ -30,7 +30,7 @@ public class LevelHighscoreUI : MonoBehaviour
 		int bestStarObtained = level.BestStarObtained;
 		int currentBestStarObtained = level.CurrentBestStarObtained;
 		int currentBestSale = level.CurrentBestSaleReached;
-		if ((bool)highscoreUI)
+		if (highscoreUI)
 		{
 			// A best of zero or less shows an empty label instead of "0".
 			highscoreUI.text = ((currentBestSale > 0) ? currentBestSale.ToString() : "");
@@ -51,7 +51,7 @@ public class LevelHighscoreUI : MonoBehaviour
 				starsIcon[i].State = 0;
 			}
 		}
-		if ((bool)sidequestStarIcon)
+		if (sidequestStarIcon)
 		{
 			if (currentBestSideQuestCompleted)
 			{

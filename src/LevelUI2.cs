@@ -130,18 +130,18 @@ public class LevelUI2 : MonoBehaviour
 		{
 			return;
 		}
-		if ((bool)headerUI)
+		if (headerUI)
 		{
 			headerUI.rawText = string.Format("{0}. {1}", number, level.title);
 		}
-		if ((bool)descUI)
+		if (descUI)
 		{
 			descUI.text = level.description;
 		}
-		if ((bool)image)
+		if (image)
 		{
 			// Without a sprite the image is hidden instead of showing a stale one.
-			if ((bool)level.image)
+			if (level.image)
 			{
 				image.enabled = true;
 				image.sprite = level.image;
@@ -152,9 +152,9 @@ public class LevelUI2 : MonoBehaviour
 				image.enabled = false;
 			}
 		}
-		if ((bool)image2)
+		if (image2)
 		{
-			if ((bool)level.image2)
+			if (level.image2)
 			{
 				image2.enabled = true;
 				image2.sprite = level.image2;
@@ -165,7 +165,7 @@ public class LevelUI2 : MonoBehaviour
 				image2.enabled = false;
 			}
 		}
-		if ((bool)levelHighScoreUI)
+		if (levelHighScoreUI)
 		{
 			levelHighScoreUI.SetLevel(level);
 		}

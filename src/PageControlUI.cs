@@ -42,11 +42,11 @@ public class PageControlUI : MonoBehaviour
 
 	private void OnEnable()
 	{
-		if ((bool)prevButton)
+		if (prevButton)
 		{
 			prevButton.OnKeyPressed.AddListener(Prev);
 		}
-		if ((bool)nextButton)
+		if (nextButton)
 		{
 			nextButton.OnKeyPressed.AddListener(Next);
 		}
@@ -54,11 +54,11 @@ public class PageControlUI : MonoBehaviour
 
 	private void OnDisable()
 	{
-		if ((bool)prevButton)
+		if (prevButton)
 		{
 			prevButton.OnKeyPressed.RemoveListener(Prev);
 		}
-		if ((bool)nextButton)
+		if (nextButton)
 		{
 			nextButton.OnKeyPressed.RemoveListener(Next);
 		}
