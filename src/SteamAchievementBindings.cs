@@ -202,13 +202,13 @@ public class SteamAchievementBindings : MonoBehaviour
 
     private void CheckPeopleFavorite()
     {
-        var mm = allType.Select(x => x.Guid);
-        var lst = SingletonSO<SavingManager>.I.saveData.UnlockedWikis
+        var customerTypeGuids = allType.Select(x => x.Guid);
+        var servedEntries = SingletonSO<SavingManager>.I.saveData.UnlockedWikis
             .Where(x => x.StartsWith("served:"));
 
         // Compares only how many "served:" wiki entries exist against how many customer types
         // there are. Which entries they are is not checked.
-        if (mm.Count() == lst.Count())
+        if (customerTypeGuids.Count() == servedEntries.Count())
         {
             peopleFavorite.Raise();
         }
