@@ -14,7 +14,7 @@ public class WaveSpawnMouse : AbstractWaveDurationTrigger
     {
         // Firing times are compared against currentTime after the game balance rat spawn modifier
         // is applied. Tick still opens and closes the window on raw time.
-        float ss = GameBalance.I.GetRatSpawnRateMod().Apply(currentTime);
+        float scaledTime = GameBalance.I.GetRatSpawnRateMod().Apply(currentTime);
         if (triggerType == TriggerType.EveryTick)
         {
             Trigger();
@@ -23,7 +23,7 @@ public class WaveSpawnMouse : AbstractWaveDurationTrigger
 
         if (hasCount())
         {
-            while (triggerIndex < Count && ss >= nextTriggerTime)
+            while (triggerIndex < Count && scaledTime >= nextTriggerTime)
             {
                 Trigger();
                 ++triggerIndex;
@@ -33,7 +33,7 @@ public class WaveSpawnMouse : AbstractWaveDurationTrigger
         }
         else if (hasPeriod())
         {
-            while (ss >= nextTriggerTime)
+            while (scaledTime >= nextTriggerTime)
             {
                 Trigger();
                 ++triggerIndex;
