@@ -283,7 +283,7 @@ public class ScreenFXManager : SingletonMB<ScreenFXManager>
         }
     }
 
-    void SceneLoaded(Scene arg0, LoadSceneMode loadSceneMode)
+    void SceneLoaded(Scene scene, LoadSceneMode loadSceneMode)
     {
         SceneLoaded();
     }

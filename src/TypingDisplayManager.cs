@@ -45,7 +45,7 @@ public class TypingDisplayManager : SingletonMB<TypingDisplayManager>
         }
     }
 
-    void SceneLoaded(Scene arg0, LoadSceneMode loadSceneMode)
+    void SceneLoaded(Scene scene, LoadSceneMode loadSceneMode)
     {
         canvas.worldCamera = GlobalRef.I.uiCamera;
     }
