@@ -268,7 +268,7 @@ public class SteamAchievementBindings : MonoBehaviour
         }
     }
 
-    private void OnRatKilled(int obj)
+    private void OnRatKilled(int ratsKilled)
     {
         // Skipped when no RestaurantManager instance exists, so kills outside a restaurant scene
         // never touch the flag.

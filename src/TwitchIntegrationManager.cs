@@ -145,7 +145,7 @@ public class TwitchIntegrationManager : SingletonMB<TwitchIntegrationManager>
         _client = null;
     }
     
-    private void ApplicationOnfocusChanged(bool obj)
+    private void ApplicationOnfocusChanged(bool hasFocus)
     {
         // Connected is only flagged once a login started by Connect has also succeeded.
         if (_loginSuccess && _oauthInitiated)

@@ -49,7 +49,7 @@ public class UpgradeItemUI : MonoBehaviour
         if (overlayObject) overlayObject.SetActive(false);
     }
 
-    void OnTriggeredHandler(int a)
+    void OnTriggeredHandler(int index)
     {
         OnShowUpgrade.Invoke(upgradeEffect);
     }

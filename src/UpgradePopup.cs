@@ -45,7 +45,7 @@ public class UpgradePopup : MonoBehaviour
         closeButton.OnKeyPressed.RemoveListener(OnCloseTriggerHandler);
     }
 
-    private void OnBuyTriggerHandler(int a)
+    private void OnBuyTriggerHandler(int index)
     {
         PurchaseCurrentUpgrade();
     }
