@@ -181,10 +181,10 @@ public class TwitchIntegrationManager : SingletonMB<TwitchIntegrationManager>
     {
         if (Enabled && _client != null)
         {
-            var levelName = SingletonMB<RestaurantManager>.I.currentLevel;
+            var level = SingletonMB<RestaurantManager>.I.currentLevel;
             var levelDifficulty = SingletonSO<GameBalance>.I.difficulty.Value;
             
-            _client.SendMessage(_client.JoinedChannels[0], $"@{twitchAccountName.Value} currently playing on level {levelName.name} on {levelDifficulty} difficulty");
+            _client.SendMessage(_client.JoinedChannels[0], $"@{twitchAccountName.Value} currently playing on level {level.name} on {levelDifficulty} difficulty");
         }
     }
 
