@@ -264,8 +264,7 @@ public class StoryManager : SingletonMB<StoryManager>
                         var choice = _inkStory.currentChoices[i];
                         var path = _inkStory.state.previousPointer.container.path;
                         var tags = choice.tags;
-                        string choiceText = choice.text;
-                        text += choiceText;
+                        text += choice.text;
                     }
                     
                     DialogueBox dialogueBox = DialogueBox.Spawn(GetActorLocalizedName(act.name), text, act.transform, index =>

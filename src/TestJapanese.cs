@@ -68,18 +68,15 @@ public class TestJapanese : SerializedMonoBehaviour {
                     return input + "/" + string.Join(',', reading.furigana.Select(furigana => {
                         // A segment without rt is spelled out one character per hint, e.g. ruby
                         // "ab" gives "a,b"; otherwise rt is the hint.
-                        string hint = string.IsNullOrEmpty(furigana.rt) ? string.Join(',', furigana.ruby.ToCharArray()) : furigana.rt;
-                        return hint;
+                        return string.IsNullOrEmpty(furigana.rt) ? string.Join(',', furigana.ruby.ToCharArray()) : furigana.rt;
                     }));
                 } else if (input.EndsWith("する") && kanjiReadingsDict.TryGetValue(input[..^2], out KanjiReading reading0)) {
                     return input + "/" + string.Join(',', reading0.furigana.Select(furigana => {
-                        string hint = string.IsNullOrEmpty(furigana.rt) ? string.Join(',', furigana.ruby.ToCharArray()) : furigana.rt;
-                        return hint;
+                        return string.IsNullOrEmpty(furigana.rt) ? string.Join(',', furigana.ruby.ToCharArray()) : furigana.rt;
                     })) + ",す,る";
                 } else if (input.EndsWith("な") && kanjiReadingsDict.TryGetValue(input[..^1], out KanjiReading reading1)) {
                     return input + "/" + string.Join(',', reading1.furigana.Select(furigana => {
-                        string hint = string.IsNullOrEmpty(furigana.rt) ? string.Join(',', furigana.ruby.ToCharArray()) : furigana.rt;
-                        return hint;
+                        return string.IsNullOrEmpty(furigana.rt) ? string.Join(',', furigana.ruby.ToCharArray()) : furigana.rt;
                     })) + ",な";
                 } else {
                     // Unmatched lines pass through unchanged, with no slash.
