@@ -9,9 +9,8 @@ public class TestAwaiter : MonoBehaviour
 {
     void Start()
     {
-        var task = new UniTaskCompletionSource();
-        var t = task.Task;
-        var awaiter = t.GetAwaiter();
+        var source = new UniTaskCompletionSource();
+        var awaiter = source.Task.GetAwaiter();
         awaiter.OnCompleted(() =>
         {
             Debug.Log("Complete");
