@@ -39,8 +39,8 @@ public class TestInkleExtractor : MonoBehaviour
             case Value value:
                 DumpValue(value, sb);
                 break;
-            case Container value:
-                DumpContainer(value, sb, depth);
+            case Container container:
+                DumpContainer(container, sb, depth);
                 break;
             default:
                 sb.AppendLine(obj.ToString());
