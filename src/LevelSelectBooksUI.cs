@@ -60,8 +60,7 @@ public class LevelSelectBooksUI : MonoBehaviour
 
 	private void SelectProgression()
 	{
-		LevelProgression levelProgression = _books[_levelProgressionIndex].levelProgression;
-		SingletonSO<GlobalRef>.I.CurrentProgression = levelProgression;
+		SingletonSO<GlobalRef>.I.CurrentProgression = _books[_levelProgressionIndex].levelProgression;
 		_blackboard.SetVariableValue("menuState", UIMenuState.LevelSelectDetail);
 	}
 
