@@ -44,12 +44,12 @@ public class DebugConsoleCommands : MonoBehaviour {
     [ConsoleMethod("changeItemWord", "")]
     public static void ChangeItemWord(string name, string word) {
         name = name.ToLower();
-        ItemPicker itemPicker = FindObjectsOfType<ItemPicker>().FirstOrDefault(itemPicker => itemPicker.name.ToLower().Contains(name));
-        if (itemPicker == null) {
+        ItemPicker picker = FindObjectsOfType<ItemPicker>().FirstOrDefault(itemPicker => itemPicker.name.ToLower().Contains(name));
+        if (picker == null) {
             Debug.LogWarning(name + " doesn't exist");
             return;
         }
-        itemPicker.wordObject.SetConstantText(word);
+        picker.wordObject.SetConstantText(word);
     }
 
     [ConsoleMethod("changeCustomerWord", "")]
